@@ -1,0 +1,45 @@
+namespace Trace.Common.Clients
+{
+    /// <summary>
+    /// Called with the result when an upload finishes.
+    /// </summary>
+    public delegate void FileUploadCompletedEventHandler(FileUploadResult uploadResult);
+
+    /// <summary>
+    /// The values are implicit, so they do not match those in TraceProductLicenses.
+    /// </summary>
+    public enum ApplicationTypes { PixCert, TVOD, ScreenRecording }
+
+    public enum CaptureTypes { Printed, Browse, Recording, ScreenRegion, CopyPaste, PrintScreen, Unknown }
+    
+    /// <summary>
+    /// 0 marks an invalid field. The other values follow StandardFieldType from 1.
+    /// </summary>
+    public enum StandardFieldIDTypes
+    {
+        InvalidFieldID = 0,
+        PatientLastName,
+        PatientFirstName,
+        AccountNumber,
+        MRN,
+        DOB,
+        Payer,
+        PatientInsuranceID,
+        AdmitDate
+    }
+    
+    /// <summary>
+    /// The values are implicit from 0, so inserting a member shifts those after it.
+    /// </summary>
+    public enum UserFlagTypes
+    {
+        BaseUri,
+        IsAllowHomeModeEnabled,
+        IsDemoModeEnabled,
+        IsManualFaxEntryEnabled,
+        IsFaxValidationRequired,
+        IsPatientIndexingRequired,
+        IsFaxFromCustomTextEnabled,
+        CustomTextForFaxFromField
+    }
+}

@@ -1,0 +1,17 @@
+namespace Trace.Common.CustomFields
+{
+    /// <summary>
+    /// The Connector value corresponds to ConnectorTypes.
+    /// </summary>
+    public enum FieldTypeEnum
+    {
+        Text = 0,
+        Date = 1,
+        Boolean = 2,
+        Dropdown = 3,
+        Number = 4,
+        DateTime = 5,
+        LargeList = 6,
+        Connector = 7
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Trace.Common.Transactions.Transcriptions;
+using Trace.Integration.Import.DataAccess;
+using LandaRen.Core.Utilities;
+
+namespace Trace.Integration.Import.ImportPostProcessorDerivations
+{
+    /// <summary>
+    /// Closes the transcription request that produced this import and points it at the new tracking
+    /// number.
+    /// </summary>
+    public class ImportPostProcessorTrx : BaseClasses.ImportPostProcessor
+    {
+        internal override void DoPostProcessing()
+        {
+            // point the transcription request to this transaction
+            DocumentTransactionDataAccess da = new DocumentTransactionDataAccess(this.CurrentServer.AldavoDb);
+            // Any exception recorded on the file marks the request CompletedError; otherwise it is
+            // CompletedAccepted.
+            TranscriptionStatus status = this.FileInfo.LastException == null ? TranscriptionStatus.CompletedAccepted : TranscriptionStatus.CompletedError;
+            da.CloseTranscriptionRequest(this.FileInfo.RelatedTrackingNumber, this.TrackingNumber, status, DateTime.Now);
+        }
+    }
+}

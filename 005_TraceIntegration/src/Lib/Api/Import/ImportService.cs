@@ -1,0 +1,9 @@
+namespace Trace.Integration.Lib.Api.Import
+{
+    public class ImportService
+    {
+        public ImportService() 
+        {
+        }
+    }
+}

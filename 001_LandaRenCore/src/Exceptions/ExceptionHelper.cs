@@ -81,7 +81,7 @@ namespace LandaRen.Core.Exceptions
 			}
 		}
 
-		public static string ExceptionAsText(Exception startPoint)
+		public static string ExceptionAsText(this Exception startPoint)
 		{
 			try
 			{

@@ -31,6 +31,29 @@ namespace LandaRen.Core.Utilities
         DocumentIndexingService = 38,
 		TraceApi = 39,
 		/// <summary>
+		/// Other names the parts use for the kinds above; each keeps the kind's number.
+		/// </summary>
+		FAX = TraceAudioService,
+		Import = ImportService,
+		Export = DataExportService,
+		/// <summary>
+		/// Setting groups named by the parts with no earlier kind; new numbers.
+		/// </summary>
+		WebConfigKeys = 40,
+		AllClients = 41,
+		AllSubmissionClients = 42,
+		LOCAL = 43,
+		Optical = 44,
+		SmtpTransactionLocal = 45,
+		SystemVariables = 46,
+		Tracker = 47,
+		Aldavo = 48,
+		Common = 49,
+		Crsl = 50,
+		GeneralSystem = 51,
+		GlobalSetting = 52,
+		Server = 53,
+		/// <summary>
 		/// AllServices is kept well above the other kinds so new kinds fit below it.
 		/// </summary>
 		AllServices = 9999

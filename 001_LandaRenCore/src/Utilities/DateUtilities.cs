@@ -355,12 +355,12 @@ namespace LandaRen.Core.Utilities
 
         #region Days
 
-        public static DateTime GetStartOfDay(DateTime date)
+        public static DateTime GetStartOfDay(this DateTime date)
         {
             return new DateTime(date.Year, date.Month, date.Day, 0, 0, 0, 0);
         }
 
-        public static DateTime GetEndOfDay(DateTime date)
+        public static DateTime GetEndOfDay(this DateTime date)
         {
             return new DateTime(date.Year, date.Month, date.Day, 23, 59, 59, 999);
         }

@@ -108,14 +108,14 @@ namespace LandaRen.Core.Utilities
         /// <summary>
         ///     Log a message.  This is used for informational messages intended for the guardian (Trace the stream of activities)
         /// </summary>
-        public static void LogDetail(ApplicationEnum application, string methodName, string message,
-                                     int? trackingNumber = null, TraceEventType severity = TraceEventType.Information)
+        public static void LogDetail(this ApplicationEnum appProduct, string location, string text,
+                                     int? productTransactionNumber = null, TraceEventType eventType = TraceEventType.Information)
         {
             try
             {
-                var ev = new LogEventInfo(severity.TraceToNLogLevel(), application.ToString(), message);
-                ev.Properties["coremessage"] = $"{severity}: {methodName}: {message.Substring(0, message.Length > 1500 ? 1500 : message.Length)}";
-                ev.Properties["trackingnumber"] = trackingNumber ?? -1;
+                var ev = new LogEventInfo(eventType.TraceToNLogLevel(), appProduct.ToString(), text);
+                ev.Properties["coremessage"] = $"{eventType}: {location}: {text.Substring(0, text.Length > 1500 ? 1500 : text.Length)}";
+                ev.Properties["trackingnumber"] = productTransactionNumber ?? -1;
                 Logger.Log(ev);
             }
             catch

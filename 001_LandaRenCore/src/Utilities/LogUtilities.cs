@@ -31,7 +31,7 @@ namespace LandaRen.Core.Utilities
         /// </summary>        
         /// <param name="ex"></param>
         /// <returns></returns>
-        public static LogErrorTypes ConvertErrorToType(Exception ex)
+        public static LogErrorTypes ConvertErrorToType(this Exception ex)
         {
             if (ex != null && !string.IsNullOrEmpty(ex.Message))
             {
@@ -73,7 +73,7 @@ namespace LandaRen.Core.Utilities
             return LogErrorTypes.Other;
         }
 
-        public static LogLevel TraceToNLogLevel(TraceEventType severity)
+        public static LogLevel TraceToNLogLevel(this TraceEventType severity)
         {
             switch (severity)
             {

@@ -141,19 +141,21 @@ namespace LandaRen.Core.Utilities
 				return false;
 			}
 
-			// Only absolute paths pass: a drive root prefix such as C:\ or a UNC prefix \\.
-			if (driveRootCheck.IsMatch(path.Substring(0, 3)) == false && unconScheck.IsMatch(path.Substring(0, 2)) == false)
+			// Only absolute paths pass: a drive root prefix such as C:\ or a UNC prefix \\, or a
+			// rooted path where the directory separator is '/'.
+			var isSlashRooted = Path.DirectorySeparatorChar == '/' && path[0] == '/';
+			if (!isSlashRooted && driveRootCheck.IsMatch(path.Substring(0, 3)) == false && unconScheck.IsMatch(path.Substring(0, 2)) == false)
 			{
 				return false;
 			}
 
 			var invalidChars = new string(Path.GetInvalidPathChars());
 			// ':' is added so a second drive letter or a stream name after the prefix fails; '/'
-			// is rejected, so only backslashes are accepted.
-			invalidChars += ":/?*\"";
+			// is rejected after a drive or UNC prefix, so only backslashes are accepted there.
+			invalidChars += isSlashRooted ? ":?*\"" : ":/?*\"";
 			var invalidRegexString = new Regex("[" + Regex.Escape(invalidChars) + "]");
-			// Characters from index 3 onward are scanned, past a prefix such as C:\.
-			return !invalidRegexString.IsMatch(path.Substring(3, path.Length - 3));
+			// Characters from index 3 onward are scanned, past a prefix such as C:\ (from index 1 past '/').
+			return !invalidRegexString.IsMatch(isSlashRooted ? path.Substring(1) : path.Substring(3, path.Length - 3));
 		}
 
 		[FilePathCleanser]

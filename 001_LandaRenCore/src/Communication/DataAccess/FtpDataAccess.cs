@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Dapper;
-using LandaRen.Core.Databases.SqlClient;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
 

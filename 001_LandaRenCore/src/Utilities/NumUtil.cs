@@ -5,7 +5,7 @@ namespace LandaRen.Core.Utilities
 {
     public static class NumUtil
     {
-        public static bool IsInteger(double inValue)
+        public static bool IsInteger(this double inValue)
         {
             if (Math.Abs(Convert.ToInt32(Math.Floor(inValue)) - inValue) < 0.0001)
                 return true;

@@ -21,6 +21,8 @@ namespace Trace.Common.Auditing
         TransactionEmail = 75,
         TransactionDelete = 76,
         TransactionExport = 77,
+        // The export service audits its exports under this name.
+        Transaction = TransactionExport,
         TransactionDocumentationLetter = 78,
         TransactionCombine = 79,
         TransactionRotate = 80,

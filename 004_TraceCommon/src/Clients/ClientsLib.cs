@@ -8,7 +8,7 @@ namespace Trace.Common.Clients
     /// <summary>
     /// The values are implicit, so they do not match those in TraceProductLicenses.
     /// </summary>
-    public enum ApplicationTypes { PixCert, TVOD, ScreenRecording }
+    public enum ApplicationTypes { PixCert, TVOD, ScreenRecording, Tracker }
 
     public enum CaptureTypes { Printed, Browse, Recording, ScreenRegion, CopyPaste, PrintScreen, Unknown }
     
@@ -18,6 +18,7 @@ namespace Trace.Common.Clients
     public enum StandardFieldIDTypes
     {
         InvalidFieldID = 0,
+        None = InvalidFieldID,
         PatientLastName,
         PatientFirstName,
         AccountNumber,

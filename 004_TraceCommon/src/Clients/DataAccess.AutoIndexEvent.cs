@@ -6,7 +6,6 @@ using LandaRen.Core;
 using LandaRen.Core.Utilities;
 using Trace.Common.Core;
 using Trace.Common.Clients.DataAccess;
-using Trace.Common.Clients.DataAccess.ClientDataSetTableAdapters;
 using System.Globalization;
 
 namespace Trace.Common.Clients

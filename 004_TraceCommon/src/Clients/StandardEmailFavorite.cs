@@ -4,7 +4,6 @@ using System.Linq;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
 using Trace.Common.Clients.DataAccess;
-using Trace.Common.Core.Utils;
 
 namespace Trace.Common.Clients
 {

@@ -7,6 +7,10 @@ namespace Trace.Common.Credentials
     {
         RabbitMQ = 2,
         AzureDocumentIndexingApi = 3,
-        IguanaInbound = 4
+        IguanaInbound = 4,
+        TraceApiOauthCredential = 5,
+
+        // Another name of RabbitMQ, as the import service writes it.
+        Rabbit = RabbitMQ
     }
 }

@@ -12,6 +12,16 @@ namespace Trace.Common.CustomFields
         Number = 4,
         DateTime = 5,
         LargeList = 6,
-        Connector = 7
+        Connector = 7,
+
+        // Other names of the types above, as the export's callers write them.
+        TEXT = Text,
+        YEAR = Date,
+        BINARY = Boolean,
+        SelectList = Dropdown,
+        PICKLIST = Dropdown,
+        NUMBER = Number,
+        DATETIME = DateTime,
+        NUMBERS = LargeList
     }
 }

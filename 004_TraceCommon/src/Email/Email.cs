@@ -15,6 +15,7 @@ using Trace.Common.Queues.Messages;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
 using Destination = Amazon.SimpleEmail.Model.Destination;
+using Message = Amazon.SimpleEmail.Model.Message;
 
 namespace Trace.Common.Email
 {
@@ -440,7 +441,7 @@ namespace Trace.Common.Email
                                                              });
 
             // The queue consumer must deserialize this JSON as SimpleEmailMessage.
-            queue.SendMessage(serialzedMessage, MessageType.None, MessageDefaults.None);
+            queue.SendMessage(serialzedMessage);
         }
 
         /// <summary>

@@ -128,8 +128,8 @@ namespace Trace.Common.EventActions
             //Send message
             string serializedMessage = JsonConvert.SerializeObject(message);
 
-            // The event is sent as a JSON string with default message type and options.
-            queue.SendMessage(serializedMessage, MessageType.None, MessageDefaults.None);
+            // The event is sent as a JSON string with the queue's own hide and live times.
+            queue.SendMessage(serializedMessage);
         }
     }
 }

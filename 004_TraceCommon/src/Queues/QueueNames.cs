@@ -8,6 +8,7 @@ namespace Trace.Common.Queues
         AzureDocumentIndexingUpdateTransactionStatus = 2,
         DocumentIndexingStartAnalysis = 11,
         AzureDocumentIndexingDownloadResults = 12,
-        AzureDocumentIndexingDeleteDocument = 13
+        AzureDocumentIndexingDeleteDocument = 13,
+        Import = 14
     }
 }

@@ -10,7 +10,6 @@ using LandaRen.Core;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
 using Trace.Common.Media;
-using Trace.Common.Security;
 using Trace.Common.Transactions.DataAccess;
 using Trace.Common.Transactions.Models;
 
@@ -359,7 +358,7 @@ namespace Trace.Common.Transactions
             // implementation doesn't know where it was called from and will only use it to write to the database after
             // it writes the file. That is already handled here by this calling code so don't need to write it again.
             MediaManager MM = new MediaManager(this.CurrentServer, null);
-            MM.WriteTransactionFile(sourceFileData: sourceFileData, trackingNumber: trackingNumber, extension: extension);
+            MM.WriteTransactionFile(data: sourceFileData, trackingNumber: trackingNumber, extension: extension);
         }
 
         public void AssignPermissions(int trackingNumber, List<string> secGroupList)
@@ -413,8 +412,8 @@ namespace Trace.Common.Transactions
             // "" when the setting is absent.
             if (!retVal.IsEmpty)
             {
-                ApplicationConfig localAppConfig = new ApplicationConfig(currentServer: this.CurrentServer);
-                retVal.OutboundOriginatingNumber = localAppConfig.GetSettingValue(setting: ApplicationConfigTypes.LOCAL, fieldName: "OUTBOUND_ORIGINATING_NUMBER", defaultValue: "");
+                ApplicationConfig localAppConfig = new ApplicationConfig(curServer: this.CurrentServer);
+                retVal.OutboundOriginatingNumber = localAppConfig.GetSettingValue(appCode: ApplicationConfigTypes.LOCAL, settingName: "OUTBOUND_ORIGINATING_NUMBER", existingValue: "");
             }
 
             return retVal;

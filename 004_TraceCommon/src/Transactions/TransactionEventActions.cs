@@ -12,7 +12,8 @@ namespace Trace.Common.Transactions
         SecurityTransfer = 4,
         MoveToQueue = 5,
         MarkAsCompleted = 6,
-        FaxAutoForward = 7
+        FaxAutoForward = 7,
+        ExecPatientActionIndexOnSuccess = 8
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ namespace Trace.Common.Transactions
         QueueStatusChanged = 8,
         Notification = 9,
         PrintNetCompleted = 10,
-        InboundFaxReceived = 11
+        InboundFaxReceived = 11,
+        OnEventPropInitialize = 12
     }
 }

@@ -13,6 +13,7 @@ namespace Trace.Common.Users
         NoValidDomainsSpecified,
         TraceUserNotFound,
         UnexpectedError,
-        UserMarkedInactiveInTrace
+        UserMarkedInactiveInTrace,
+        AuthenticationServiceUnavailable
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using Dapper;
 using Trace.Common.Documents;
 using Trace.Common.EventActions;
-using Trace.Common.Hl7;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
 

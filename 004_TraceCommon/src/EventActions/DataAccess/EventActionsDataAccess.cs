@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using Dapper;
 using LandaRen.Core.Servers;
-using LandaRen.Core.Data;
 
 namespace Trace.Common.EventActions.DataAccess
 {

@@ -24,6 +24,21 @@ namespace Trace.Common.Transactions.DataAccess
         }
 
         /// <summary>
+        /// Queue items that are neither processed nor errored, oldest first.
+        /// </summary>
+        public List<TransactionEventQueue> GetOpenQueueItems()
+        {
+            const string query = @"SELECT TransactionQueueID, TrackingNumber, TransactionEventRuleID, DateCreated, DateProcessed, DateErrored, ProcessingResult
+FROM TransactionEventQueue
+WHERE DateProcessed IS NULL AND DateErrored IS NULL
+ORDER BY DateCreated";
+            using (var conn = new SqlConnection(ConnectionString))
+            {
+                return conn.Query<TransactionEventQueue>(query).ToList();
+            }
+        }
+
+        /// <summary>
         /// Updates by TransactionEventPropertyID. The rule ID is sent too, so a property can be
         /// moved to a different rule in the same call.
         /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Data.SqlClient;
 using Trace.Common.Transactions.Faxes.DataAccess;
 using LandaRen.Core;
-using LandaRen.Core.Message;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
 

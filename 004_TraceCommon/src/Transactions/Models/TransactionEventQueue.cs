@@ -56,7 +56,7 @@ namespace Trace.Common.Transactions.Models
                 }).ToList();
 
             // Null rows are dropped here, so the returned list holds only non-null items and is
-            // empty, not null, when the procedure returns nothing.
+            // empty, not null, when the query returns nothing.
             foreach (var transactionEventsModel in results)
             {
                 if (transactionEventsModel != null)

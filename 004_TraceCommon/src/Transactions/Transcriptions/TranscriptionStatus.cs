@@ -18,6 +18,10 @@ namespace Trace.Common.Transactions.Transcriptions
         /// </summary>
         AutomatedTranscritionNew = 12,
         AutomatedTranscriptionSubmitted = 13,
-        AutomatedTranscriptionRetrieved = 14
+        AutomatedTranscriptionRetrieved = 14,
+
+        // Other names of the import results, as the transcription import writes them.
+        CompletedAccepted = SuccessfulImport,
+        CompletedError = FailedToImport
     }
 }

@@ -6,15 +6,10 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using Trace.Common.Models;
 using Trace.Common.Users.Models;
-using Trace.Common.Global;
-using Trace.Common.DataAccess;
 using LandaRen.Core;
 using LandaRen.Core.Encryption;
 using LandaRen.Core.Utilities;
-using Trace.Common.Application;
-using Trace.Common.Users.Cache;
 
 namespace Trace.Common.Users.DataAccess
 {

@@ -1,6 +1,7 @@
 #nullable disable
 using System;
 using System.Collections.Generic;
+using Trace.Common.Clients;
 
 namespace Trace.Integration.Lib.Api.AutoIndexEvents
 {

@@ -1,6 +1,6 @@
 #nullable disable
 
-namespace Trace.Integration.Lib.Api.AutoIndexEvents
+namespace Trace.Common.Clients
 {
     /// <summary>
     /// One custom field value attached to an auto index event. AutoIndexEventId is filled in when

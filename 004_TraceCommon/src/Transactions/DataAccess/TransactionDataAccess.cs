@@ -266,6 +266,23 @@ WHERE CS.TrackNo = @TrackNo", new { TrackNo = trackingNumber }).FirstOrDefault()
             }
         }
 
+        public void UpdatePageCountForTransaction(int trackingNumber, int pageCount)
+        {
+            Execute("Transaction_UpdatePageCount", new { TrackingNumber = trackingNumber, PageCount = pageCount });
+        }
+
+        /// <summary>
+        /// The folder under which the server keeps its transaction files.
+        /// </summary>
+        public string GetMediaFilePath(int serverId)
+        {
+            using (var conn = new SqlConnection(ConnectionString))
+            {
+                return conn.Query<string>("Server_GetMediaFilePath", new { ServerID = serverId },
+                    commandType: CommandType.StoredProcedure).FirstOrDefault();
+            }
+        }
+
         /// <summary>
         /// Whether a screen recording movie was built for the transaction.
         /// </summary>

@@ -134,8 +134,9 @@ string Profile(string userId)
     return AesEncryption.Encrypt256(profile.ToJsonString());
 }
 
-// At first start: a CA (its certificate in ca.pem, for clients to trust) and a certificate for
-// DNS:localhost signed by it; later starts load the saved certificate.
+// At first start: a CA (its certificate in ca.pem, for clients to trust; its name is its own, as
+// Mono's store files CAs by name) and a certificate for DNS:localhost signed by it; later starts
+// load the saved certificate.
 static X509Certificate2 LocalhostCertificate(string dataDir)
 {
     var pfxPath = Path.Combine(dataDir, "localhost.pfx");
@@ -143,7 +144,7 @@ static X509Certificate2 LocalhostCertificate(string dataDir)
     {
         var notBefore = DateTimeOffset.UtcNow.AddDays(-1);
         using var caKey = RSA.Create(2048);
-        var caRequest = new CertificateRequest("CN=TraceClientApi stand-in CA", caKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var caRequest = new CertificateRequest($"CN=TraceClientApi stand-in CA {Guid.NewGuid():N}", caKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         caRequest.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
         caRequest.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign | X509KeyUsageFlags.CrlSign, true));
         using var ca = caRequest.CreateSelfSigned(notBefore, notBefore.AddYears(10));

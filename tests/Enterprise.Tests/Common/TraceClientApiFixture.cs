@@ -39,6 +39,10 @@ namespace Enterprise.Tests.Common
                 catch (SocketException) when (tries < 150 && !server.HasExited) { Thread.Sleep(200); }
             }
             Process.Start(new ProcessStartInfo("cert-sync", $"--quiet --user \"{Path.Combine(DataDirectory, "ca.pem")}\"") { UseShellExecute = false }).WaitForExit();
+            // Mono fixes its certificate store's path at the first TLS call: make it now, before a
+            // test moves XDG_CONFIG_HOME.
+            try { WebRequest.Create(BaseUri).GetResponse().Close(); }
+            catch (WebException) { }
         }
 
         public string BaseUri { get; }

@@ -12,6 +12,15 @@ namespace Trace.Common.CustomFields
         Number = 4,
         DateTime = 5,
         LargeList = 6,
-        Connector = 7
+        Connector = 7,
+
+        // Names the Tracker search (Trace.Clients) uses. SSN has its own number because the
+        // Tracker format switch lists it beside Dropdown; the others name the types above.
+        SSN = 8,
+        Bool = Boolean,
+        Select = Dropdown,
+        PatientRoom = LargeList,
+        DateOnly = DateTime,
+        EventDate = DateTime
     }
 }

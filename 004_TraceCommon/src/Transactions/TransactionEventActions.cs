@@ -44,7 +44,11 @@ namespace Trace.Common.Transactions
     {
         User = 0,
         Team = 1,
-        SecGroup = 2
+        SecGroup = 2,
+        /// <summary>
+        /// The owner is given by its team ID.
+        /// </summary>
+        ById = Team
     }
 
     public enum TransactionEventPropertyAssignmentTypes

@@ -3,7 +3,7 @@ namespace Trace.Common.Transactions
     public enum TransactionEventTypes
     {
         /// <summary>
-        /// The values are contiguous from 0, so a new event type should take 12.
+        /// The values are contiguous from 0, so a new event type should take 13.
         /// </summary>
         Created = 0,
         Deleted = 1,
@@ -16,6 +16,7 @@ namespace Trace.Common.Transactions
         QueueStatusChanged = 8,
         Notification = 9,
         PrintNetCompleted = 10,
-        InboundFaxReceived = 11
+        InboundFaxReceived = 11,
+        TransactionEdit = 12
     }
 }

@@ -14,7 +14,7 @@ namespace Trace.Clients.Events.Actions
             Name = "Snooze Transaction";
             Parameters = new List<EventActionParameter>
             {
-                new EventActionParameter { ParameterType = EventActionParameterType.Number, TemplateVariable = "snoozeQuantity" },
+                new EventActionParameter { ParameterType = EventActionParameterType.Integer, TemplateVariable = "snoozeQuantity" },
                 new EventActionParameter { ParameterType = EventActionParameterType.TimeUnit, TemplateVariable = "snoozeUnit" }
             };
             ActionType = "SnoozeTransaction";

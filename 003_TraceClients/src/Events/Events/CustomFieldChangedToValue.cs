@@ -9,7 +9,7 @@ namespace Trace.Clients.Events.Events
     {
         public override void Configure()
         {
-            Trigger = EventTrigger.ValueChanged;
+            Trigger = EventTrigger.CustomFieldValueChanged;
             Template = "If custom field {{customField}} is changed to {{customFieldValue}}";
             Name = "Custom Field Changed to Value";
             Outputs = new List<EventActionOutput>
@@ -21,7 +21,7 @@ namespace Trace.Clients.Events.Events
             Parameters = new List<EventActionParameter>
             {
                 new EventActionParameter { ParameterType = EventActionParameterType.CustomField, TemplateVariable = "customField" },
-                new EventActionParameter { ParameterType = EventActionParameterType.String, TemplateVariable = "customFieldValue" }
+                new EventActionParameter { ParameterType = EventActionParameterType.CustomFieldValue, TemplateVariable = "customFieldValue" }
             };
             EventType = "CustomFieldChangedToValue";
         }
@@ -39,8 +39,8 @@ namespace Trace.Clients.Events.Events
                 EventProperty.TrackingNumber,
                 EventProperty.PatientNumber,
                 EventProperty.CurrentValue,
-                EventProperty.ColumnName,
-                EventProperty.ChangedToValue
+                EventProperty.CustomFieldId,
+                EventProperty.CustomFieldValue
             };
 
             // This is a quick reject before the per-key checks. Extra properties are allowed.
@@ -62,16 +62,16 @@ namespace Trace.Clients.Events.Events
             var trackingNumber = Change.ToInt(properties[EventProperty.TrackingNumber]);
             var patientNumber = Change.ToInt(properties[EventProperty.PatientNumber]);
             var currentValue = properties[EventProperty.CurrentValue];
-            // ColumnName arrives as text and is compared as an integer against the customField
+            // CustomFieldId arrives as text and is compared as an integer against the customField
             // parameter value.
-            var columnName = Change.ToInt(properties[EventProperty.ColumnName]);
-            var changedToValue = properties[EventProperty.ChangedToValue];
+            var columnName = Change.ToInt(properties[EventProperty.CustomFieldId]);
+            var changedToValue = properties[EventProperty.CustomFieldValue];
 
             var customFieldParameter = Parameters.Single(p => p.TemplateVariable == "customField");
             var customFieldValueParameter = Parameters.Single(p => p.TemplateVariable == "customFieldValue");
 
             // The value comparison is exact and case-sensitive. Note that the column name is
-            // compared to the parameter, while the value compared is ChangedToValue, not
+            // compared to the parameter, while the value compared is CustomFieldValue, not
             // CurrentValue.
             if (columnName != Change.ToInt(customFieldParameter.Value)
                 || changedToValue != customFieldValueParameter.Value)

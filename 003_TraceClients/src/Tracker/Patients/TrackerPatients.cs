@@ -6,17 +6,15 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
-using Trace.Common.Configurations;
 using Trace.Common.Patients;
 using Trace.Common.Transactions;
-using Trace.Common.Bases;
 using Trace.Common.Media;
 using Trace.Clients.Tracker.Patients.Models;
 using Trace.Clients.Tracker.Auditing;
 using Trace.Common.Patients.Models;
 using Trace.Common.CustomFields;
 using Trace.Clients.Tracker.Patients.DataAccess;
-using WebSupergoo;
+using ABCpdf12 = WebSupergoo.ABCpdf12;
 using LandaRen.Core;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
@@ -97,7 +95,7 @@ namespace Trace.Clients.Tracker.Patients
                             customFieldHelper.LoadCustomFieldData(pd.TrackNo, pd.PatientNo ?? -1);
 
                             patientMethod.IndexToVisit(visitId, hl7VisitId, trackingNumber, j, customFieldHelper.FieldList, userId, applicationId);
-                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb, (int)Actor.User);
+                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb);
                             j++;
                         }
                     }
@@ -141,7 +139,7 @@ namespace Trace.Clients.Tracker.Patients
                             customFieldHelper.LoadCustomFieldData(pd.TrackNo, pd.PatientNo ?? -1);
 
                             patientMethod.IndexToVisit(visitId, hl7VisitId, trackingNumber, j, customFieldHelper.FieldList, userId, applicationId);
-                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb, (int)Actor.User);
+                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb);
                             j++;
                         }
                     }

@@ -133,7 +133,7 @@ namespace Trace.Clients.Tracker.Records
         private void BuildContentPage(Doc docLetter, int trackingNumber, ApplicationEnum transactionType)
         {
             // Only image document content is currently supported
-            if (!Enumerations.IsImage(transactionType))
+            if (!transactionType.IsImage())
             {
                 return;
             }
@@ -181,7 +181,7 @@ namespace Trace.Clients.Tracker.Records
                         // 367 x 475 points and other images 367 x 475 points placed 7 points
                         // higher, so both keep the same size and aspect ratio below the intro
                         // text.
-                        docLetter.Rect.String = (Enumerations.IsFax(transactionType)) ? "96,257,463,732" : "96,250,463,725";
+                        docLetter.Rect.String = (transactionType.IsFax()) ? "96,257,463,732" : "96,250,463,725";
                         docLetter.AddImage((Bitmap)Image.FromStream(newImage));
                         docLetter.FrameRect();                              // outline the contents of this page
                         // TopDown is reset so that the footer and any later drawing go back to

@@ -727,7 +727,7 @@ COMMIT TRANSACTION";
         /// Fields are looked up per RHA_ID, so the set of columns in GetPatientTrackingData varies
         /// by user.
         /// </summary>
-        private List<CustomFieldItem> GetCustomFieldList(string rhaId)
+        internal List<CustomFieldItem> GetCustomFieldList(string rhaId)
         {
             using (var conn = new SqlConnection(ConnectionString))
             {

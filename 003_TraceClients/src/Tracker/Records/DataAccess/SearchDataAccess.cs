@@ -400,7 +400,7 @@ namespace Trace.Clients.Tracker.Records.DataAccess
             var customFieldCte = BuildCustomFieldCte( customFields );
             var customFieldSelect = BuildCustomFieldSelectClause( customFields );
             var customFieldJoin = BuildCustomFieldJoinClause( customFields );
-            var unifiedSelectStatement = RecordFilterHelper.GetUnifiedSearchSelectStatement( customFieldCte, customFieldSelect, customFieldJoin, isAscendingSort, timezoneOffsetHours: timezoneOffset );
+            var unifiedSelectStatement = RecordFilterHelper.GetUnifiedSearchSelectStatement( customFieldCte, customFieldSelect, customFieldJoin, isAscendingSort, timezoneOffset: timezoneOffset );
             using var conn = new SqlConnection( ConnectionString );
             using var details =
                 await conn.ExecuteReaderAsync( unifiedSelectStatement, new

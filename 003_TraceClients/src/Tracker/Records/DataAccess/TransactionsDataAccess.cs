@@ -81,7 +81,7 @@ namespace Trace.Clients.Tracker.Records.DataAccess
                     TransactionDate = now,
                     DateReceived = now.ToString("yyyyMMdd"),
                     TimeReceived = now.ToString("HHmmss"),
-                    TransactionApplCode = Transaction.GetTwsgAppCode(application),
+                    TransactionApplCode = Transaction.GetRensavanAppCode(application),
                     HomeTeam = homeTeam,
                     DateCreated = now,
                     DateModified = now
@@ -97,7 +97,7 @@ namespace Trace.Clients.Tracker.Records.DataAccess
                 {
                     TrackNo = trackingNumber,
                     TeamId = homeTeam,
-                    AppType = Transaction.GetTwsgAppCode(application)
+                    AppType = Transaction.GetRensavanAppCode(application)
                 };
 
                 conn.Execute(permissionsSql, permissionsParam, commandType: System.Data.CommandType.StoredProcedure);

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using Dapper;
-using Trace.Clients.Tracker.Models;
-using Trace.Clients.Tracker.Services;
 using LandaRen.Core.Utilities;
 
 namespace Trace.Clients.Tracker.Reports.DataAccess

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Threading.Tasks;
 using Dapper;
-using Trace.Clients.Tracker.Services;
 using LandaRen.Core.Utilities;
 
 namespace Trace.Clients.Tracker.Reports.DataAccess

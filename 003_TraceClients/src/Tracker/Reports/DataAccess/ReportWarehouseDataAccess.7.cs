@@ -704,6 +704,103 @@ ORDER BY TeamDescription", string.Join("],[", columns.ToArray()), innerQueryDate
             }
         }
 
+        private DataTable GetTeamPixCertPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId)
+        {
+            var columns = new List<string>();
+            // The labels must match t.WeekOfYear-t.Year.
+            for (var date = beginDate; date <= endDate; date = date.AddDays(7))
+            {
+                columns.Add(GetWeekOfYear(date) + "-" + date.Year);
+            }
+
+            var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
+                ? string.Empty
+                : " and d.HospitalCode=@HospitalId";
+            var sqlCommandText = string.Format(@"
+SELECT TeamDescription AS [Team],
+			[{0}]
+FROM (
+	SELECT CAST(t.WeekOfYear as varchar(4)) + '-' + CAST(t.Year as varchar(4)) as [CombinedDate],
+		tpc.PageCount AS NumPages,
+		d.TeamDescription
+	FROM TransactionFact f
+	INNER JOIN timedim t
+		ON f.timeid = t.timeid
+	INNER JOIN TeamDim d
+		ON f.teamid = d.teamid
+	INNER JOIN Aldavo.dbo.TransactionPageCount tpc
+        ON f.TrackingNumber = tpc.TrackingNumber
+    INNER JOIN TransactionTypeDim ttd
+        ON f.TransactionTypeID = ttd.TransactionTypeID
+	where ttd.TransactionType = 'SK' and d.HospitalCode NOT IN ('1234567', 'MCO', 'SC') and t.Date >= @BeginDate and t.Date <= @EndDate {1} 
+	) AS SourceTable
+pivot(sum(NumPages) FOR [CombinedDate] IN (
+			[{0}]
+			)) AS PivotTable
+ORDER BY TeamDescription", string.Join("],[", columns.ToArray()), innerQueryDateCriteria);
+
+            using (var sourceCon = new SqlConnection(ConnectionString))
+            using (var dataReader = sourceCon.ExecuteReader(sqlCommandText, new
+            {
+                BeginDate = beginDate,
+                EndDate = endDate,
+                HospitalId = hospitalId
+            }, commandTimeout: 360, commandType: CommandType.Text))
+            {
+                var dt = new DataTable();
+                dt.Load(dataReader);
+                return dt;
+            }
+        }
+        private DataTable GetTeamPixCertPageSumByDay(DateTime beginDate, DateTime endDate, string hospitalId)
+        {
+            var columns = new List<string>();
+            // Day labels in M/d/yyyy must match the SQL Month/Day/Year concatenation.
+            for (var date = beginDate; date <= endDate; date = date.AddDays(1))
+            {
+                columns.Add(date.ToString("M/d/yyyy"));
+            }
+
+            var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
+                ? string.Empty
+                : " and d.HospitalCode=@HospitalId";
+            var sqlCommandText = string.Format(@"
+SELECT TeamDescription AS [Team],
+			[{0}]
+FROM (
+	SELECT CAST(t.Month as varchar(2)) + '/' + CAST(t.Day as varchar(2)) + '/' + CAST(t.Year as varchar(4)) as [CombinedDate],
+		tpc.PageCount AS NumPages,
+		d.TeamDescription
+	FROM TransactionFact f
+	INNER JOIN timedim t
+		ON f.timeid = t.timeid
+	INNER JOIN TeamDim d
+		ON f.teamid = d.teamid
+	INNER JOIN Aldavo.dbo.TransactionPageCount tpc
+        ON f.TrackingNumber = tpc.TrackingNumber
+    INNER JOIN TransactionTypeDim ttd
+        ON f.TransactionTypeID = ttd.TransactionTypeID
+	where ttd.TransactionType = 'SK' and d.HospitalCode NOT IN ('1234567', 'MCO', 'SC') and t.Date >= @BeginDate and t.Date <= @EndDate {1} 
+	) AS SourceTable
+pivot(sum(NumPages) FOR [CombinedDate] IN (
+			[{0}]
+			)) AS PivotTable
+ORDER BY TeamDescription", string.Join("],[", columns.ToArray()), innerQueryDateCriteria);
+
+            using (var sourceCon = new SqlConnection(ConnectionString))
+            using (var dataReader = sourceCon.ExecuteReader(sqlCommandText, new
+            {
+                BeginDate = beginDate,
+                EndDate = endDate,
+                HospitalId = hospitalId
+            }, commandTimeout: 360, commandType: CommandType.Text))
+            {
+                var dt = new DataTable();
+                dt.Load(dataReader);
+                return dt;
+            }
+        }
+
         #endregion
     }
 }

@@ -159,7 +159,7 @@ namespace Trace.Clients.Tracker.Users
         /// inverted flag; everything else defaults to denied. Keep these defaults when adding or
         /// renaming columns.
         /// </summary>
-        private static Permissions ProcessUserPermissions(PermissionsData permissionsData)
+        internal static Permissions ProcessUserPermissions(PermissionsData permissionsData)
         {
             return new Permissions
             {

@@ -47,15 +47,15 @@ namespace Enterprise.Tests.Clients
                 " AND ( CS.CalcItemType = @intParameter0 AND " +
                 " CS.TrackNo IN (SELECT TrackNo FROM Aldavo.Custom.DateValue WHERE DateValue >= @dateTimeParameter1 AND DateValue < @dateTimeParameter4 AND FieldID = @intParameter3) AND " +
                 " CS.TrackNo IN (SELECT TrackNo FROM Aldavo.Custom.TextValue WHERE FieldID = @intParameter6 AND TextValue = @stringParameter5) AND " +
-                " CS.TrackNo IN (SELECT TrackNo FROM Aldavo.dbo.PatientDataView_TrackerSearch WHERE LastName LIKE @stringParameter8 + '%' AND FirstName LIKE @stringParameter7 + '%'))",
+                " CS.TrackNo IN (SELECT TrackNo FROM Aldavo.dbo.PatientDataView_TrackerSearch WHERE  LastName LIKE @stringParameter7 + '%' AND FirstName LIKE @stringParameter8 + '%'))",
                 where);
             Assert.Equal((int)RecordTypeEnum.FaxInbound, parameters["@intParameter0"]);
             Assert.Equal(new DateTime(2024, 3, 5), parameters["@dateTimeParameter1"]);
             Assert.Equal(new DateTime(2024, 3, 9, 23, 59, 59, 999), parameters["@dateTimeParameter4"]);
             Assert.Equal(12, parameters["@intParameter3"]);
             Assert.Equal("O''Neil''; DROP TABLE x", parameters["@stringParameter5"]);
-            Assert.Equal("Smith", parameters["@stringParameter8"]);
-            Assert.Equal("John", parameters["@stringParameter7"]);
+            Assert.Equal("Smith", parameters["@stringParameter7"]);
+            Assert.Equal("John", parameters["@stringParameter8"]);
 
             var select = RecordFilterHelper.GetAdvancedSearchTrackerSelectStatement(where, helper);
             Assert.Contains("WHERE CS.TranDate BETWEEN @BeginDate and @EndDate", select);

@@ -10,6 +10,7 @@ namespace LandaRen.Core.Audio
 		/// None is zero, the default when no interface is chosen.
 		/// </summary>
 		None,
-		Engage
+		Engage,
+		EngageIP = Engage
 	}
 }

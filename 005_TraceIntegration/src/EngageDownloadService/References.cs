@@ -28,7 +28,6 @@ namespace Trace.Integration.EngageDownloadService {
         
         // CODEGEN: Generating message contract since the wrapper name (DownloadRequest) of message DownloadRequest does not match the default value (DownloadVoiceFile)
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IDownloadService/DownloadVoiceFile", ReplyAction="http://tempuri.org/IDownloadService/DownloadVoiceFileResponse")]
-        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         RemoteFileInfo DownloadVoiceFile(DownloadRequest request);
 
         // CODEGEN: Generating message contract since the wrapper name (DownloadWavAndMp3Request) of message DownloadWavAndMp3Request does not match the default value (DownloadWavAndMp3Files)

@@ -26,7 +26,9 @@ namespace Trace.Integration.Import
     public enum ImportNotificationRecipientTypes
     {
         User,
-        SecurityGroup
+        SecurityGroup,
+        TraceUser = User,
+        TraceTeam = SecurityGroup
     }
 
     public enum InfoFileSourceEnum

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using LandaRen.Core;
 using LandaRen.Core.Audio;
 using LandaRen.Core.Utilities;
 using Trace.Integration.Audio.DataAccess;

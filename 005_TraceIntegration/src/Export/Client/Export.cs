@@ -192,7 +192,7 @@ namespace Trace.Integration.Export.Client
                 return false;
             }
 
-            var ps = new Settings(CurrentServer);
+            var ps = new Admin.Profiles.Settings(CurrentServer);
             var transferSettings = ps.GetProfileSettings(TransferProfileId);
             if (transferSettings.Count == 0)
             {
@@ -261,7 +261,7 @@ namespace Trace.Integration.Export.Client
             {
                 return false;
             }
-            var ps = new Settings(CurrentServer);
+            var ps = new Admin.Profiles.Settings(CurrentServer);
             var transferSettings = ps.GetProfileSettings(TransferProfileId);
             if (transferSettings.Count == 0)
             {
@@ -326,7 +326,7 @@ namespace Trace.Integration.Export.Client
                 return false;
             }
 
-            var s = new Settings(CurrentServer);
+            var s = new Admin.Profiles.Settings(CurrentServer);
             var transferSettings = s.GetProfileSettings(TransferProfileId);
             if (transferSettings.Count == 0)
             {
@@ -431,7 +431,7 @@ namespace Trace.Integration.Export.Client
         /// </summary>
         public List<PatientDataItemDetail> GetEligiblePatientList(List<PatientDataItemDetail> patientData)
         {
-            var s = new Settings(CurrentServer);
+            var s = new Admin.Profiles.Settings(CurrentServer);
             var transferSettings = s.GetProfileSettings(TransferProfileId);
             int eligibilityValue = transferSettings[0].IncludePatientTypes;
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Trace.Common.Setup;
-using LandaRen.Core.Enums;
 using LandaRen.Core.Utilities;
 
 

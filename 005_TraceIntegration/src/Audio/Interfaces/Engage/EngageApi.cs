@@ -84,12 +84,11 @@ namespace Trace.Integration.Audio.Interfaces.Engage
             {
                 // Timeouts of 10 minutes and an int.MaxValue message size allow large recordings
                 // to come back in a single response.
-                var binding = new WSHttpBinding
+                var binding = new WSHttpBinding(SecurityMode.None)
                 {
                     MaxReceivedMessageSize = int.MaxValue,
                     SendTimeout = new TimeSpan(0, 10, 0),
                     ReceiveTimeout = new TimeSpan(0, 10, 0),
-                    Security = new WSHttpSecurity { Mode = SecurityMode.None }
                 };
 
                 var endPointAddress = new EndpointAddress(serviceUrl);

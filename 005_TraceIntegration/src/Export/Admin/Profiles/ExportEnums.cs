@@ -58,6 +58,46 @@ namespace Trace.Integration.Export.Admin.Profiles
         Completed = 2,
         Error = 3,
         Rejected = 4,
-        PendingIguana = 5
+        PendingIguana = 5,
+        // Exported and waiting for the receiving system to report Completed, Error or Rejected.
+        InProgress = PendingIguana
+    }
+
+    /// <summary>
+    /// The client's names for the profile's ProcessingModeEnum values.
+    /// </summary>
+    public enum EnumTransferProfileProcessingMode
+    {
+        ContinuousReal = ProcessingModeEnum.OnCreation,
+        ManOnly = ProcessingModeEnum.OnDemand
+    }
+
+    /// <summary>
+    /// Flags of the profile's IncludeTransactionTypes that the client checks. The fax bits are the
+    /// TransactionTypes bits; the others lie above them.
+    /// </summary>
+    [System.Flags]
+    public enum IncludeTransactionTypesBitMask
+    {
+        InboundFax = TransactionTypes.FaxCertInbound,
+        OutboundFax = TransactionTypes.FaxCertOutbound,
+        PatientAccount = 512,
+        MedQuist = 1024,
+        PAsstReporting = 2048,
+        NuanceEditor = 4096,
+        Email = 8192,
+        Sms = 16384,
+        SecureMessaging = 32768
+    }
+
+    /// <summary>
+    /// The client's names for the profile's IncludePatientTypes bits: inbound patients come from the
+    /// patient system (HL7 visits), outbound ones are user entered.
+    /// </summary>
+    [System.Flags]
+    public enum EnumTransferProfileIncludePatientTypesBitMask
+    {
+        OutBound = PatientDetailTypes.UserEntered,
+        InBound = PatientDetailTypes.PatientSystem
     }
 }

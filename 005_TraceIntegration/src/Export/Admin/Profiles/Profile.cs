@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Trace.Integration.Export.Admin.Profiles.DataAccess;
-using LandaRen.Core.DataAccess;
 using LandaRen.Core.Servers;
 
 namespace Trace.Integration.Export.Admin.Profiles

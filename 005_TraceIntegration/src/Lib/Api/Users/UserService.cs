@@ -2,11 +2,7 @@ using System;
 using System.Threading.Tasks;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
-using Trace.Common.Server;
 using Trace.Common.Setup;
-using Trace.Common.Setup.Data;
-using Trace.Common.Setup.Hl7Mapping;
-using Trace.Common.Signatures;
 using Trace.Common.Users;
 using Trace.Integration.Lib.Api.Users.Data;
 

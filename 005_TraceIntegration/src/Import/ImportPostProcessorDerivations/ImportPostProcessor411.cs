@@ -74,7 +74,7 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
 
                         // A missing or non-numeric value leaves -1, which skips the custom field
                         // write below.
-                        case "accessionustomfieldid":
+                        case "accessioncustomfieldid":
                             customFieldId = bagItem.PropertyValue.ToInt(-1);
                             break;
                     }

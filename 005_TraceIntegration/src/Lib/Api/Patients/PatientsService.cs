@@ -24,7 +24,7 @@ namespace Trace.Integration.Lib.Api.Patients
         /// <returns></returns>
         public async Task<PatientDataItemSimple> GetPatientAsync(int hl7VisitId)
         {
-            return await _patientAccess.GetPatientCoreDataAsync(hl7VisitId: hl7VisitId);
+            return await _patientAccess.GetPatientCoreDataAsync(visitId: null, hl7VisitId: hl7VisitId);
         }
 
         /// <summary>

@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using Trace.Integration.Import;
+using Trace.Integration.Import.BaseClasses;
+using Trace.Integration.Import.ImportFileInfoDerivations;
+using Trace.Integration.Import.ImportPostProcessorDerivations;
+using Trace.Integration.Import.ImportProfiles;
+using Xunit;
+
+namespace Enterprise.Tests.Integration
+{
+    public class ImportTests : IDisposable
+    {
+        private readonly string share = Path.Combine(Path.GetTempPath(), "import-tests-" + Guid.NewGuid().ToString("N"));
+
+        public ImportTests()
+        {
+            Directory.CreateDirectory(share);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(share, true);
+        }
+
+        private string Write(string name, string content)
+        {
+            var path = Path.Combine(share, name);
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        [Fact]
+        public void DefaultMetadataFileFillsAssignmentNotificationsDestinationsAndPatients()
+        {
+            var path = Write("scan01.xml", @"<Import>
+  <ImageFile name='scan01.pdf' />
+  <TransactionDate value='2024-03-05 10:30' duration='42' />
+  <RelatedTrackingNumber value='1234' />
+  <Hospital facility='General' siteid='S1' />
+  <Assignment userid='u1' teamid='t1' />
+  <Notifications><Recipient type='user' id='u2' /><Recipient type='group' id='g1' /></Notifications>
+  <Destinations>
+    <Destination type='Email' number='ward@example.org' />
+    <Destination type='fax' number='5551234'><Coversheet to='Dr Roe' tolocation='Ward 3' from='Clinic' subject='Results' company='General' message='See attached' /></Destination>
+  </Destinations>
+  <PatientData><Patient id='P1' mrn='M1' account='A1' firstname='Jane' lastname='Doe' dob='1980-01-02'>
+    <AdditionalData><Data id='5' name='Room' value='12' /></AdditionalData>
+  </Patient></PatientData>
+</Import>");
+            var info = new ImportFileInfoDefault();
+
+            Assert.True(info.Parse(path, null), info.LastException?.ToString());
+            Assert.Equal("scan01.xml", info.InfoFileName);
+            Assert.Equal("scan01.pdf", info.ImageFileName);
+            Assert.Equal(new DateTime(2024, 3, 5, 10, 30, 0), info.TransactionDate);
+            Assert.Equal(42, info.RecordingDuration);
+            Assert.Equal(1234, info.RelatedTrackingNumber);
+            Assert.Equal(("General", "S1", "u1", "t1"), (info.SiteName, info.SiteID, info.AssignmentUserID, info.AssignmentTeamID));
+
+            Assert.Equal(new[] { (ImportNotificationRecipientTypes.TraceUser, "u2"), (ImportNotificationRecipientTypes.TraceTeam, "g1") },
+                info.NotificationList.Select(n => (n.NotificationRecipientType, n.NotificationRecipientID)));
+
+            Assert.Equal(new[] { (ImportDestinationTypes.Email, "ward@example.org"), (ImportDestinationTypes.Fax, "5551234") },
+                info.DestinationList.Select(d => (d.DestinationType, d.Destination)));
+            Assert.Null(info.DestinationList[0].Coversheet);
+            var cover = info.DestinationList[1].Coversheet;
+            Assert.True(cover.IsCoversheetSelected);
+            Assert.Equal(("Dr Roe", "Ward 3", "Clinic", "Results", "General", "See attached"),
+                (cover.FaxDestination, cover.ToLocation, cover.FaxSender, cover.Subject, cover.Company, cover.Notes));
+
+            var patient = Assert.Single(info.PatientList);
+            Assert.Equal(("P1", "M1", "A1", "Jane", "Doe", new DateTime(1980, 1, 2)),
+                (patient.PrimaryPatientID, patient.MedicalRecordNumber, patient.AccountNumber, patient.FirstName, patient.LastName, patient.DOB));
+            var field = Assert.Single(patient.FieldList);
+            Assert.Equal((5, "Room", "12"), (field.FieldID, field.FieldName, field.FieldValue));
+        }
+
+        [Fact]
+        public void CapAlertFileGivesUserFaxDestinationImageAndAccessionField()
+        {
+            var path = Write("alert.xml", @"<alert xmlns='http://www.incident.com/cap/1.1'><info>
+  <instructions>u7</instructions>
+  <eventCode><value>5550100</value></eventCode>
+  <resource><uri>/share/in/doc7.pdf</uri></resource>
+</info></alert>");
+            var info = new ImportFileInfo411();
+
+            Assert.True(info.Parse(path, null), info.LastException?.ToString());
+            Assert.Equal("u7", info.AssignmentUserID);
+            var destination = Assert.Single(info.DestinationList);
+            Assert.Equal((ImportDestinationTypes.Fax, "5550100"), (destination.DestinationType, destination.Destination));
+            Assert.Equal(("doc7.pdf", ImportImageFileTypes.PDF), (info.ImageFileName, info.ImageFileType));
+            var field = Assert.Single(Assert.Single(info.PatientList).FieldList);
+            Assert.Equal((18, "AccessionNumber", string.Empty), (field.FieldID, field.FieldName, field.FieldValue));
+        }
+
+        [Fact]
+        public void FileNameProfilesReadTheImageName()
+        {
+            var raw = new ImportFileInfoRaw();
+            Assert.True(raw.Parse(Write("scan.TIF", "II*"), null));
+            Assert.Equal(("scan.TIF", ImportImageFileTypes.TIFF, false), (raw.ImageFileName, raw.ImageFileType, raw.UsesMetadataFile));
+
+            var user = new ImportFileInfo540User1879227();
+            Assert.True(user.Parse(Write("dictation.wav", "RIFF"), null));
+            Assert.Equal(("dictation.wav", ImportImageFileTypes.AV, "1879227"), (user.ImageFileName, user.ImageFileType, user.AssignmentUserID));
+
+            var named = new ImportFileInfo210();
+            Assert.True(named.Parse(Write("X_Doe_Jane_1980-01-02_1.pdf", "%PDF"), null));
+            var patient = Assert.Single(named.PatientList);
+            Assert.Equal(("Jane", "Doe", new DateTime(1980, 1, 2)), (patient.FirstName, patient.LastName, patient.DOB));
+
+            var grouped = new ImportFileInfo276();
+            Assert.True(grouped.Parse(Write("Billing-Records_scan.pdf", "%PDF"), null));
+            Assert.Equal(new[] { (ImportNotificationRecipientTypes.SecurityGroup, "Billing"), (ImportNotificationRecipientTypes.SecurityGroup, "Records") },
+                grouped.NotificationList.Select(n => (n.NotificationRecipientType, n.NotificationRecipientID)));
+        }
+
+        [Theory]
+        [InlineData("default", "bad.xml", "<Import><ImageFile name='scan.pdf'>")]
+        [InlineData("default", "blank.xml", "<Import><ImageFile name=' ' /></Import>")]
+        [InlineData("411", "bad.xml", "not xml")]
+        [InlineData("210", "X_Doe_Jane_notadate_1.pdf", "%PDF")]
+        public void MalformedFilesAreRefused(string profile, string name, string content)
+        {
+            ImportFileInfo info = profile == "default" ? new ImportFileInfoDefault() : profile == "411" ? new ImportFileInfo411() : (ImportFileInfo)new ImportFileInfo210();
+
+            Assert.False(info.Parse(Write(name, content), null));
+            Assert.NotNull(info.LastException);
+        }
+
+        [Fact]
+        public void SfrPostProcessorWritesTheTrackingNumberFeedbackFile()
+        {
+            var info = new ImportFileInfoRaw();
+            Assert.True(info.Parse(Write("consent01.pdf", "%PDF"), null));
+
+            Assert.True(new ImportPostProcessor586Sfr().Process(info, new ImportProfile { ShareDirectory = share }, 4321, null));
+
+            Assert.Equal("4321", File.ReadAllText(Path.Combine(share, "feedback", "consent01.txt")));
+        }
+    }
+}

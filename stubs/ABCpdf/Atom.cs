@@ -50,6 +50,12 @@ namespace WebSupergoo.ABCpdf12.Atoms
 			switch (type)
 			{
 				case "Num":
+					if (value.Length == 0)
+					{
+						// An empty number, GetInfo's answer for a missing entry, leaves the entry out.
+						dictionary.Elements.Remove(key);
+						break;
+					}
 					int integer;
 					dictionary.Elements[key] = int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out integer)
 						? new PdfInteger(integer)

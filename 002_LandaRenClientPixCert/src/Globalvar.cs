@@ -98,6 +98,7 @@ namespace LandaRen.Client.PixCert
 			Globalvar.SafeCreateDirectory(Globalvar.WorkingDirectory);
 			Globalvar.SafeCreateDirectory(Globalvar.DocumentDirectory);
 			Globalvar.SafeCreateDirectory(Globalvar.TrackingNumberDirectory);
+			Globalvar.SafeCreateDirectory(Globalvar.OutputDirectory);
 		}
 
 		public static void LoadCommunalUserList()

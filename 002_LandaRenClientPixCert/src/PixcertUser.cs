@@ -145,7 +145,7 @@ namespace LandaRen.Client.PixCert
                 return;
             }
 
-            var result = apiBridge.ActivateUser(loginData.UserID, loginData.Password, ApplicationTypes.Pixcert);
+            var result = apiBridge.ActivateUser(loginData.UserID, loginData.Password, ApplicationTypes.PixCert);
             UserSettings = result.UserData;
             if (UserSettings == null)
             {

@@ -14,7 +14,7 @@ namespace LandaRen.Client.PixCert
             {
                 VerifyCommunalUsers();
                 var apiBridge = Utilities.GetApiConnection(string.Empty);
-                var userData = apiBridge.GetUserData(Globalvar.CurrentUser.UserSettings.UserID, ApplicationTypes.Pixcert);
+                var userData = apiBridge.GetUserData(Globalvar.CurrentUser.UserSettings.UserID, ApplicationTypes.PixCert);
                 if (userData == null) return false;
 
                 Globalvar.CurrentUser.UserSettings = userData;
@@ -47,7 +47,7 @@ namespace LandaRen.Client.PixCert
                 var apiBridge = Utilities.GetApiConnection(string.Empty);
                 foreach (var user in Globalvar.CommunalUserList)
                 {
-                    var userData = apiBridge.GetUserData(Globalvar.CurrentUser.UserSettings.UserID, ApplicationTypes.Pixcert);
+                    var userData = apiBridge.GetUserData(user.UserID, ApplicationTypes.PixCert);
                     if (userData == null || !userData.IsActive || !userData.IsLicensed)
                     {
                         deleteList.Add(user);

@@ -5,10 +5,6 @@ using System.Windows.Forms;
 using System.Linq;
 using Newtonsoft.Json.Serialization;
 using Trace.Common.Clients;
-using Trace.Common.Contracts.Serialization;
-using Trace.Common.Contracts.DataContracts;
-using Trace.Common.Contracts.RequestResponse;
-using Trace.Common.Contracts.RequestResponse.Archives;
 using LandaRen.Core.Imaging;
 using LandaRen.Core.Utilities;
 
@@ -280,7 +276,7 @@ namespace LandaRen.Client.PixCert
                         result = TextDocument.ToPDF(filePath, fileName, true, false, false);
                         break;
                     case ".HTML":
-                        result = HtmlDocument.ToPDF(filePath, fileName, true, false, false);
+                        result = LandaRen.Core.Imaging.HtmlDocument.ToPDF(filePath, fileName, true, false, false);
                         break;
                     default: // Any other image type, treat as Bitmap
                         result = BitmapDocument.ToPDF(filePath, fileName, true);

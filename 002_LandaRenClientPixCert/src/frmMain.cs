@@ -39,6 +39,19 @@ namespace LandaRen.Client.PixCert
             InitializeSysTray();
         }
 
+        /// <summary>
+        /// Starts the printer capture: each document printed to PixCert reaches NewCapture through
+        /// the handlers in the "pdf printer" region.
+        /// </summary>
+        public void Initialize()
+        {
+            this.pdfPrinter = new BIPRNDRVLib.BiPrnDrv { OutputDirectory = Globalvar.OutputDirectory };
+            this.pdfPrinter.StartDoc += this.pdfPrinter_StartDoc;
+            this.pdfPrinter.StartPage += this.pdfPrinter_StartPage;
+            this.pdfPrinter.EndDoc += this.pdfPrinter_EndDoc;
+            this.pdfPrinter.StartCapture("PixCert");
+        }
+
         #region "prints"
 
         /// <summary>

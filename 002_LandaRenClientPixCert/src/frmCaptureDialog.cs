@@ -8,7 +8,6 @@ using LandaRen.Core;
 using LandaRen.Core.Utilities;
 using Trace.Common.Clients;
 using Trace.Common.Clients.Fax;
-using Trace.Common.Transactions;
 using Trace.Common.Transactions.Faxes.Notes;
 
 namespace LandaRen.Client.PixCert
@@ -54,7 +53,7 @@ namespace LandaRen.Client.PixCert
                 UserID = UserSettings.UserID,
                 ServerID = UserSettings.ServerID,
                 TrackingNumber = Globalvar.TrackingNumberManager.GetNextTrackingNumber(),
-                TransactionType = Transaction.GetTransactionType(ApplicationEnum.PixCert),
+                TransactionType = Trace.Common.Clients.Enumerations.GetApplicationCodeFromEnumeration(ApplicationTypes.PixCert),
                 TransactionDate = DateTime.Now,
                 PayloadDate = DateTime.Now,
                 SourceVersion = Application.ProductVersion

@@ -10,7 +10,15 @@ namespace Trace.Common.Clients
     /// </summary>
     public enum ApplicationTypes { PixCert, TVOD, ScreenRecording, Tracker }
 
-    public enum CaptureTypes { Printed, Browse, Recording, ScreenRegion, CopyPaste, PrintScreen, Unknown }
+    /// <summary>
+    /// The value is stored as an int. PixCert names the same values Print, Import, Screenshot,
+    /// Clipboard and Pdf (a file handed over on the command line is an import).
+    /// </summary>
+    public enum CaptureTypes
+    {
+        Printed, Browse, Recording, ScreenRegion, CopyPaste, PrintScreen, Unknown,
+        Print = Printed, Import = Browse, Screenshot = ScreenRegion, Clipboard = CopyPaste, Pdf = Browse
+    }
     
     /// <summary>
     /// 0 marks an invalid field. The other values follow StandardFieldType from 1.

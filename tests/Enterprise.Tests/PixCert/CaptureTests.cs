@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using LandaRen.Client.PixCert;
+using Newtonsoft.Json;
+using Trace.Common.Clients;
+using Xunit;
+
+namespace Enterprise.Tests.PixCert
+{
+    /// <summary>
+    /// PixCert's capture jobs on an STA thread, with the program's state as Program.Main leaves it
+    /// after login: the cached profile file (an unlicensed user: these tests begin behind the
+    /// licence check and never pass it), preferences, the tracking-number pool file and the main
+    /// form. The server address is a closed port on this machine, so the profile refresh on each
+    /// capture fails and the capture goes on, as the program does when the server is unreachable.
+    /// </summary>
+    [Collection("PixCert")]
+    public class CaptureTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "pixcert-tests", Guid.NewGuid().ToString("N"));
+        private readonly string[] savedFolders = { Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), Environment.GetEnvironmentVariable("XDG_DATA_HOME") };
+        private readonly List<string> closedMessageBoxes = new List<string>();
+
+        public CaptureTests()
+        {
+            Directory.CreateDirectory(root);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedFolders[0]);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", savedFolders[1]);
+            try { Directory.Delete(root, true); } catch { }
+        }
+
+        [Fact]
+        public void NewCapture_OpensTheCaptureDialogWithTheStagedPdf()
+        {
+            RunOnUiThread(() =>
+            {
+                string pdf = MakePdf("referral.pdf", root);
+                Globalvar.MainForm.NewCapture(pdf, pdf, CaptureTypes.Import);
+
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                Assert.True(dialog.Visible);
+                Assert.Equal("Tracking number: 1001", dialog.lblTrackingNumber.Text);
+                Assert.Equal(new[] { "referral.pdf" }, dialog.lstDocuments.Items.Cast<string>());
+                Assert.True(File.Exists(Path.Combine(Globalvar.WorkingDirectory, "referral.pdf")));
+            });
+        }
+
+        [Fact]
+        public void NewCapture_InAppendModeAddsToTheOpenDialog_OtherwiseOpensANewOne()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.NewCapture(MakePdf("page1.pdf", root), "page1.pdf", CaptureTypes.Import);
+                frmCaptureDialog first = Globalvar.CurrentCaptureDialog;
+                Assert.True(first.IsAppendModeOn);
+                Globalvar.MainForm.NewCapture(MakePdf("page2.pdf", root), "page2.pdf", CaptureTypes.Import);
+                Assert.Same(first, Globalvar.CurrentCaptureDialog);
+                Assert.Equal(new[] { "page1.pdf", "page2.pdf" }, first.lstDocuments.Items.Cast<string>());
+
+                first.chkAppendMode.Checked = false;
+                Globalvar.MainForm.NewCapture(MakePdf("page3.pdf", root), "page3.pdf", CaptureTypes.Import);
+                Assert.NotSame(first, Globalvar.CurrentCaptureDialog);
+                Assert.Equal("Tracking number: 1002", Globalvar.CurrentCaptureDialog.lblTrackingNumber.Text);
+            });
+        }
+
+        [Fact]
+        public void Send_WritesTheGuidNamedDocumentAndMetadataForTheUploadManager()
+        {
+            RunOnUiThread(() =>
+            {
+                string pdf = MakePdf("referral.pdf", root);
+                Globalvar.MainForm.NewCapture(pdf, pdf, CaptureTypes.Import);
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                dialog.clbFaxFavorites.SetItemChecked(0, true);
+                dialog.txtPageRange.Text = "1 - 2";
+                dialog.cmdSend.PerformClick();
+
+                Assert.Null(Globalvar.CurrentCaptureDialog);
+                string[] files = Directory.GetFiles(Globalvar.DocumentDirectory);
+                Assert.Equal(2, files.Length);
+                // TransactionUploadManager reads every file name as a GUID.
+                Assert.All(files, f => Guid.Parse(Path.GetFileNameWithoutExtension(f)));
+                TransactionMetadata metadata = TransactionMetadata.LoadFromFile(files.Single(f => f.EndsWith(".json")));
+                Assert.Equal(metadata.TransactionGuid + ".json", Path.GetFileName(files.Single(f => f.EndsWith(".json"))));
+                Assert.Equal(1001, metadata.TrackingNumber);
+                Assert.Equal("anurse", metadata.UserID);
+                Assert.Equal("SK", metadata.TransactionType);
+                TransactionDocument document = metadata.DocumentList.Single();
+                Assert.Equal(document.GetFileNameByID(), Path.GetFileName(files.Single(f => f.EndsWith(".pdf"))));
+                Assert.Equal("referral.pdf", document.DocumentLabel);
+                Assert.Equal(new[] { "5551234567" }, metadata.FaxFields.FaxNumbers);
+                Assert.Equal("1-2", metadata.FaxFields.PageRange);
+                Assert.Empty(Directory.GetFiles(Globalvar.WorkingDirectory));
+                Assert.Equal(1, Globalvar.TrackingNumberManager.Count);
+            });
+        }
+
+        [Fact]
+        public void Send_RefusesAManualFaxNumberThatFailsValidation()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                // Seven digits; then a number on the profile's blacklist.
+                foreach (string refused in new[] { "555-1234", "5550000000" })
+                {
+                    dialog.txtManualFax.Text = refused;
+                    dialog.cmdSend.PerformClick();
+                    Assert.Same(dialog, Globalvar.CurrentCaptureDialog);
+                    Assert.Empty(Directory.GetFiles(Globalvar.DocumentDirectory));
+                }
+                Assert.Equal(2, closedMessageBoxes.Count);
+
+                dialog.txtManualFax.Text = "5559876543;1234";
+                dialog.cmdSend.PerformClick();
+                Assert.Null(Globalvar.CurrentCaptureDialog);
+                TransactionMetadata metadata = TransactionMetadata.LoadFromFile(Directory.GetFiles(Globalvar.DocumentDirectory, "*.json").Single());
+                Assert.Equal(new[] { "5559876543", "1234" }, metadata.FaxFields.FaxNumbers);
+            });
+        }
+
+        [Fact]
+        public void Cancel_RequeuesTheTrackingNumberAndDeletesTheStagedFile()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                Assert.Equal(1, Globalvar.TrackingNumberManager.Count);
+                dialog.Width = 800;
+                dialog.cmdCancel.PerformClick();
+
+                Assert.Null(Globalvar.CurrentCaptureDialog);
+                string poolFile = Path.Combine(Globalvar.TrackingNumberDirectory, "7.json");
+                Assert.Equal(new[] { 1002, 1001 }, JsonConvert.DeserializeObject<int[]>(File.ReadAllText(poolFile)));
+                Assert.Empty(Directory.GetFiles(Globalvar.WorkingDirectory));
+                Assert.Equal(800, UserPreferencesData.LoadFromFile().CaptureDialogWidth);
+            });
+        }
+
+        [Fact]
+        public void GroupFileInTheOutputFolder_ReachesNewCaptureThroughThePrinter()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.Initialize();
+                string pdf = MakePdf("job1.pdf", Globalvar.OutputDirectory);
+                string groupFile = Path.Combine(Globalvar.OutputDirectory, "job1.ini");
+                File.WriteAllText(groupFile + ".part", "[PixCert]\nDocument name=Discharge summary\nTotal number of pages=2\nPrint status=Print Success\n[Page 1]\nFileName=" + pdf + "\n");
+                File.Move(groupFile + ".part", groupFile);
+                try
+                {
+                    Assert.True(PumpUntil(() => Globalvar.CurrentCaptureDialog != null, 10000));
+                    Assert.Equal(new[] { "Discharge summary" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
+                    Assert.False(Globalvar.AlertForm.Visible);
+                }
+                finally
+                {
+                    File.Delete(pdf);
+                    File.Delete(groupFile);
+                }
+            });
+        }
+
+        [Fact]
+        public void Alert_ForcedStaysUntilClosed_TimedClosesItself()
+        {
+            RunOnUiThread(() =>
+            {
+                Utilities.ShowAlert("Capturing page 1...", AlertTypes.Forced, 0);
+                Utilities.UpdateAlert("Capturing page 2...");
+                frmAlert alert = Globalvar.AlertForm;
+                Assert.False(PumpUntil(() => !alert.Visible, 500));
+                Assert.Equal("Capturing page 2...", alert.lblAlert.Text);
+                Utilities.CloseAlert();
+                Assert.False(alert.Visible);
+
+                Utilities.ShowAlert("Sent", AlertTypes.Timed, 200);
+                Assert.True(Globalvar.AlertForm.Visible);
+                Assert.True(PumpUntil(() => !Globalvar.AlertForm.Visible, 5000));
+            });
+        }
+
+        /// <summary>
+        /// The start Program.Main makes after a successful login, less the server calls: the
+        /// settings file is replaced by settings in memory so that a real pixcert.json on this
+        /// machine is left alone.
+        /// </summary>
+        private static void StartAfterLogin()
+        {
+            Globalvar.InitializeUserDirectories();
+            Globalvar.DeleteCaptureOrphans();
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PixCert", "userprofile.json"), PixcertUser.UserProfileFilePath);
+            File.WriteAllText(Path.Combine(Globalvar.TrackingNumberDirectory, "7.json"), "[1001,1002]");
+            Globalvar.CancellationTrigger = new CancellationTokenSource();
+            Globalvar.ApplicationSettings = new LandaRen.Client.PixCert.AppSettings { ProductionBaseUri = "https://localhost:9/", MinimumTrackingNumberCount = 1, ClientApiVersion = 1 };
+            Globalvar.CurrentUser = new PixcertUser { UserSettings = User.LoadFromFile(PixcertUser.UserProfileFilePath), UserPreferences = UserPreferencesData.LoadFromFile() };
+            Globalvar.LoadCommunalUserList();
+            Globalvar.LaunchTrackingNumberManager();
+            Globalvar.CurrentCaptureDialog = null;
+            Globalvar.AlertForm = null;
+            Globalvar.MainForm = new frmMain();
+        }
+
+        /// <summary>
+        /// Runs the body on an STA thread as the program's UI thread. Message boxes it opens are
+        /// closed by a timer and counted.
+        /// </summary>
+        private void RunOnUiThread(Action body)
+        {
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+                closer.Tick += (sender, e) =>
+                {
+                    Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                    if (modal == null) return;
+                    closedMessageBoxes.Add(modal.Text);
+                    modal.Close();
+                };
+                closer.Start();
+                try
+                {
+                    StartAfterLogin();
+                    body();
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                finally
+                {
+                    closer.Dispose();
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        private static bool PumpUntil(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return condition();
+        }
+
+        private static string MakePdf(string name, string folder)
+        {
+            string path = Path.Combine(folder, name);
+            File.WriteAllText(path, "%PDF-1.4\n1 0 obj<</Type/Catalog/Pages 2 0 R>>endobj\n2 0 obj<</Type/Pages/Kids[3 0 R]/Count 1>>endobj\n" +
+                "3 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 612 792]>>endobj\ntrailer<</Root 1 0 R>>\n%%EOF\n");
+            return path;
+        }
+    }
+}

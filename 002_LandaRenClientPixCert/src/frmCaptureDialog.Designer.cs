@@ -75,8 +75,6 @@ namespace LandaRen.Client.PixCert
                 lblTrackingNumber, lblSender, cboSender, FormControls.NewLabel("Captured documents:", 12, 72), lstDocuments,
                 cmdEditList, chkAppendMode, grpFax, cmdSend, cmdCancel
             });
-            AutoScaleDimensions = new SizeF(6f, 13f);
-            AutoScaleMode = AutoScaleMode.Font;
             BackColor = Color.FromArgb(238, 238, 238);
             CancelButton = cmdCancel;
             ClientSize = new Size(955, 571);

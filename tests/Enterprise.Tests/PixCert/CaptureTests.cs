@@ -13,6 +13,15 @@ using Xunit;
 namespace Enterprise.Tests.PixCert
 {
     /// <summary>
+    /// The tests move the user folders (XDG_CONFIG_HOME, XDG_DATA_HOME) for the whole process, so
+    /// they run alone, after the tests that run in parallel.
+    /// </summary>
+    [CollectionDefinition("PixCert", DisableParallelization = true)]
+    public class PixCertCollection
+    {
+    }
+
+    /// <summary>
     /// PixCert's capture jobs on an STA thread, with the program's state as Program.Main leaves it
     /// after login: the cached profile file (an unlicensed user: these tests begin behind the
     /// licence check and never pass it), preferences, the tracking-number pool file and the main

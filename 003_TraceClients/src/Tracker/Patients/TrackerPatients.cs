@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using Trace.Common.Patients;
 using Trace.Common.Transactions;
+using Trace.Common.Bases;
 using Trace.Common.Media;
 using Trace.Clients.Tracker.Patients.Models;
 using Trace.Clients.Tracker.Auditing;
@@ -95,7 +96,7 @@ namespace Trace.Clients.Tracker.Patients
                             customFieldHelper.LoadCustomFieldData(pd.TrackNo, pd.PatientNo ?? -1);
 
                             patientMethod.IndexToVisit(visitId, hl7VisitId, trackingNumber, j, customFieldHelper.FieldList, userId, applicationId);
-                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb);
+                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb, (int)Actor.User);
                             j++;
                         }
                     }
@@ -139,7 +140,7 @@ namespace Trace.Clients.Tracker.Patients
                             customFieldHelper.LoadCustomFieldData(pd.TrackNo, pd.PatientNo ?? -1);
 
                             patientMethod.IndexToVisit(visitId, hl7VisitId, trackingNumber, j, customFieldHelper.FieldList, userId, applicationId);
-                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb);
+                            PatientEventHelper.ProcessPatientIndexEvents(tranType, trackingNumber, j, this.currentServer.AldavoDb, (int)Actor.User);
                             j++;
                         }
                     }

@@ -22,6 +22,15 @@ namespace Trace.Common.CustomFields
         PICKLIST = Dropdown,
         NUMBER = Number,
         DATETIME = DateTime,
-        NUMBERS = LargeList
+        NUMBERS = LargeList,
+
+        // Names the Tracker search (Trace.Clients) uses. SSN has its own number because the
+        // Tracker format switch lists it beside Dropdown; the others name the types above.
+        SSN = 8,
+        Bool = Boolean,
+        Select = Dropdown,
+        PatientRoom = LargeList,
+        DateOnly = DateTime,
+        EventDate = DateTime
     }
 }

@@ -3,7 +3,7 @@ namespace Trace.Common.Transactions
     public enum TransactionEventTypes
     {
         /// <summary>
-        /// The values are contiguous from 0, so a new event type should take 12.
+        /// The values are contiguous from 0, so a new event type should take 14.
         /// </summary>
         Created = 0,
         Deleted = 1,
@@ -17,6 +17,7 @@ namespace Trace.Common.Transactions
         Notification = 9,
         PrintNetCompleted = 10,
         InboundFaxReceived = 11,
-        OnEventPropInitialize = 12
+        OnEventPropInitialize = 12,
+        TransactionEdit = 13
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Enterprise.Tests.Common
 {
-    [Collection("TraceClientApi")]
+    [Collection("PixCert")]
     public class ApiBridgeTests
     {
         private readonly ApiBridge api;

@@ -55,9 +55,4 @@ namespace Enterprise.Tests.Common
             server.WaitForExit();
         }
     }
-
-    [CollectionDefinition("TraceClientApi")]
-    public class TraceClientApiCollection : ICollectionFixture<TraceClientApiFixture>
-    {
-    }
 }

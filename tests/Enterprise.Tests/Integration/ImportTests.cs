@@ -131,6 +131,24 @@ namespace Enterprise.Tests.Integration
             Assert.NotNull(info.LastException);
         }
 
+        [Theory]
+        [InlineData("09993679-3FF7-42D9-8147-33ECDB3EA0DF", ImportProfileTypes.Custom, typeof(ImportFileInfo210), 1)]
+        [InlineData("0F0F0F0F-0000-0000-0000-000000000001", ImportProfileTypes.Raw, typeof(ImportFileInfoRaw), 0)]
+        public void ImportLoopParsesADroppedFileWithTheProfilesParser(string profileId, ImportProfileTypes profileType, Type parser, int patients)
+        {
+            Write("X_Doe_Jane_1980-01-02_1.pdf", "%PDF");
+            var profile = new ImportProfile { ProfileID = new Guid(profileId), ProfileType = profileType, ShareDirectory = share, MetadataFileFilter = "*.pdf" };
+
+            var info = Assert.Single(new ImportProcessor(null).ProcessProfile(profile));
+
+            Assert.IsType(parser, info);
+            Assert.Equal(("X_Doe_Jane_1980-01-02_1.pdf", patients), (info.ImageFileName, info.PatientList.Count));
+            // Without a server the import stops at its first database call, and the file goes to Failover.
+            Assert.IsType<NullReferenceException>(info.LastException);
+            Assert.Empty(Directory.GetFiles(share));
+            Assert.True(File.Exists(Path.Combine(share, "Failover", "X_Doe_Jane_1980-01-02_1.pdf")));
+        }
+
         [Fact]
         public void SfrPostProcessorWritesTheTrackingNumberFeedbackFile()
         {

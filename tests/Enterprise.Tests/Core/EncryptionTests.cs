@@ -1,6 +1,7 @@
 using System.Security.Cryptography;
 using System.Text;
 using LandaRen.Core.Encryption;
+using LandaRen.Core.Utilities;
 using Xunit;
 using FixedKeyAes = LandaRen.Core.Utilities.AesEncryption;
 
@@ -11,19 +12,6 @@ namespace Enterprise.Tests.Core
         private static readonly byte[] Original = Encoding.UTF8.GetBytes("Patient chart 4711");
 
         [Fact]
-        public void AesRoundTripsWithKeyAndIv()
-        {
-            var aes = new AesEncryption();
-            var key = aes.GenerateRandomNumber(32);
-            var iv = aes.GenerateRandomNumber(16);
-
-            var cipher = aes.Encrypt(Original, key, iv);
-
-            Assert.NotEqual(Original, cipher);
-            Assert.Equal(Original, aes.Decrypt(cipher, key, iv));
-        }
-
-        [Fact]
         public void FixedKeyAes256RoundTrips()
         {
             var cipher = FixedKeyAes.Encrypt256("https://localhost:8443");
@@ -32,17 +20,10 @@ namespace Enterprise.Tests.Core
             Assert.Equal("https://localhost:8443", FixedKeyAes.Decrypt256(cipher));
         }
 
-        [Fact]
-        public void RsaPublicKeyEncryptsForPrivateKey()
-        {
-            var pair = new RsaWithRsaParameterKey();
-            pair.AssignKey();
-            var sender = new RsaWithRsaParameterKey { PublicKey = pair.PublicKey };
-            var receiver = new RsaWithRsaParameterKey { PrivateKey = pair.PrivateKey };
-
-            Assert.Equal(Original, receiver.DecryptData(sender.EncryptData(Original)));
-        }
-
+        /// <summary>
+        /// Goes through AES with a session key and IV, RSA from a public to a private key, and the
+        /// signature over the HMAC, as the packet's receiver does.
+        /// </summary>
         [Fact]
         public void HybridPacketDecryptsAndRefusesTampering()
         {
@@ -77,6 +58,13 @@ namespace Enterprise.Tests.Core
 
             Assert.Equal(stored, PasswordHashing.HashPassword(Encoding.UTF8.GetBytes("right horse"), salt, 1000));
             Assert.NotEqual(stored, PasswordHashing.HashPassword(Encoding.UTF8.GetBytes("wrong horse"), salt, 1000));
+        }
+
+        [Fact]
+        public void ShaHashesAreTheDigestsOfTheAsciiText()
+        {
+            Assert.Equal("A9993E364706816ABA3E25717850C26C9CD0D89D", Sha1Encryption.GetHash("abc").BinaryToHex());
+            Assert.Equal("BA7816BF8F01CFEA414140DE5DAE2223B00361A396177A9CB410FF61F20015AD", Sha1Encryption.GetSha256Hash("abc").BinaryToHex());
         }
     }
 }

@@ -89,7 +89,7 @@ namespace Enterprise.Tests.Imaging
         }
 
         [Fact]
-        public void BitmapAndTextFilesBecomePdfs()
+        public void BitmapTextAndHtmlFilesBecomePdfs()
         {
             var png = PathOf("photo.png");
             using (var bitmap = new Bitmap(200, 100))
@@ -107,6 +107,10 @@ namespace Enterprise.Tests.Imaging
             Assert.Equal(1, PdfPages(PathOf("note.pdf")));
             Assert.True(TextDocument.ToPDF(text, PathOf("notes.pdf"), includeInset: true, includeMultiplePages: true));
             Assert.True(PdfPages(PathOf("notes.pdf")) > 1);
+
+            File.WriteAllText(PathOf("letter.html"), "<html><body><h1>Referral</h1><p>Dr Roe</p></body></html>");
+            Assert.True(HtmlDocument.ToPDF(PathOf("letter.html"), PathOf("letter.pdf")));
+            Assert.Equal(1, PdfPages(PathOf("letter.pdf")));
         }
 
         [Fact]

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using Trace.Clients.Events;
 using Trace.Clients.Helpers;
 using Trace.Clients.Tracker.Users;
 using Trace.Clients.Tracker.Users.Models;
 using Trace.Common.EventActions;
+using Trace.Common.Queues.Messages;
 using Xunit;
 
 namespace Enterprise.Tests.Clients
@@ -21,11 +23,19 @@ namespace Enterprise.Tests.Clients
                       { ""ParameterType"": 5, ""TemplateVariable"": ""snoozeUnit"", ""Value"": ""hours"" } ] }
 }";
 
-        private static Dictionary<EventProperty, string> Changed(string value) => new Dictionary<EventProperty, string>
+        /// <summary>
+        /// The properties as SystemEventsQueueProcessor reads them from the JSON body that
+        /// EventActionEngine puts on the systemevents queue.
+        /// </summary>
+        private static Dictionary<EventProperty, string> Changed(string value) => JsonConvert.DeserializeObject<EventMessage>(JsonConvert.SerializeObject(new EventMessage
         {
-            { EventProperty.TrackingNumber, "1200" }, { EventProperty.PatientNumber, "2" }, { EventProperty.PreviousValue, "Admitted" },
-            { EventProperty.CurrentValue, value }, { EventProperty.CustomFieldId, "31" }, { EventProperty.CustomFieldValue, value }
-        };
+            Trigger = EventTrigger.CustomFieldValueChanged,
+            Properties = new Dictionary<EventProperty, string>
+            {
+                { EventProperty.TrackingNumber, "1200" }, { EventProperty.PatientNumber, "2" }, { EventProperty.PreviousValue, "Admitted" },
+                { EventProperty.CurrentValue, value }, { EventProperty.CustomFieldId, "31" }, { EventProperty.CustomFieldValue, value }
+            }
+        })).Properties;
 
         [Fact]
         public void RuleFromJsonValidatesAndRunsOnlyForTheConfiguredValue()

@@ -1,6 +1,6 @@
+using System.IO;
+using PdfSharp.Pdf.IO;
 using Trace.Common.Transactions.Transcriptions;
-using Trace.Common.Transactions.Transcriptions.Models;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Enterprise.Tests.Common
@@ -31,29 +31,28 @@ namespace Enterprise.Tests.Common
 }";
 
         [Fact]
-        public void TranscriptBecomesOneRowPerSpeakerWithConfidenceStyles()
+        public void TranscriptBecomesSpeakerRowsWithStatsAsHtmlAndAsAPdf()
         {
             var html = new AwsTranscription().ConvertToHtml(Transcript);
 
             Assert.Contains("<td style=\"white-space:nowrap;\">Speaker 0</td><td>Hello doctor.", html);
             Assert.Contains("<td class=\"bold\">00:00:02</td><td style=\"white-space:nowrap;\">Speaker 1</td><td> <span class=\"redWordItalics\">Yes</span>.", html);
+            // The job's stats: name, duration, speaker separation and average confidence.
             Assert.Contains("<td>call-4711</td>", html);
-        }
+            Assert.Contains("<td>00:00:05</td>", html);
+            Assert.Contains("<td>Speaker separated</td>", html);
+            Assert.Contains("<td>73.00 %</td>", html);
 
-        [Fact]
-        public void JobStatsGiveDurationSpeakerSeparationAndAverageConfidence()
-        {
-            var stats = new AwsTranscription().GetTranscriptionJobStats(JsonConvert.DeserializeObject<AmazonTranscription>(Transcript));
-
-            Assert.Contains("<td>00:00:05</td>", stats);
-            Assert.Contains("<td>Speaker separated</td>", stats);
-            Assert.Contains("<td>73.00 %</td>", stats);
+            var (pdf, jobName) = new AwsTranscription().ConvertToPdfBytes(Transcript);
+            Assert.Equal("call-4711", jobName);
+            Assert.Equal("Transcription: call-4711", PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import).Info.Title);
         }
 
         [Fact]
         public void UnreadableJsonGivesTheErrorPage()
         {
             Assert.Contains("An error occurred processing the transcription request.", new AwsTranscription().ConvertToHtml("{\"results\":{}}"));
+            Assert.Equal("notranscription", new AwsTranscription().ConvertToPdfBytes("{\"results\":{}}").transcriptionJobName);
         }
     }
 }

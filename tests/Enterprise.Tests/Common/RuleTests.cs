@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Trace.Common.CustomFields;
+using Trace.Common.Patients.Rules;
+using Trace.Common.Reporting;
+using Trace.Common.Users;
+using Xunit;
+using FieldTypes = Trace.Common.CustomFields.CustomFields;
+
+namespace Enterprise.Tests.Common
+{
+    /// <summary>Rules of jobs whose data lives in SQL Server.</summary>
+    public class RuleTests
+    {
+        [Fact]
+        public void ReportScheduleIsDueOnceADayFromItsHour()
+        {
+            var now = DateTime.Now;
+
+            Assert.True(new ReportSchedule { ScheduleType = ReportScheduleTypes.Daily, DateLastExecuted = now.AddDays(-1) }.IsTimeToRunReport());
+            Assert.False(new ReportSchedule { ScheduleType = ReportScheduleTypes.Daily, DateLastExecuted = now }.IsTimeToRunReport());
+            Assert.False(new ReportSchedule { ScheduleType = ReportScheduleTypes.Daily, HourToRun = 24 }.IsTimeToRunReport());
+            Assert.True(new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfWeek, DayToRun = (int)now.DayOfWeek }.IsTimeToRunReport());
+            Assert.False(new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfWeek, DayToRun = (int)now.AddDays(1).DayOfWeek }.IsTimeToRunReport());
+            Assert.True(new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfMonth, DayToRun = 31 }.IsTimeToRunReport());
+            Assert.False(new ReportSchedule { ScheduleType = ReportScheduleTypes.RunOnce, RunOnceDate = now.AddHours(1) }.IsTimeToRunReport());
+        }
+
+        [Fact]
+        public void CustomFieldTypeCodesReadBackAsTheTypeWritten()
+        {
+            foreach (var type in new[] { FieldTypeEnum.Text, FieldTypeEnum.Date, FieldTypeEnum.Boolean, FieldTypeEnum.Dropdown, FieldTypeEnum.Number, FieldTypeEnum.DateTime, FieldTypeEnum.LargeList, FieldTypeEnum.Connector })
+            {
+                var code = FieldTypes.ConvertFieldTypeToDb(type);
+                var entry = new CustomFieldEntry();
+                entry.SetFieldType(code);
+
+                Assert.Equal(type, FieldTypes.ConvertFieldType(code));
+                Assert.Equal(type, entry.FieldType);
+            }
+            Assert.Throws<ArgumentException>(() => FieldTypes.ConvertFieldType("t"));
+
+            // A date of service maps only from date fields; the other mappings from lists and text.
+            Assert.True(CustomFieldMapping.CanBeMapped(1, FieldTypeEnum.DateTime));
+            Assert.False(CustomFieldMapping.CanBeMapped(1, FieldTypeEnum.Text));
+            Assert.True(CustomFieldMapping.CanBeMapped(4, FieldTypeEnum.LargeList));
+            Assert.False(CustomFieldMapping.CanBeMapped(4, FieldTypeEnum.Date));
+        }
+
+        [Fact]
+        public void PatientRuleDocumentReadsWithTheDefaultErrorMessage()
+        {
+            var document = JsonConvert.DeserializeObject<rules>(@"{ ""applications"": [ { ""name"": ""Tracker"",
+  ""rules"": [ { ""worklist"": ""Discharge"", ""trigger"": { ""id"": ""31"", ""type"": ""customfield"", ""keywords"": [ ""discharged"" ] },
+                 ""actions"": [ { ""id"": ""12"", ""required"": true, ""fill"": ""today"" } ] } ],
+  ""validations"": [ { ""worklist"": ""Discharge"", ""trigger"": { ""id"": ""31"", ""type"": ""customfield"" }, ""fieldNamesToValidate"": [ ""MRN"", ""DOB"" ] } ] } ] }");
+
+            var application = Assert.Single(document.applications);
+            var action = Assert.Single(Assert.Single(application.rules).actions);
+            Assert.Equal(("12", true, "today"), (action.id, action.required, action.fill));
+            var validation = Assert.Single(application.validations);
+            Assert.Equal(new[] { "MRN", "DOB" }, validation.fieldNamesToValidate);
+            Assert.Equal("This patient's information is incomplete", validation.errorMessage);
+        }
+
+        [Fact]
+        public void LicenceCheckRefusesABlankUserBeforeAnyLookup()
+        {
+            Assert.False(TraceLicense.ValidateLicense(new List<TraceProductLicenses> { TraceProductLicenses.PixCert }, " ", out var validated));
+            Assert.Empty(validated);
+        }
+    }
+}

@@ -3,9 +3,11 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.Serialization;
+using Trace.Common.CustomFields;
 using Trace.Integration.Export;
 using Trace.Integration.Export.ExportTools;
 using Trace.Integration.Export.Transactions;
+using Trace.Integration.Export.Transactions.DataAccess;
 using Trace.Integration.Export.Utilities;
 using WebSupergoo.ABCpdf12;
 using Xunit;
@@ -26,14 +28,21 @@ namespace Enterprise.Tests.Integration
             Directory.Delete(work, true);
         }
 
+        /// <summary>
+        /// The export settings load from SQL Server: the test gives the one its code reads.
+        /// </summary>
+        private static void GiveSettings(string name, object value)
+        {
+            GlobalVar.Settings = (AppSettings)FormatterServices.GetUninitializedObject(typeof(AppSettings));
+            typeof(AppSettings).GetProperty(name).SetValue(GlobalVar.Settings, value);
+        }
+
         [Fact]
         public void PdfCopierCopiesThePageRangeWithEachPagesRotation()
         {
-            // The copier reads the export settings (zoom, footer), which load from SQL Server: the
-            // test gives them unzoomed and without a footer.
-            var settings = (AppSettings)FormatterServices.GetUninitializedObject(typeof(AppSettings));
-            typeof(AppSettings).GetProperty(nameof(AppSettings.PdfZoomPercent)).SetValue(settings, 100);
-            GlobalVar.Settings = settings;
+            // The copier reads the export settings (zoom, footer): the test gives them unzoomed and
+            // without a footer.
+            GiveSettings(nameof(AppSettings.PdfZoomPercent), 100);
             byte[] source;
             using (var doc = new Doc())
             {
@@ -60,6 +69,31 @@ namespace Enterprise.Tests.Integration
                 copy.PageNumber = 2;
                 Assert.Equal(90, copy.GetInfoInt(copy.Page, "/Rotate:Num"));
             }
+        }
+
+        [Fact]
+        public void TagFileXmlHoldsThePatientTheDocumentAndTheCustomFields()
+        {
+            GiveSettings(nameof(AppSettings.TrackerHostName), "https://tracker.example");
+            var patient = new TransferPatientInfoItem
+            {
+                TrackingNumber = 1234, PatientNumber = 2, TransactionDate = new DateTime(2024, 3, 5, 23, 59, 58),
+                PatientAccountNumber = "A1", PatientDob = new DateTime(1980, 1, 2),
+                CustomFields = new[]
+                {
+                    new CustomFieldEntry { Label = "Room?", FieldType = FieldTypeEnum.Text, SavedTextValue = "12" },
+                    new CustomFieldEntry { Label = "<Signed>", FieldType = FieldTypeEnum.Boolean, SavedBoolValue = true }
+                }
+            };
+
+            var transaction = new Patient(null).ConvertToXml(patient, "1234_2.pdf", "/out/1234_2.pdf", "3").SelectSingleNode("PatientData/Transaction");
+
+            Assert.Equal("1234", transaction.Attributes["TrackingNumber"].Value);
+            Assert.Equal(("03052024 235958", "03/05/2024 11:59:58 PM"), (transaction["TransactionDate"].InnerText, transaction["TransactionDate4"].InnerText));
+            Assert.Equal(("2", "A1", "01/02/1980", ""), (transaction["PatientNumber"].InnerText, transaction["PatientAccountNumber"].InnerText, transaction["PatientDob5"].InnerText, transaction["AdmitDate"].InnerText));
+            Assert.Equal(("1234_2.pdf", "3"), (transaction["OutputDocumentName"].InnerText, transaction["OutputDocumentPageCount"].InnerText));
+            Assert.Equal("https://tracker.example/trackerdotnet/Utilities/View.aspx?trackingnumber=1234", transaction["TrackerViewLink"].InnerText);
+            Assert.Equal(("12", "True"), (transaction["Room"].InnerText, transaction["Signed"].InnerText));
         }
 
         [Fact]

@@ -1,5 +1,16 @@
+using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
+using PdfSharp.Pdf.IO;
+using Trace.Integration.Lib.Api.CustomFields;
+using Trace.Integration.Lib.Api.CustomFields.CustomFieldsData;
+using Trace.Integration.Lib.Api.Export;
+using Trace.Integration.Lib.Api.Media;
 using Trace.Integration.Lib.Api.Models;
 using Trace.Integration.Lib.Api.Physicians;
 using Trace.Integration.Lib.Api.Physicians.Data;
@@ -62,6 +73,77 @@ namespace Enterprise.Tests.Integration
             Assert.False(await service.DeletePhysicianAsync(0));
             Assert.True(await service.DeletePhysicianAsync(31));
             Assert.Equal(new[] { "create", "update 31", "hide 31" }, repository.Calls);
+        }
+
+        /// <summary>Custom field repository given by the test: the physician option rows of field 40.</summary>
+        private class CustomFieldsRepository : ICustomFieldsDataRepository
+        {
+            public readonly List<CustomSelectItem> Items = new List<CustomSelectItem>();
+            public Task<int> CreateCustomSelectItemAsync(CustomSelectItem item) { Items.Add(item); return Task.FromResult(item.SelectValueItemId = Items.Count); }
+            public Task<CustomSelectItem> GetCustomSelectItemAsync(int customSelectItemId) => Task.FromResult(Items[customSelectItemId - 1]);
+            public Task<CustomSelectItem> SearchCustomSelectItemByRelationIdAsync(int fieldId, int relationId) =>
+                Task.FromResult(Items.FirstOrDefault(i => i.FieldID == fieldId && i.RelationId == relationId && !i.IsHidden));
+            public Task<bool> HideCustomSelectItemAsync(int customSelectItemId) => Task.FromResult(Items[customSelectItemId - 1].IsHidden = true);
+            public Task<CustomRelationalSelect> GetCustomRelationalSelectAsync(int fieldId) =>
+                Task.FromResult(new CustomRelationalSelect { FieldId = fieldId, DisplayColumns = "[\"LastName\", \"FirstName\", \"City\"]" });
+        }
+
+        [Fact]
+        public async Task PhysicianOptionKeepsItsIdUntilItsLabelChanges()
+        {
+            var physicians = new Repository { Stored = Valid() };
+            var fields = new CustomFieldsRepository();
+            var service = new CustomFieldsService(fields, physicians);
+
+            Assert.Equal(0, await service.UpsertCustomSelectRelationalItem(0, 7));
+            var first = await service.UpsertCustomSelectRelationalItem(40, 7);
+            Assert.Equal("Lee, Ann, Akron", fields.Items[0].SelectValue);
+            Assert.Equal(first, await service.UpsertCustomSelectRelationalItem(40, 7));
+
+            physicians.Stored.City = "Canton";
+            Assert.NotEqual(first, await service.UpsertCustomSelectRelationalItem(40, 7));
+            Assert.True(fields.Items[0].IsHidden);
+            Assert.Equal("Lee, Ann, Canton", fields.Items[1].SelectValue);
+
+            physicians.Stored = null;
+            await Assert.ThrowsAsync<ArgumentException>(() => service.UpsertCustomSelectRelationalItem(40, 8));
+        }
+
+        [Fact]
+        public void ExportStatusUpdateNeedsAPatientAndAFinalStatus()
+        {
+            var service = new ExportService(null);
+
+            foreach (var status in new[] { 2, 3, 4 })
+                Assert.True(service.ValidateUpdateInformation(1, status));
+            Assert.False(service.ValidateUpdateInformation(0, 2));
+            Assert.False(service.ValidateUpdateInformation(1, 1));
+            Assert.False(service.ValidateUpdateInformation(1, 5));
+            // Ids below 1 are refused before the transfer queue is read.
+            Assert.False(service.UpdateTranserQueueItem(0, 1, 2));
+        }
+
+        [Fact]
+        public void AttachmentsCombineIntoOnePdfEndingWithTheUnconvertibleOnes()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "attachments-" + Guid.NewGuid().ToString("N"));
+            var png = new MemoryStream();
+            using (var bitmap = new Bitmap(200, 100))
+            {
+                bitmap.Save(png, ImageFormat.Png);
+            }
+            var builder = new DocumentBuilder(folder);
+            builder.AddItem("note.txt", Encoding.ASCII.GetBytes("Discharge summary"));
+            builder.AddItem("scan.PNG", png.ToArray());
+            builder.AddItem("letter.docx", new byte[] { 1 });
+            builder.AddItem("README", new byte[] { 1 });
+
+            var pdf = builder.Build("b1");
+
+            Assert.Equal(3, PdfReader.Open(pdf, PdfDocumentOpenMode.Import).PageCount);
+            Assert.Equal(new[] { "letter.docx" }, builder.UnconvertableAttachments);
+            Assert.Equal(new[] { pdf }, Directory.GetFiles(folder));
+            Directory.Delete(folder, true);
         }
 
         [Fact]

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using Trace.Common.CustomFields;
 using Trace.Common.Patients.Rules;
 using Trace.Common.Reporting;
+using Trace.Common.Transactions;
 using Trace.Common.Users;
 using Xunit;
 using FieldTypes = Trace.Common.CustomFields.CustomFields;
@@ -62,6 +64,16 @@ namespace Enterprise.Tests.Common
             var validation = Assert.Single(application.validations);
             Assert.Equal(new[] { "MRN", "DOB" }, validation.fieldNamesToValidate);
             Assert.Equal("This patient's information is incomplete", validation.errorMessage);
+        }
+
+        [Fact]
+        public void EventRulePropertiesReadFromTheirPropertyBag()
+        {
+            // The rules processor reads each rule property's bag for teams, users and groups.
+            var bag = new TransactionEventProperty { PropertyValue = "<propertyBag><property type='TEAM'>ER</property><property type='GROUP'>Billing</property><team type='TEAM'>OR</team></propertyBag>" }.GetPropertyBag();
+
+            Assert.Equal(new[] { ("TEAM", "ER"), ("GROUP", "Billing") }, bag.Properties.Select(p => (p.PropertyType, p.PropertyValue)));
+            Assert.Empty(new TransactionEventPropertyBag("<bag><property type='TEAM'>ER</property></bag>").Properties);
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace WebSupergoo.ABCpdf12
 			{
 				image.SelectActiveFrame(new FrameDimension(image.FrameDimensionsList[0]), Frame - 1);
 				var frame = new Bitmap(image);
-				frame.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+				if (image.HorizontalResolution > 0 && image.VerticalResolution > 0) frame.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 				return frame;
 			}
 		}

@@ -174,12 +174,22 @@ namespace LandaRen.Client.PixCert
 
         private Note SelectedNote => cboCoversheetNote.SelectedIndex > 0 ? CoversheetNotes[cboCoversheetNote.SelectedIndex - 1] : null;
 
+        /// <summary>
+        /// These dialogs end by hiding. Mono enables the windows that ShowDialog disabled again
+        /// only when the dialog closes, so this one is enabled here.
+        /// </summary>
+        private void ShowOwnedDialog(Form dialog)
+        {
+            dialog.ShowDialog(this);
+            Enabled = true;
+        }
+
         private void cmdEditList_Click(object sender, EventArgs e)
         {
             using (frmEditDocList frm = new frmEditDocList())
             {
                 frm.Initialize(metadata.DocumentList, metadata.TrackingNumber);
-                frm.ShowDialog(this);
+                ShowOwnedDialog(frm);
                 if (frm.IsCanceled) return;
 
                 metadata.DocumentList = frm.DocumentList;
@@ -196,7 +206,7 @@ namespace LandaRen.Client.PixCert
             using (frmCoversheetNotesEdit frm = new frmCoversheetNotesEdit())
             {
                 frm.InitializeAdd();
-                frm.ShowDialog(this);
+                ShowOwnedDialog(frm);
                 if (frm.IsCanceled) return;
 
                 // The server saves a note with a known ID as an update, so the ID is made here
@@ -218,7 +228,7 @@ namespace LandaRen.Client.PixCert
             using (frmCoversheetNotesEdit frm = new frmCoversheetNotesEdit())
             {
                 frm.InitializeEdit(SelectedNote);
-                frm.ShowDialog(this);
+                ShowOwnedDialog(frm);
                 if (frm.IsCanceled) return;
             }
             SaveCoversheetNotes(selectedIndex);
@@ -275,7 +285,7 @@ namespace LandaRen.Client.PixCert
                 using (frmFaxConfirm frm = new frmFaxConfirm())
                 {
                     frm.Initialize(favorites, addressBooks, manual);
-                    frm.ShowDialog(this);
+                    ShowOwnedDialog(frm);
                     if (!frm.IsConfirmed) return false;
                 }
             }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -10,7 +12,10 @@ using LandaRen.Client.PixCert;
 using Enterprise.Tests.Common;
 using Newtonsoft.Json;
 using Trace.Common.Clients;
+using Trace.Common.Transactions.Faxes.Notes;
 using Xunit;
+using AppSettings = LandaRen.Client.PixCert.AppSettings;
+using StartupNextInstanceEventArgs = Microsoft.VisualBasic.ApplicationServices.StartupNextInstanceEventArgs;
 
 namespace Enterprise.Tests.PixCert
 {
@@ -38,6 +43,7 @@ namespace Enterprise.Tests.PixCert
         private readonly string root = Path.Combine(Path.GetTempPath(), "pixcert-tests", Guid.NewGuid().ToString("N"));
         private readonly string[] savedFolders = { Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), Environment.GetEnvironmentVariable("XDG_DATA_HOME") };
         private readonly List<string> closedMessageBoxes = new List<string>();
+        private readonly Dictionary<Type, Action<Form>> dialogActions = new Dictionary<Type, Action<Form>>();
 
         private readonly TraceClientApiFixture server;
 
@@ -140,7 +146,13 @@ namespace Enterprise.Tests.PixCert
                 }
                 Assert.Equal(2, closedMessageBoxes.Count);
 
+                // Recipients the user must confirm: declined, then confirmed.
+                Globalvar.CurrentUser.UserSettings.UserFlags["VCT-IsFaxValidationRequired"] = "1";
                 dialog.txtManualFax.Text = "5559876543;1234";
+                dialog.cmdSend.PerformClick();
+                Assert.Same(dialog, Globalvar.CurrentCaptureDialog);
+                Assert.Equal("PixCert Fax Confirmation", closedMessageBoxes.Last());
+                OnDialog<frmFaxConfirm>(confirm => confirm.cmdYes.PerformClick());
                 dialog.cmdSend.PerformClick();
                 Assert.Null(Globalvar.CurrentCaptureDialog);
                 TransactionMetadata metadata = TransactionMetadata.LoadFromFile(Directory.GetFiles(Globalvar.DocumentDirectory, "*.json").Single());
@@ -268,6 +280,219 @@ namespace Enterprise.Tests.PixCert
             });
         }
 
+        [Fact]
+        public void TrayMenu_PasteAndPrintScreenStageTheirCapturesInTheDialog()
+        {
+            RunOnUiThread(() =>
+            {
+                // The formats Paste takes after a bitmap, which Mono's X11 clipboard does not hand
+                // back: HTML, then text.
+                Clipboard.SetText("<html><body><p>Potassium 4.1</p></body></html>", TextDataFormat.Html);
+                ClickTrayItem("Paste...");
+                Clipboard.SetText("Patient called back", TextDataFormat.Text);
+                ClickTrayItem("Paste...");
+                ClickTrayItem("Print Screen...");
+
+                Assert.Empty(closedMessageBoxes);
+                Assert.Equal(new[] { "Clipboard", "Clipboard", "Print Screen" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
+                string[] staged = Directory.GetFiles(Globalvar.WorkingDirectory);
+                Assert.Equal(3, staged.Length);
+                Assert.All(staged, f => Assert.StartsWith("%PDF", File.ReadAllText(f)));
+                // The converted sources are deleted from the output folder.
+                Assert.Empty(Directory.GetFiles(Globalvar.OutputDirectory));
+            });
+        }
+
+        [Fact]
+        public void SecondInstance_CommandLineFileBecomesACapture()
+        {
+            RunOnUiThread(() =>
+            {
+                var withoutFile = new StartupNextInstanceEventArgs(new ReadOnlyCollection<string>(new[] { "PixCert.exe" }), false);
+                Program.NewInstanceHandler(null, withoutFile);
+                Assert.Null(Globalvar.CurrentCaptureDialog);
+
+                string pdf = MakePdf("referral.pdf", root);
+                var withFile = new StartupNextInstanceEventArgs(new ReadOnlyCollection<string>(new[] { "PixCert.exe", pdf }), false);
+                Program.NewInstanceHandler(null, withFile);
+                Assert.True(withFile.BringToForeground);
+                Assert.Equal(new[] { "referral.pdf" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
+            });
+        }
+
+        [Fact]
+        public void CaptureDialog_EditListMovesAndDeletesDocuments()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.NewCapture(MakePdf("page1.pdf", root), "page1.pdf", CaptureTypes.Import);
+                Globalvar.MainForm.NewCapture(MakePdf("page2.pdf", root), "page2.pdf", CaptureTypes.Import);
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                OnDialog<frmEditDocList>(list =>
+                {
+                    list.lstDocList.SelectedIndex = 1;
+                    list.tsbtnMoveUp.PerformClick();
+                    list.lstDocList.SelectedIndex = 1;
+                    list.tsbtnDelete.PerformClick();
+                    list.cmdOK.PerformClick();
+                });
+                dialog.cmdEditList.PerformClick();
+
+                Assert.Equal(new[] { "page2.pdf" }, dialog.lstDocuments.Items.Cast<string>());
+                Assert.Equal(new[] { "page2.pdf" }, Directory.GetFiles(Globalvar.WorkingDirectory).Select(Path.GetFileName));
+                dialog.cmdSend.PerformClick();
+                TransactionMetadata metadata = TransactionMetadata.LoadFromFile(Directory.GetFiles(Globalvar.DocumentDirectory, "*.json").Single());
+                Assert.Equal("page2.pdf", metadata.DocumentList.Single().DocumentLabel);
+            });
+        }
+
+        [Fact]
+        public void CaptureDialog_CoversheetNoteIsSavedOnTheServerAndDeleted()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                Globalvar.ApplicationSettings.ProductionBaseUri = server.BaseUri;
+                Globalvar.CurrentUser.UserSettings.UserID = TraceClientApiFixture.UserId;
+                var api = new ApiBridge(server.BaseUri, 1, null, TraceClientApiFixture.SecurityId);
+                OnDialog<frmCoversheetNotesEdit>(edit =>
+                {
+                    edit.txtSubject.Text = "Lab results";
+                    edit.txtBody.Text = "Please call the ward";
+                    edit.cmdOK.PerformClick();
+                });
+                dialog.cmdNoteAdd.PerformClick();
+
+                Assert.Empty(closedMessageBoxes);
+                Assert.Equal("Lab results", dialog.cboCoversheetNote.SelectedItem);
+                Note kept = User.LoadFromFile(PixcertUser.UserProfileFilePath).FaxSettings.CoversheetNotes.Single();
+                Note saved = api.GetUserData(TraceClientApiFixture.UserId, ApplicationTypes.PixCert).FaxSettings.CoversheetNotes.Single(n => n.NoteID == kept.NoteID);
+                Assert.Equal("Please call the ward", saved.Body);
+
+                dialog.cmdNoteDelete.PerformClick();
+                Assert.Empty(closedMessageBoxes);
+                Assert.Equal(new[] { "(no note)" }, dialog.cboCoversheetNote.Items.Cast<string>());
+                Assert.DoesNotContain(api.GetUserData(TraceClientApiFixture.UserId, ApplicationTypes.PixCert).FaxSettings.CoversheetNotes, n => n.NoteID == saved.NoteID);
+                Assert.Empty(User.LoadFromFile(PixcertUser.UserProfileFilePath).FaxSettings.CoversheetNotes);
+            });
+        }
+
+        [Fact]
+        public void TraySettings_SaveTheModesAndCommunalUsers_ABadServerAddressIsRefused()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.ApplicationSettings.ProductionBaseUri = server.BaseUri;
+                string unsent = Path.Combine(Globalvar.DocumentDirectory, Guid.NewGuid() + ".json");
+                File.WriteAllText(unsent, "{}");
+                bool stayedOpen = false;
+                OnDialog<frmSettings>(settings =>
+                {
+                    settings.chkAppendAuto.Checked = false;
+                    settings.chkCommunalMode.Checked = true;
+                    settings.txtUserID.Text = TraceClientApiFixture.UserId;
+                    settings.txtFirstName.Text = "Jane";
+                    settings.txtLastName.Text = "Doe";
+                    settings.cmdAddUser.PerformClick();
+                    settings.txtServerUrl.Text = "https://localhost:9/";
+                    settings.cmdOK.PerformClick();
+                    stayedOpen = settings.Visible;
+                    settings.cmdCancel.PerformClick();
+                });
+                ClickTrayItem("Settings...");
+
+                UserPreferencesData preferences = UserPreferencesData.LoadFromFile();
+                Assert.False(preferences.IsAppendAutoOnEnabled);
+                Assert.True(preferences.IsCommunalModeEnabled);
+                Assert.Equal(TraceClientApiFixture.UserId, CommunalUser.LoadUserListFromFile().Single().UserID);
+                Assert.Equal(TraceClientApiFixture.UserId, Globalvar.CommunalUserList.Single().UserID);
+                // The bad address: the message, the dialog stays open, nothing is deleted or saved.
+                Assert.Equal(new[] { "PixCert" }, closedMessageBoxes);
+                Assert.True(stayedOpen);
+                Assert.Equal(server.BaseUri, Globalvar.ApplicationSettings.ProductionBaseUri);
+                Assert.False(Globalvar.CancellationTrigger.IsCancellationRequested);
+                Assert.True(File.Exists(PixcertUser.UserProfileFilePath));
+                Assert.True(File.Exists(Path.Combine(Globalvar.TrackingNumberDirectory, "7.json")));
+                Assert.True(File.Exists(unsent));
+
+                // The next capture opens without append mode, and asks the server about each
+                // communal user: the unlicensed one is dropped from the list.
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                Assert.False(Globalvar.CurrentCaptureDialog.IsAppendModeOn);
+                Assert.False(Globalvar.CurrentCaptureDialog.cboSender.Visible);
+                Assert.Empty(CommunalUser.LoadUserListFromFile());
+            });
+        }
+
+        [Fact]
+        public void ResetForRedirect_ToAWorkingServerDeletesTheUserFilesSavesTheAddressAndRestarts()
+        {
+            // The settings file is machine-wide (under Mono /usr/share/pixcert/pixcert.json): kept and put back.
+            string settingsFile = AppSettings.SettingsFilePath;
+            string savedSettings = File.Exists(settingsFile) ? File.ReadAllText(settingsFile) : null;
+            Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
+            try
+            {
+                RunOnUiThread(() =>
+                {
+                    string unsent = Path.Combine(Globalvar.DocumentDirectory, Guid.NewGuid() + ".json");
+                    File.WriteAllText(unsent, "{}");
+                    string printed = MakePdf("job1.pdf", Globalvar.OutputDirectory);
+                    Globalvar.CurrentUser.UserSettings.UserID = TraceClientApiFixture.UserId;
+
+                    // Application.Restart starts the program again and exits; the test host has no
+                    // entry assembly, so Mono's Restart refuses here, after all the rest is done.
+                    Assert.Contains("Restart", Assert.Throws<NotSupportedException>(() => Globalvar.ResetForRedirect(server.BaseUri)).Message);
+
+                    Assert.True(Globalvar.CancellationTrigger.IsCancellationRequested);
+                    Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
+                    Assert.Empty(Directory.GetFiles(Globalvar.TrackingNumberDirectory));
+                    Assert.False(File.Exists(unsent));
+                    Assert.False(File.Exists(printed));
+                    Assert.Equal(server.BaseUri, AppSettings.LoadFromFile().ProductionBaseUri);
+                    Assert.Empty(closedMessageBoxes);
+                });
+            }
+            finally
+            {
+                if (savedSettings == null) File.Delete(settingsFile);
+                else File.WriteAllText(settingsFile, savedSettings);
+            }
+        }
+
+        [Fact]
+        public void Login_WithoutACachedProfileFindsTheServerAndRefusesTheUnlicensedUser()
+        {
+            RunOnUiThread(() =>
+            {
+                File.Delete(PixcertUser.UserProfileFilePath);
+                Globalvar.ApplicationSettings = new AppSettings { DefaultBaseUri = server.BaseUri, ProductionBaseUri = "", ClientApiVersion = 1 };
+                int attempts = 0;
+                OnDialog<frmLogin>(login =>
+                {
+                    if (++attempts > 1)
+                    {
+                        login.cmdCancel.PerformClick();
+                        return;
+                    }
+                    login.txtRHAID.Text = TraceClientApiFixture.UserId;
+                    login.txtPassword.Text = TraceClientApiFixture.PassPhrase;
+                    login.cmdOK.PerformClick();
+                });
+                var user = new PixcertUser();
+
+                Assert.False(user.Login());
+                Assert.Equal(2, attempts);
+                // Signed in at the address the server named, then refused: nothing is kept.
+                Assert.Equal(TraceClientApiFixture.UserId, user.UserSettings.UserID);
+                Assert.False(user.UserSettings.IsLicensed);
+                Assert.Equal(new[] { "PixCert" }, closedMessageBoxes);
+                Assert.Equal("", Globalvar.ApplicationSettings.ProductionBaseUri);
+                Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
+            });
+        }
+
         /// <summary>
         /// The start Program.Main makes after a successful login, less the server calls: the
         /// settings file is replaced by settings in memory so that a real pixcert.json on this
@@ -280,7 +505,7 @@ namespace Enterprise.Tests.PixCert
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PixCert", "userprofile.json"), PixcertUser.UserProfileFilePath);
             File.WriteAllText(Path.Combine(Globalvar.TrackingNumberDirectory, "7.json"), "[1001,1002]");
             Globalvar.CancellationTrigger = new CancellationTokenSource();
-            Globalvar.ApplicationSettings = new LandaRen.Client.PixCert.AppSettings { ProductionBaseUri = "https://localhost:9/", MinimumTrackingNumberCount = 1, ClientApiVersion = 1 };
+            Globalvar.ApplicationSettings = new AppSettings { ProductionBaseUri = "https://localhost:9/", MinimumTrackingNumberCount = 1, ClientApiVersion = 1 };
             Globalvar.CurrentUser = new PixcertUser { UserSettings = User.LoadFromFile(PixcertUser.UserProfileFilePath), UserPreferences = UserPreferencesData.LoadFromFile() };
             Globalvar.LoadCommunalUserList();
             Globalvar.LaunchTrackingNumberManager();
@@ -290,8 +515,9 @@ namespace Enterprise.Tests.PixCert
         }
 
         /// <summary>
-        /// Runs the body on an STA thread as the program's UI thread. Message boxes it opens are
-        /// closed by a timer and counted.
+        /// Runs the body on an STA thread as the program's UI thread. Modal windows it opens are
+        /// handed to the test's action for their type (see OnDialog), or else closed by a timer and
+        /// counted: message boxes.
         /// </summary>
         private void RunOnUiThread(Action body)
         {
@@ -299,10 +525,18 @@ namespace Enterprise.Tests.PixCert
             Thread thread = new Thread(() =>
             {
                 System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+                HashSet<Form> handled = new HashSet<Form>();
                 closer.Tick += (sender, e) =>
                 {
-                    Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                    Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && !handled.Contains(f));
                     if (modal == null) return;
+                    if (dialogActions.TryGetValue(modal.GetType(), out Action<Form> act))
+                    {
+                        // Run after this tick, so that a message box the action opens is closed in turn.
+                        handled.Add(modal);
+                        modal.BeginInvoke(act, modal);
+                        return;
+                    }
                     closedMessageBoxes.Add(modal.Text);
                     modal.Close();
                 };
@@ -326,6 +560,23 @@ namespace Enterprise.Tests.PixCert
             thread.Start();
             thread.Join();
             if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        /// <summary>
+        /// Modal windows of this type are handed to the action instead of being closed.
+        /// </summary>
+        private void OnDialog<T>(Action<T> action) where T : Form
+        {
+            dialogActions[typeof(T)] = form => action((T)form);
+        }
+
+        /// <summary>
+        /// Clicks an item of the tray icon's menu, as the user does.
+        /// </summary>
+        private static void ClickTrayItem(string text)
+        {
+            var sysTray = (NotifyIcon)typeof(frmMain).GetField("sysTray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Globalvar.MainForm);
+            sysTray.ContextMenu.MenuItems.Cast<MenuItem>().Single(item => item.Text == text).PerformClick();
         }
 
         private static bool PumpUntil(Func<bool> condition, int milliseconds)

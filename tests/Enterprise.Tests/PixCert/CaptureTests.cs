@@ -63,13 +63,19 @@ namespace Enterprise.Tests.PixCert
         }
 
         [Fact]
-        public void NewCapture_OpensTheCaptureDialogWithTheStagedPdf()
+        public void SecondInstance_CommandLinePdfOpensTheCaptureDialogWithTheStagedPdf()
         {
             RunOnUiThread(() =>
             {
-                string pdf = MakePdf("referral.pdf", root);
-                Globalvar.MainForm.NewCapture(pdf, pdf, CaptureTypes.Import);
+                var withoutFile = new StartupNextInstanceEventArgs(new ReadOnlyCollection<string>(new[] { "PixCert.exe" }), false);
+                Program.NewInstanceHandler(null, withoutFile);
+                Assert.Null(Globalvar.CurrentCaptureDialog);
 
+                string pdf = MakePdf("referral.pdf", root);
+                var withFile = new StartupNextInstanceEventArgs(new ReadOnlyCollection<string>(new[] { "PixCert.exe", pdf }), false);
+                Program.NewInstanceHandler(null, withFile);
+
+                Assert.True(withFile.BringToForeground);
                 frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
                 Assert.True(dialog.Visible);
                 Assert.Equal("Tracking number: 1001", dialog.lblTrackingNumber.Text);
@@ -304,23 +310,6 @@ namespace Enterprise.Tests.PixCert
         }
 
         [Fact]
-        public void SecondInstance_CommandLineFileBecomesACapture()
-        {
-            RunOnUiThread(() =>
-            {
-                var withoutFile = new StartupNextInstanceEventArgs(new ReadOnlyCollection<string>(new[] { "PixCert.exe" }), false);
-                Program.NewInstanceHandler(null, withoutFile);
-                Assert.Null(Globalvar.CurrentCaptureDialog);
-
-                string pdf = MakePdf("referral.pdf", root);
-                var withFile = new StartupNextInstanceEventArgs(new ReadOnlyCollection<string>(new[] { "PixCert.exe", pdf }), false);
-                Program.NewInstanceHandler(null, withFile);
-                Assert.True(withFile.BringToForeground);
-                Assert.Equal(new[] { "referral.pdf" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
-            });
-        }
-
-        [Fact]
         public void CaptureDialog_EditListMovesAndDeletesDocuments()
         {
             RunOnUiThread(() =>
@@ -381,7 +370,7 @@ namespace Enterprise.Tests.PixCert
         [Fact]
         public void TraySettings_SaveTheModesAndCommunalUsers_ABadServerAddressIsRefused()
         {
-            RunOnUiThread(() =>
+            RunKeepingTheSettingsFile(() =>
             {
                 Globalvar.ApplicationSettings.ProductionBaseUri = server.BaseUri;
                 string unsent = Path.Combine(Globalvar.DocumentDirectory, Guid.NewGuid() + ".json");
@@ -428,37 +417,25 @@ namespace Enterprise.Tests.PixCert
         [Fact]
         public void ResetForRedirect_ToAWorkingServerDeletesTheUserFilesSavesTheAddressAndRestarts()
         {
-            // The settings file is machine-wide (under Mono /usr/share/pixcert/pixcert.json): kept and put back.
-            string settingsFile = AppSettings.SettingsFilePath;
-            string savedSettings = File.Exists(settingsFile) ? File.ReadAllText(settingsFile) : null;
-            Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
-            try
+            RunKeepingTheSettingsFile(() =>
             {
-                RunOnUiThread(() =>
-                {
-                    string unsent = Path.Combine(Globalvar.DocumentDirectory, Guid.NewGuid() + ".json");
-                    File.WriteAllText(unsent, "{}");
-                    string printed = MakePdf("job1.pdf", Globalvar.OutputDirectory);
-                    Globalvar.CurrentUser.UserSettings.UserID = TraceClientApiFixture.UserId;
+                string unsent = Path.Combine(Globalvar.DocumentDirectory, Guid.NewGuid() + ".json");
+                File.WriteAllText(unsent, "{}");
+                string printed = MakePdf("job1.pdf", Globalvar.OutputDirectory);
+                Globalvar.CurrentUser.UserSettings.UserID = TraceClientApiFixture.UserId;
 
-                    // Application.Restart starts the program again and exits; the test host has no
-                    // entry assembly, so Mono's Restart refuses here, after all the rest is done.
-                    Assert.Contains("Restart", Assert.Throws<NotSupportedException>(() => Globalvar.ResetForRedirect(server.BaseUri)).Message);
+                // Application.Restart starts the program again and exits; the test host has no
+                // entry assembly, so Mono's Restart refuses here, after all the rest is done.
+                Assert.Contains("Restart", Assert.Throws<NotSupportedException>(() => Globalvar.ResetForRedirect(server.BaseUri)).Message);
 
-                    Assert.True(Globalvar.CancellationTrigger.IsCancellationRequested);
-                    Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
-                    Assert.Empty(Directory.GetFiles(Globalvar.TrackingNumberDirectory));
-                    Assert.False(File.Exists(unsent));
-                    Assert.False(File.Exists(printed));
-                    Assert.Equal(server.BaseUri, AppSettings.LoadFromFile().ProductionBaseUri);
-                    Assert.Empty(closedMessageBoxes);
-                });
-            }
-            finally
-            {
-                if (savedSettings == null) File.Delete(settingsFile);
-                else File.WriteAllText(settingsFile, savedSettings);
-            }
+                Assert.True(Globalvar.CancellationTrigger.IsCancellationRequested);
+                Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
+                Assert.Empty(Directory.GetFiles(Globalvar.TrackingNumberDirectory));
+                Assert.False(File.Exists(unsent));
+                Assert.False(File.Exists(printed));
+                Assert.Equal(server.BaseUri, AppSettings.LoadFromFile().ProductionBaseUri);
+                Assert.Empty(closedMessageBoxes);
+            });
         }
 
         [Fact]
@@ -515,6 +492,26 @@ namespace Enterprise.Tests.PixCert
         }
 
         /// <summary>
+        /// RunOnUiThread for a test that may redirect PixCert, which writes the machine-wide
+        /// settings file (under Mono /usr/share/pixcert/pixcert.json): it is kept and put back.
+        /// </summary>
+        private void RunKeepingTheSettingsFile(Action body)
+        {
+            string settingsFile = AppSettings.SettingsFilePath;
+            string savedSettings = File.Exists(settingsFile) ? File.ReadAllText(settingsFile) : null;
+            Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
+            try
+            {
+                RunOnUiThread(body);
+            }
+            finally
+            {
+                if (savedSettings == null) File.Delete(settingsFile);
+                else File.WriteAllText(settingsFile, savedSettings);
+            }
+        }
+
+        /// <summary>
         /// Runs the body on an STA thread as the program's UI thread. Modal windows it opens are
         /// handed to the test's action for their type (see OnDialog), or else closed by a timer and
         /// counted: message boxes.
@@ -532,9 +529,14 @@ namespace Enterprise.Tests.PixCert
                     if (modal == null) return;
                     if (dialogActions.TryGetValue(modal.GetType(), out Action<Form> act))
                     {
-                        // Run after this tick, so that a message box the action opens is closed in turn.
+                        // Run after this tick, so that a message box the action opens is closed in
+                        // turn. A failing action closes its window and fails the test.
                         handled.Add(modal);
-                        modal.BeginInvoke(act, modal);
+                        modal.BeginInvoke((Action)(() =>
+                        {
+                            try { act(modal); }
+                            catch (Exception ex) { failure = failure ?? ex; modal.Close(); }
+                        }));
                         return;
                     }
                     closedMessageBoxes.Add(modal.Text);
@@ -548,7 +550,7 @@ namespace Enterprise.Tests.PixCert
                 }
                 catch (Exception ex)
                 {
-                    failure = ex;
+                    failure = failure ?? ex;
                 }
                 finally
                 {

@@ -143,22 +143,11 @@ namespace Trace.Clients.Tracker.Users.DataAccess
 
         /// <summary>
         /// The flag's value at the most specific level set for the user (user, team, department,
-        /// hospital, then '!ALL'), or null when it is set nowhere.
+        /// hospital, then '!ALL'); empty when it is set nowhere.
         /// </summary>
         public string RetrieveUserFlag(string userId, string flag)
         {
-            new Common.Users.DataAccess.UserDataAccess(ConnectionString).GetUserBasicAccountInfo(userId, out var hospitalId, out var departmentId, out var teamId);
-            const string sql = @"
-SELECT TOP 1 Value_1
-FROM aldavo.dbo.FlagMaster
-WHERE Flag = @Flag
-    AND (HospitalID = '!ALL' OR HospitalID = @HospitalID)
-    AND (DepartmentID = '!ALL' OR DepartmentID = @DepartmentID)
-    AND (Team = '!ALL' OR Team = @TeamID)
-    AND (UserID = '!ALL' OR UserID = @UserID)
-ORDER BY UserID DESC, Team DESC, DepartmentID DESC, HospitalID DESC";
-            using var conn = new SqlConnection(ConnectionString);
-            return conn.Query<string>(sql, new { Flag = flag, HospitalID = hospitalId, DepartmentID = departmentId, TeamID = teamId, UserID = userId }).SingleOrDefault();
+            return Common.Clients.DataAccess.ClientDataAccess.GetSystemFlag(userId, flag, ConnectionString);
         }
 
         public (string FirstName, string LastName) GetUserName(string userId)

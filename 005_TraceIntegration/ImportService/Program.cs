@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using System.Threading.Tasks;
 using LandaRen.Core;
 using LandaRen.Core.Services;
 using LandaRen.Core.Utilities;
@@ -30,10 +29,7 @@ namespace Trace.Integration.Import
                     return 0;
                 }
 
-                var import = Task.Run(() => new ImportProcessor(GlobalVar.Settings.CurrentServer).StartProcess(stop.Token));
-
-                stop.Token.WaitHandle.WaitOne();
-                import.Wait();
+                new ImportProcessor(GlobalVar.Settings.CurrentServer).StartProcess(stop.Token);
                 Log.LogDetail(ApplicationEnum.Import, "Program.Main", "The import service was stopped.");
                 return 0;
             }

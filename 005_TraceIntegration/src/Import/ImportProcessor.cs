@@ -71,16 +71,19 @@ namespace Trace.Integration.Import
         public List<ImportFileInfo> ProcessProfile(ImportProfile profile)
         {
             var fileInfos = new List<ImportFileInfo>();
+            Type parserType = null;
 
             foreach (var path in Directory.GetFiles(profile.ShareDirectory, profile.MetadataFileFilter))
             {
-                var fileInfo = GetFileInfo(profile);
-                if (fileInfo == null)
+                // The parser is looked up once for the profile; each file gets its own instance.
+                parserType = parserType ?? GetParserType(profile);
+                if (parserType == null)
                 {
                     Log.LogDetail(ApplicationEnum.Import, "ImportProcessor.ProcessProfile", $"No import parser for profile {profile.ProfileName} ({profile.ProfileID}).", null, TraceEventType.Warning);
                     break;
                 }
 
+                var fileInfo = (ImportFileInfo)Activator.CreateInstance(parserType);
                 ImportFile(fileInfo, profile, path);
                 fileInfos.Add(fileInfo);
             }
@@ -188,29 +191,28 @@ namespace Trace.Integration.Import
         /// else the built-in parser of the profile's type; a Custom profile without its own parser
         /// gets none.
         /// </summary>
-        private static ImportFileInfo GetFileInfo(ImportProfile profile)
+        private static Type GetParserType(ImportProfile profile)
         {
-            var fileInfo = typeof(ImportFileInfo).Assembly.GetTypes()
+            var parserType = typeof(ImportFileInfo).Assembly.GetTypes()
                 .Where(t => t.IsSubclassOf(typeof(ImportFileInfo)) && !t.IsAbstract)
-                .Select(t => (ImportFileInfo)Activator.CreateInstance(t))
-                .FirstOrDefault(e => e.ProfileID == profile.ProfileID);
-            if (fileInfo != null)
+                .FirstOrDefault(t => ((ImportFileInfo)Activator.CreateInstance(t)).ProfileID == profile.ProfileID);
+            if (parserType != null)
             {
-                return fileInfo;
+                return parserType;
             }
 
             switch (profile.ProfileType)
             {
                 case ImportProfileTypes.Default:
-                    return new ImportFileInfoDefault();
+                    return typeof(ImportFileInfoDefault);
                 case ImportProfileTypes.Raw:
-                    return new ImportFileInfoRaw();
+                    return typeof(ImportFileInfoRaw);
                 case ImportProfileTypes.Transcription:
-                    return new ImportFileInfoTrx();
+                    return typeof(ImportFileInfoTrx);
                 case ImportProfileTypes.UserScan:
-                    return new ImportFileInfoScan();
+                    return typeof(ImportFileInfoScan);
                 case ImportProfileTypes.GenericBulk:
-                    return new ImportFileInfoGenericBulk();
+                    return typeof(ImportFileInfoGenericBulk);
                 default:
                     return null;
             }

@@ -307,7 +307,7 @@ namespace LandaRen.Client.PixCert
         /// <summary>
         /// Logs instead of throwing, so a locked or missing file does not abort staging.
         /// </summary>
-        private static void SafeDeleteFile(string filePath)
+        internal static void SafeDeleteFile(string filePath)
         {
             try
             {

@@ -195,7 +195,7 @@ namespace LandaRen.Client.PixCert
                 metadata.DocumentList = frm.DocumentList;
                 foreach (TransactionDocument document in frm.DeletionList)
                 {
-                    SafeDeleteFile(document.FileName);
+                    Utilities.SafeDeleteFile(document.FileName);
                 }
             }
             RefreshDocumentList();
@@ -369,7 +369,7 @@ namespace LandaRen.Client.PixCert
                 Globalvar.TrackingNumberManager.RequeueTrackingNumber(metadata.TrackingNumber);
                 foreach (TransactionDocument document in metadata.DocumentList)
                 {
-                    SafeDeleteFile(document.FileName);
+                    Utilities.SafeDeleteFile(document.FileName);
                 }
             }
 
@@ -385,12 +385,6 @@ namespace LandaRen.Client.PixCert
             UserPreferencesData.WriteToFile(preferences);
 
             if (Globalvar.CurrentCaptureDialog == this) Globalvar.CurrentCaptureDialog = null;
-        }
-
-        private static void SafeDeleteFile(string filePath)
-        {
-            try { File.Delete(filePath); }
-            catch { }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -8,6 +9,7 @@ using Newtonsoft.Json;
 using Trace.Common.Media;
 using Trace.Common.Queues.Messages;
 using Trace.Common.Transactions;
+using Trace.Common.Transactions.Faxes;
 using Trace.Integration.Import.BaseClasses;
 using Trace.Integration.Import.DataAccess;
 using Trace.Integration.Import.ImportFileInfoDerivations;
@@ -45,7 +47,15 @@ namespace Trace.Integration.Import
                     {
                         foreach (var profile in ImportProfile.GetActiveProfilesByType(profileType, CurrentServer.AldavoDb))
                         {
-                            ProcessProfile(profile);
+                            // Each profile runs apart: one whose share cannot be read does not stop the others.
+                            try
+                            {
+                                ProcessProfile(profile);
+                            }
+                            catch (Exception ex)
+                            {
+                                Log.LogException(ApplicationEnum.Import, "ImportProcessor.StartProcess", $"Error polling the import profile {profile.ProfileName} ({profile.ProfileID}).", ex, TraceEventType.Error);
+                            }
                         }
                     }
 
@@ -125,6 +135,7 @@ namespace Trace.Integration.Import
         private void ImportFile(ImportFileInfo fileInfo, ImportProfile profile, string path)
         {
             var imagePath = path;
+            var trackingNumber = 0;
             try
             {
                 if (!fileInfo.Parse(path, CurrentServer))
@@ -144,19 +155,36 @@ namespace Trace.Integration.Import
                 if (!string.IsNullOrWhiteSpace(profile.TraceApplicationCode)) fileInfo.TraceApplicationCode = profile.TraceApplicationCode;
                 if (!string.IsNullOrWhiteSpace(profile.TransactionInitialStatus)) fileInfo.TransactionStatus = profile.TransactionInitialStatus;
 
-                var trackingNumber = Transaction.GetTrackingNumber(Constants.TRANSACTION_IMPORT_ACCOUNT, CurrentServer.AldavoDb);
+                // The image is read before a tracking number is taken, so a missing image leaves no transaction behind.
+                var imageBytes = File.ReadAllBytes(imagePath);
+                trackingNumber = Transaction.GetTrackingNumber(Constants.TRANSACTION_IMPORT_ACCOUNT, CurrentServer.AldavoDb);
+                if (trackingNumber == -1)
+                {
+                    throw new InvalidOperationException("Could not get a new tracking number!");
+                }
+
                 new DocumentTransactionDataAccess(CurrentServer.AldavoDb).CreateTransaction(trackingNumber, fileInfo);
 
-                if (new MediaManager(CurrentServer).WriteTransactionFile(File.ReadAllBytes(imagePath), trackingNumber, Path.GetExtension(imagePath)) == null)
+                if (new MediaManager(CurrentServer).WriteTransactionFile(imageBytes, trackingNumber, Path.GetExtension(imagePath)) == null)
                 {
                     throw new InvalidOperationException($"The file of transaction {trackingNumber} could not be written.");
                 }
 
-                var postProcessor = GetPostProcessor(fileInfo);
-                if (!postProcessor.Process(fileInfo, profile, trackingNumber, CurrentServer))
+                // The transaction holds its file now, so the source is done with: a later error must not
+                // leave it in Failover, where a retry would import it a second time.
+                File.Delete(path);
+                File.Delete(imagePath);
+
+                foreach (var destination in fileInfo.DestinationList.Where(d => d.DestinationType == ImportDestinationTypes.Fax && !string.IsNullOrWhiteSpace(d.Destination)))
                 {
-                    Log.LogException(ApplicationEnum.Import, "ImportProcessor.ImportFile", $"Error post processing {path}.", trackingNumber, postProcessor.LastException, TraceEventType.Error);
+                    Fax.SubmitFax(trackingNumber, new Collection<string> { destination.Destination }, "IMPORT", fileInfo.AssignmentUserID, null, destination.Coversheet, CurrentServer.AldavoDb);
                 }
+
+                // User recipients are the transaction's user already; security groups are granted access.
+                var securityGroups = fileInfo.NotificationList
+                    .Where(r => r.NotificationRecipientType == ImportNotificationRecipientTypes.SecurityGroup && !string.IsNullOrWhiteSpace(r.NotificationRecipientID))
+                    .Select(r => r.NotificationRecipientID).ToList();
+                new Transaction(CurrentServer).AssignPermissions(trackingNumber, securityGroups);
 
                 if (profile.IsDocumentIndexingEnabled)
                 {
@@ -167,14 +195,20 @@ namespace Trace.Integration.Import
                     }));
                 }
 
-                File.Delete(path);
-                File.Delete(imagePath);
+                // Post-processing is the last step, so the failure path below never runs it a second time.
+                PostProcess(GetPostProcessor(fileInfo), fileInfo, profile, trackingNumber, path);
                 Log.LogDetail(ApplicationEnum.Import, "ImportProcessor.ImportFile", $"Imported {path} as transaction {trackingNumber}.", trackingNumber);
             }
             catch (Exception ex)
             {
                 fileInfo.LastException = ex;
-                Log.LogException(ApplicationEnum.Import, "ImportProcessor.ImportFile", $"Error importing {path}; it is moved to the Failover folder.", ex, TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Import, "ImportProcessor.ImportFile", $"Error importing {path}; what is left of it is moved to the Failover folder.", ex, TraceEventType.Error);
+
+                // A failed transcription import closes its request as failed: the Trx post-processor reads LastException.
+                if (fileInfo is ImportFileInfoTrx)
+                {
+                    PostProcess(new ImportPostProcessorTrx(), fileInfo, profile, trackingNumber, path);
+                }
 
                 var failoverDirectory = Path.Combine(profile.ShareDirectory, InfoFileSourceEnum.Failover.ToString());
                 Directory.CreateDirectory(failoverDirectory);
@@ -183,6 +217,14 @@ namespace Trace.Integration.Import
                     File.Copy(file, Path.Combine(failoverDirectory, Path.GetFileName(file)), true);
                     File.Delete(file);
                 }
+            }
+        }
+
+        private void PostProcess(ImportPostProcessor postProcessor, ImportFileInfo fileInfo, ImportProfile profile, int trackingNumber, string path)
+        {
+            if (!postProcessor.Process(fileInfo, profile, trackingNumber, CurrentServer))
+            {
+                Log.LogException(ApplicationEnum.Import, "ImportProcessor.PostProcess", $"Error post processing {path}.", trackingNumber, postProcessor.LastException, TraceEventType.Error);
             }
         }
 

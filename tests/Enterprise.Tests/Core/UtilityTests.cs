@@ -76,7 +76,7 @@ namespace Enterprise.Tests.Core
             Assert.Throws<ArgumentException>(() => "server=db1;colour=blue".SanitizeConnectionString());
         }
 
-        private static string ReadShared(string path)
+        internal static string ReadShared(string path)
         {
             using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (var reader = new StreamReader(stream))

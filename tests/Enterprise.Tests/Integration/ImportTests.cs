@@ -1,6 +1,9 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using Enterprise.Tests.Core;
+using LandaRen.Core.Utilities;
 using Trace.Integration.Import;
 using Trace.Integration.Import.BaseClasses;
 using Trace.Integration.Import.ImportFileInfoDerivations;
@@ -143,10 +146,47 @@ namespace Enterprise.Tests.Integration
 
             Assert.IsType(parser, info);
             Assert.Equal(("X_Doe_Jane_1980-01-02_1.pdf", patients), (info.ImageFileName, info.PatientList.Count));
-            // Without a server the import stops at its first database call, and the file goes to Failover.
-            Assert.IsType<NullReferenceException>(info.LastException);
+            // Without a server the import fails when it asks for a tracking number, and the file goes to Failover.
+            Assert.NotNull(info.LastException);
             Assert.Empty(Directory.GetFiles(share));
             Assert.True(File.Exists(Path.Combine(share, "Failover", "X_Doe_Jane_1980-01-02_1.pdf")));
+        }
+
+        [Fact]
+        public void AFailedImportMovesTheMetadataFileAndItsImageToFailoverAndAMissingImageFailsBeforeATransaction()
+        {
+            Write("a.xml", "<Import><ImageFile name='a.pdf' /><Destinations><Destination type='fax' number='5551234' /></Destinations></Import>");
+            Write("a.pdf", "%PDF");
+            Write("b.xml", "<Import><ImageFile name='b.pdf' /></Import>");
+            var profile = new ImportProfile { ProfileID = Guid.NewGuid(), ProfileType = ImportProfileTypes.Default, ShareDirectory = share, MetadataFileFilter = "*.xml" };
+
+            var infos = new ImportProcessor(null).ProcessProfile(profile).ToDictionary(i => i.InfoFileName);
+
+            // a.xml fails without a server at its tracking number; b.xml fails before it, reading the image it names.
+            Assert.Equal("5551234", Assert.Single(infos["a.xml"].DestinationList).Destination);
+            Assert.NotNull(infos["a.xml"].LastException);
+            Assert.IsType<FileNotFoundException>(infos["b.xml"].LastException);
+            Assert.Empty(Directory.GetFiles(share));
+            Assert.Equal(new[] { "a.pdf", "a.xml", "b.xml" }, Directory.GetFiles(Path.Combine(share, "Failover")).Select(Path.GetFileName).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void AFailedTranscriptionImportRunsTheTrxPostProcessorToCloseItsRequest()
+        {
+            Write("job.json", "{ \"TrackingNumber\": 4711, \"UserID\": \"u1\" }");
+            Write("job.pdf", "%PDF");
+            var profile = new ImportProfile { ProfileID = Guid.NewGuid(), ProfileType = ImportProfileTypes.Transcription, ShareDirectory = share, MetadataFileFilter = "*.json" };
+            var log = FileUtility.ResolveKeyedPath(ConfigurationManager.AppSettings["LogTargetPath"]);
+            var logLength = File.Exists(log) ? UtilityTests.ReadShared(log).Length : 0;
+
+            var info = Assert.Single(new ImportProcessor(null).ProcessProfile(profile));
+
+            // Without a server the parse fails at the user's home team, after reading the request's
+            // number; the post-processor then fails too, and its error is logged with its stack.
+            Assert.IsType<ImportFileInfoTrx>(info);
+            Assert.Equal(4711, info.RelatedTrackingNumber);
+            Assert.Contains("ImportPostProcessorTrx.DoPostProcessing", UtilityTests.ReadShared(log).Substring(logLength));
+            Assert.True(File.Exists(Path.Combine(share, "Failover", "job.json")));
         }
 
         [Fact]

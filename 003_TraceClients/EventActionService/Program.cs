@@ -8,7 +8,7 @@ namespace Trace.Clients.Events
 {
     /// <summary>
     /// Console start of the event action service: drains the system events queue every few seconds
-    /// until Ctrl+C or the end of standard input.
+    /// until Ctrl+C.
     /// </summary>
     internal static class Program
     {
@@ -18,7 +18,6 @@ namespace Trace.Clients.Events
         {
             var stop = new CancellationTokenSource();
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Cancel(); };
-            new Thread(() => { while (Console.ReadLine() != null) { } stop.Cancel(); }) { IsBackground = true }.Start();
 
             try
             {

@@ -12,7 +12,7 @@ namespace Trace.Integration.Audio
 {
     /// <summary>
     /// Console start of the audio service: runs the poll loop of every active, configured audio
-    /// interface profile until Ctrl+C or the end of standard input.
+    /// interface profile until Ctrl+C.
     /// </summary>
     internal static class Program
     {
@@ -20,7 +20,6 @@ namespace Trace.Integration.Audio
         {
             var stop = new CancellationTokenSource();
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Cancel(); };
-            new Thread(() => { while (Console.ReadLine() != null) { } stop.Cancel(); }) { IsBackground = true }.Start();
 
             try
             {

@@ -11,8 +11,7 @@ using LandaRen.Core.Utilities;
 namespace Trace.Integration.Export
 {
     /// <summary>
-    /// Console start of the export service: fills and processes the transfer queue until Ctrl+C or
-    /// the end of standard input.
+    /// Console start of the export service: fills and processes the transfer queue until Ctrl+C.
     /// </summary>
     internal static class Program
     {
@@ -20,7 +19,6 @@ namespace Trace.Integration.Export
         {
             var stop = new CancellationTokenSource();
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Cancel(); };
-            new Thread(() => { while (Console.ReadLine() != null) { } stop.Cancel(); }) { IsBackground = true }.Start();
 
             try
             {

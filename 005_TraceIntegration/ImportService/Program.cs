@@ -7,8 +7,7 @@ using LandaRen.Core.Utilities;
 namespace Trace.Integration.Import
 {
     /// <summary>
-    /// Console start of the import service: runs the import poll loop until Ctrl+C or the end of
-    /// standard input.
+    /// Console start of the import service: runs the import poll loop until Ctrl+C.
     /// </summary>
     internal static class Program
     {
@@ -16,7 +15,6 @@ namespace Trace.Integration.Import
         {
             var stop = new CancellationTokenSource();
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Cancel(); };
-            new Thread(() => { while (Console.ReadLine() != null) { } stop.Cancel(); }) { IsBackground = true }.Start();
 
             try
             {

@@ -237,8 +237,8 @@ WHERE CS.TrackNo = @TrackNo", new { TrackNo = trackingNumber }).FirstOrDefault()
         {
             using (var conn = new SqlConnection(ConnectionString))
             {
-                return conn.Query<int?>("SELECT TrackingNumber FROM VCSplitLookup WHERE NewTrackingNumber = @NewTrackingNumber",
-                    new { NewTrackingNumber = childTrackingNumber }).FirstOrDefault();
+                return conn.Query<int?>("SELECT ParentTrackNo FROM VCSplitLookup WHERE TrackNo = @TrackNo",
+                    new { TrackNo = childTrackingNumber }).FirstOrDefault();
             }
         }
 

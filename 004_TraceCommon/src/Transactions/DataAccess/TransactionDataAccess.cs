@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Threading.Tasks;
 using Dapper;
+using Trace.Common.Clients.DataAccess;
 using Trace.Common.Transactions.Models;
 
 namespace Trace.Common.Transactions.DataAccess
@@ -59,14 +60,11 @@ namespace Trace.Common.Transactions.DataAccess
         }
 
         /// <summary>
-        /// Takes the next free tracking number, issued to the given user or application.
+        /// Takes the next free tracking number, issued to the given user or application; -1 when none is given.
         /// </summary>
         public int GetTrackingNumber(string rhaId)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                return conn.Query<int>("Transaction_GetNextTrackingNumber", new { RHA_ID = rhaId }, commandType: CommandType.StoredProcedure).Single();
-            }
+            return ClientDataAccess.GetTrackingNumberBlock(rhaId, 1, ConnectionString).DefaultIfEmpty(-1).First();
         }
 
         public string GetAldavoTransactionType(int trackingNumber)

@@ -71,29 +71,8 @@ namespace LandaRen.Core
 		/// <summary>
 		/// Other names the parts use for members above; each keeps the member's number.
 		/// </summary>
-		Voice = VoiceOnDemand,
-		TraceVoiceOnDemand = VoiceOnDemand,
-		FaxInbound = FaxCertInbound,
-		InboundFax = FaxCertInbound,
-		FaxIn = FaxCertInbound,
-		FaxPhysical = FaxCertArchive,
-		FaxOutbound = FaxCert,
-		OutboundFax = FaxCert,
-		FaxOutComplete = FaxCert,
-		Pix = PixCert,
 		Form = Forms,
-		SelfCertification = VoiCentral,
-		VoiceCentral = VoiCentral,
-		VoiceImported = AudioImport,
-		VoiceDischarge = AudioDischarge,
-		VoiceFaceToFace = AudioFaceToFace,
-		VoiceAutoRecord = TraceVoiceAutoRecord,
-		VoiceAnywhere = TraceVoiceAnywhere,
-		TrackerWeb = Tracker,
 		Import = ImportService,
-		IMPORT = ImportService,
-		Common = CommonLibrary,
-		CoreDll = CoreLibrary,
 		/// <summary>
 		/// Applications and log sources named by the parts with no earlier member; new numbers.
 		/// </summary>

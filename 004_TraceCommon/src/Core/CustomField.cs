@@ -91,7 +91,7 @@ namespace Trace.Common.Core
             }
             catch (Exception e)
             {
-                Log.LogException(ApplicationEnum.Common, "CustomField.GetCustomFields", string.Format("User ID: {0}", userId), e);
+                Log.LogException(ApplicationEnum.CommonLibrary, "CustomField.GetCustomFields", string.Format("User ID: {0}", userId), e);
             }
 
             return customFields;

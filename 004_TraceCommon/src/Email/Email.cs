@@ -406,7 +406,7 @@ namespace Trace.Common.Email
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.CoreDll, "LandaRenCoreEmail.SendAmazonEmail", "Cannot send email to " + toAddress, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CoreLibrary, "LandaRenCoreEmail.SendAmazonEmail", "Cannot send email to " + toAddress, ex, System.Diagnostics.TraceEventType.Error);
             }
         }
 

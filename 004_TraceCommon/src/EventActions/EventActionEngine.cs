@@ -98,7 +98,7 @@ namespace Trace.Common.EventActions
             {
                 // The tracking number is passed to the log so the failure can be tied to a work
                 // item.
-                Log.LogException(ApplicationEnum.CoreDll, 
+                Log.LogException(ApplicationEnum.CoreLibrary, 
                                  "EventActionEngine.CustomFieldValueChanged",
                                  "Error generating custom field value changed system event queue item.",
                                  trackingNumber,

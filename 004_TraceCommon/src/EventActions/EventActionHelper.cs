@@ -104,7 +104,7 @@ namespace Trace.Common.EventActions
                         return numeric == null ? null : numeric.ToString();
                     // Unrecognised types are logged as a warning and return null.
                     default:
-                        Log.LogDetail(ApplicationEnum.CoreDll,
+                        Log.LogDetail(ApplicationEnum.CoreLibrary,
                                       "EventActionHelper.GetExistingCustomFieldValueAsString",
                                       "Unexpected custom field type of '" + fieldType + "' passed in, unable to find matching custom field.",
                                       null,
@@ -116,7 +116,7 @@ namespace Trace.Common.EventActions
             catch (Exception ex)
             {
                 // The tracking number is passed to the log to identify the affected work item.
-                Log.LogException(ApplicationEnum.CoreDll,
+                Log.LogException(ApplicationEnum.CoreLibrary,
                                  "EventActionHelper.GetExistingCustomFieldValueAsString",
                                  "Unable to lookup previous custom field value. See detail.",
                                  trackingNumber,

@@ -29,7 +29,7 @@ namespace Trace.Common.Reporting
             {
                 // On failure an empty list comes back, which looks the same as having no reports
                 // at all.
-                Log.LogException(ApplicationEnum.TrackerWeb, "Report.GetAllReports", "Error getting reports", ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "Report.GetAllReports", "Error getting reports", ex, System.Diagnostics.TraceEventType.Error);
                 return new List<Report>();
             }
         }
@@ -42,7 +42,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "Report.GetAllReportsByUserId", "Error getting reports for UserID " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "Report.GetAllReportsByUserId", "Error getting reports for UserID " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new List<Report>();
             }
         }
@@ -58,7 +58,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "Report.GetReportById", string.Format("Error getting reports ReportID {0}", reportId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "Report.GetReportById", string.Format("Error getting reports ReportID {0}", reportId), ex, System.Diagnostics.TraceEventType.Error);
                 return null;
             }
         }
@@ -75,7 +75,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "Report.SaveReport", string.Format("Error saving ReportID {0}", reportToSave.TrackerCustomReportId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "Report.SaveReport", string.Format("Error saving ReportID {0}", reportToSave.TrackerCustomReportId), ex, System.Diagnostics.TraceEventType.Error);
                 return 0;
             }
         }
@@ -92,7 +92,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "Report.DeleteReport", string.Format("Error deleting ReportID {0}", reportId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "Report.DeleteReport", string.Format("Error deleting ReportID {0}", reportId), ex, System.Diagnostics.TraceEventType.Error);
             }
         }
     }

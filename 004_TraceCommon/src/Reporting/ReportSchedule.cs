@@ -139,7 +139,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "ReportSchedule.GetAllReportSchedules", "Error getting all report schedules", ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "ReportSchedule.GetAllReportSchedules", "Error getting all report schedules", ex, System.Diagnostics.TraceEventType.Error);
                 return new List<ReportSchedule>();
             }
         }
@@ -152,7 +152,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "ReportSchedule.GetAllReportSchedulesByReportId", string.Format("Error getting all report schedules; ReportID {0}", reportId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "ReportSchedule.GetAllReportSchedulesByReportId", string.Format("Error getting all report schedules; ReportID {0}", reportId), ex, System.Diagnostics.TraceEventType.Error);
                 return new List<ReportSchedule>();
             }
         }
@@ -165,7 +165,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "ReportSchedule.GetActiveReportSchedules", "Error getting all active report schedules", ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "ReportSchedule.GetActiveReportSchedules", "Error getting all active report schedules", ex, System.Diagnostics.TraceEventType.Error);
                 return new List<ReportSchedule>();
             }
         }
@@ -178,7 +178,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "ReportSchedule.GetReportScheduleById", string.Format("Error getting schedule; ReportScheduleId {0}", scheduleId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "ReportSchedule.GetReportScheduleById", string.Format("Error getting schedule; ReportScheduleId {0}", scheduleId), ex, System.Diagnostics.TraceEventType.Error);
                 return null;
             }
         }
@@ -194,7 +194,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "ReportSchedule.SaveReportSchedule", string.Format("Error saving schedule; ReportScheduleId {0}", reportSchedule.ReportScheduleId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "ReportSchedule.SaveReportSchedule", string.Format("Error saving schedule; ReportScheduleId {0}", reportSchedule.ReportScheduleId), ex, System.Diagnostics.TraceEventType.Error);
                 return 0;
             }
         }
@@ -207,7 +207,7 @@ namespace Trace.Common.Reporting
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TrackerWeb, "ReportSchedule.DeleteReportSchedule", string.Format("Error deleting schedule; ReportScheduleId {0}", scheduleId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.Tracker, "ReportSchedule.DeleteReportSchedule", string.Format("Error deleting schedule; ReportScheduleId {0}", scheduleId), ex, System.Diagnostics.TraceEventType.Error);
             }
         }
     }

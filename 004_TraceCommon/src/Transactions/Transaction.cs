@@ -129,42 +129,42 @@ namespace Trace.Common.Transactions
                     // With no sub-type, or an unrecognised one, plain Voice is returned.
                     if (string.IsNullOrEmpty(subTranType))
                     {
-                        return ApplicationEnum.Voice;
+                        return ApplicationEnum.VoiceOnDemand;
                     }
                     switch (subTranType)
                     {
                         case "CL":
-                            return ApplicationEnum.VoiceDischarge;
+                            return ApplicationEnum.AudioDischarge;
                         case "FF":
-                            return ApplicationEnum.VoiceFaceToFace;
+                            return ApplicationEnum.AudioFaceToFace;
                     }
-                    return ApplicationEnum.Voice;
+                    return ApplicationEnum.VoiceOnDemand;
                 case "FC":
-                    return ApplicationEnum.FaxOutbound;
+                    return ApplicationEnum.FaxCert;
                 case "FCA":
-                    return ApplicationEnum.FaxPhysical;
+                    return ApplicationEnum.FaxCertArchive;
                 case "FCI":
-                    return ApplicationEnum.FaxInbound;
+                    return ApplicationEnum.FaxCertInbound;
                 case "MC":
-                    return ApplicationEnum.VoiceAnywhere;
+                    return ApplicationEnum.TraceVoiceAnywhere;
                 case "SK":
                     return ApplicationEnum.PixCert;
                 case "VCT":
                     return ApplicationEnum.Tracker;
                 case "CCM":
-                    // Only the sub-type "IMP" selects VoiceImported. Every other CCM record counts
+                    // Only the sub-type "IMP" selects AudioImport. Every other CCM record counts
                     // as auto-record.
                     if (!string.IsNullOrEmpty(subTranType) && subTranType == "IMP")
                     {
-                        return ApplicationEnum.VoiceImported;
+                        return ApplicationEnum.AudioImport;
                     }
-                    return ApplicationEnum.VoiceAutoRecord;
+                    return ApplicationEnum.TraceVoiceAutoRecord;
                 case "CCD":
                     return ApplicationEnum.VoiceAutoRecordDestroyed;
                 case "FM":
                     return ApplicationEnum.Form;
                 case "SC":
-                    return ApplicationEnum.SelfCertification;
+                    return ApplicationEnum.VoiCentral;
                 case "DOC":
                     return ApplicationEnum.Document;
                 default:
@@ -173,7 +173,7 @@ namespace Trace.Common.Transactions
         }
         /// <summary>
         /// This is the reverse of the string mapping, and it loses information. Several enum values
-        /// share one code, so a round trip can change the value: VoiceImported becomes "CCM" and
+        /// share one code, so a round trip can change the value: AudioImport becomes "CCM" and
         /// comes back without its "IMP" sub-type. Tracker and Unknown have no code and return null.
         /// </summary>
         public static string GetTransactionType(ApplicationEnum application)
@@ -183,27 +183,27 @@ namespace Trace.Common.Transactions
                 case ApplicationEnum.PixCert:
                     return "SK";
 
-                case ApplicationEnum.Voice:
-                case ApplicationEnum.VoiceDischarge:
-                case ApplicationEnum.VoiceFaceToFace:
+                case ApplicationEnum.VoiceOnDemand:
+                case ApplicationEnum.AudioDischarge:
+                case ApplicationEnum.AudioFaceToFace:
                     return "AV";
-                case ApplicationEnum.FaxInbound:
+                case ApplicationEnum.FaxCertInbound:
                     return "FCI";
-                case ApplicationEnum.FaxPhysical:
+                case ApplicationEnum.FaxCertArchive:
                     return "FCA";
-                case ApplicationEnum.FaxOutbound:
+                case ApplicationEnum.FaxCert:
                     return "FC";
                 case ApplicationEnum.AutomatedCall:
                     return "A";
-                case ApplicationEnum.VoiceAnywhere:
+                case ApplicationEnum.TraceVoiceAnywhere:
                     return "MC";
-                case ApplicationEnum.VoiceAutoRecord:
+                case ApplicationEnum.TraceVoiceAutoRecord:
                 case ApplicationEnum.VoiceAutoRecordDestroyed:
-                case ApplicationEnum.VoiceImported:
+                case ApplicationEnum.AudioImport:
                     return "CCM";
                 case ApplicationEnum.Form:
                     return "FM";
-                case ApplicationEnum.SelfCertification:
+                case ApplicationEnum.VoiCentral:
                     return "SC";
                 case ApplicationEnum.Document:
                     return "DOC";
@@ -220,36 +220,36 @@ namespace Trace.Common.Transactions
                     return "Tracker";
                 case ApplicationEnum.PixCert:
                     return "PixCert";
-                case ApplicationEnum.Voice:
+                case ApplicationEnum.VoiceOnDemand:
                     return "Voice/On-Demand";
-                case ApplicationEnum.FaxInbound:
+                case ApplicationEnum.FaxCertInbound:
                     return "Fax Inbound";
-                case ApplicationEnum.FaxPhysical:
+                case ApplicationEnum.FaxCertArchive:
                     return "Fax - Paper";
-                case ApplicationEnum.FaxOutbound:
+                case ApplicationEnum.FaxCert:
                     return "Fax Outbound";
                 case ApplicationEnum.AutomatedCall:
                     return "Automated Call";
-                case ApplicationEnum.VoiceAnywhere:
+                case ApplicationEnum.TraceVoiceAnywhere:
                     return "Voice/Anywhere";
-                case ApplicationEnum.VoiceAutoRecord:
+                case ApplicationEnum.TraceVoiceAutoRecord:
                     return "Voice/Auto-Record";
                 case ApplicationEnum.VoiceAutoRecordDestroyed:
                     // The destroyed state deliberately shows the same label as a live auto-record.
                     return "Voice/Auto-Record";
-                case ApplicationEnum.SelfCertification:
-                    // SelfCertification is displayed as "VoiCentral", matching the case label used
+                case ApplicationEnum.VoiCentral:
+                    // Self-certification (VoiCentral) is displayed as "VoiCentral", matching the case label used
                     // in GetTransactionDetails.
                     return "VoiCentral";
                 case ApplicationEnum.Form:
                     return "Form";
                 case ApplicationEnum.Document:
                     return "Document";
-                case ApplicationEnum.VoiceDischarge:
+                case ApplicationEnum.AudioDischarge:
                     return "Voice/Discharge";
-                case ApplicationEnum.VoiceImported:
+                case ApplicationEnum.AudioImport:
                     return "Voice/Imported";
-                case ApplicationEnum.VoiceFaceToFace:
+                case ApplicationEnum.AudioFaceToFace:
                     return "Voice/Face-to-Face";
                 default:
                     // Any enum value not listed falls back to the generic "Trace" label.
@@ -274,7 +274,7 @@ namespace Trace.Common.Transactions
 
         /// <summary>
         /// This produces a separate app-code family from GetTransactionType. All fax types share
-        /// "FX", Document uses "DX", and VoiceImported maps to "AV" here but to "CCM" in
+        /// "FX", Document uses "DX", and AudioImport maps to "AV" here but to "CCM" in
         /// GetTransactionType. Unmapped values return null.
         /// </summary>
         public static string GetRensavanAppCode(ApplicationEnum application)
@@ -284,27 +284,27 @@ namespace Trace.Common.Transactions
                 case ApplicationEnum.PixCert:
                     return "SK";
 
-                case ApplicationEnum.Voice:
-                case ApplicationEnum.VoiceDischarge:
-                case ApplicationEnum.VoiceImported:
-                case ApplicationEnum.VoiceFaceToFace:
+                case ApplicationEnum.VoiceOnDemand:
+                case ApplicationEnum.AudioDischarge:
+                case ApplicationEnum.AudioImport:
+                case ApplicationEnum.AudioFaceToFace:
                     return "AV";
 
-                case ApplicationEnum.FaxInbound:
-                case ApplicationEnum.FaxPhysical:
-                case ApplicationEnum.FaxOutbound:
+                case ApplicationEnum.FaxCertInbound:
+                case ApplicationEnum.FaxCertArchive:
+                case ApplicationEnum.FaxCert:
                     return "FX";
                 case ApplicationEnum.AutomatedCall:
                     return "A";
-                case ApplicationEnum.VoiceAnywhere:
+                case ApplicationEnum.TraceVoiceAnywhere:
                     return "MC";
-                case ApplicationEnum.VoiceAutoRecord:
+                case ApplicationEnum.TraceVoiceAutoRecord:
                 case ApplicationEnum.VoiceAutoRecordDestroyed:
                     return "CC";
 
                 case ApplicationEnum.Form:
                     return "FM";
-                case ApplicationEnum.SelfCertification:
+                case ApplicationEnum.VoiCentral:
                     return "SC";
                 case ApplicationEnum.Document:
                     return "DX";
@@ -597,8 +597,8 @@ namespace Trace.Common.Transactions
             switch (app)
             {
                 //Automated Record
-                case ApplicationEnum.VoiceAutoRecord:
-                case ApplicationEnum.VoiceImported:
+                case ApplicationEnum.TraceVoiceAutoRecord:
+                case ApplicationEnum.AudioImport:
                     VoiceAutoRecordDetails autoRecord = GetVoiceAutoRecordDetails(trackingNumber);
                     if (!autoRecord.IsEmpty)
                     {
@@ -664,9 +664,9 @@ namespace Trace.Common.Transactions
                     break;
 
                 //Voice On-Demand
-                case ApplicationEnum.Voice:
-                case ApplicationEnum.VoiceDischarge:
-                case ApplicationEnum.VoiceFaceToFace:
+                case ApplicationEnum.VoiceOnDemand:
+                case ApplicationEnum.AudioDischarge:
+                case ApplicationEnum.AudioFaceToFace:
                     VoiceOnDemandDetails voAutoWork = GetVoiceOnDemandDetails(userId, trackingNumber);
                     if (!voAutoWork.IsEmpty)
                     {
@@ -715,19 +715,19 @@ namespace Trace.Common.Transactions
                     break;
 
                 //Fax (inbound, outbound or paper)
-                case ApplicationEnum.FaxInbound:
-                case ApplicationEnum.FaxPhysical:
-                case ApplicationEnum.FaxOutbound:
+                case ApplicationEnum.FaxCertInbound:
+                case ApplicationEnum.FaxCertArchive:
+                case ApplicationEnum.FaxCert:
                     // This calls the overload that takes a user id, and it never returns null. An
                     // empty result is signalled only through IsEmpty.
                     FaxCertDetails faxCertWork = GetFaxCertDetails(trackingNumber, userId);
                     if (!faxCertWork.IsEmpty)
                     {
-                        if (faxCertWork.ApplicationType == ApplicationEnum.FaxInbound)
+                        if (faxCertWork.ApplicationType == ApplicationEnum.FaxCertInbound)
                         {
-                            // Inside the FaxInbound branch the FaxPhysical test is always true, so
+                            // Inside the FaxCertInbound branch the FaxCertArchive test is always true, so
                             // only the status test decides whether "Received From" is shown.
-                            if (faxCertWork.ApplicationType != ApplicationEnum.FaxPhysical && faxCertWork.TranslatedStatus != "Unsuccessful")
+                            if (faxCertWork.ApplicationType != ApplicationEnum.FaxCertArchive && faxCertWork.TranslatedStatus != "Unsuccessful")
                             {
                                 retVal.Add(new NameValueItem
                                 {
@@ -752,8 +752,8 @@ namespace Trace.Common.Transactions
                             Value = faxCertWork.TransactionDate?.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) ?? string.Empty
                         });
                         // "Date Sent" is shown only for outbound faxes that did not fail.
-                        if (faxCertWork.ApplicationType != ApplicationEnum.FaxInbound
-                            && faxCertWork.ApplicationType != ApplicationEnum.FaxPhysical
+                        if (faxCertWork.ApplicationType != ApplicationEnum.FaxCertInbound
+                            && faxCertWork.ApplicationType != ApplicationEnum.FaxCertArchive
                             && faxCertWork.TranslatedStatus != "Unsuccessful")
                         {
                             retVal.Add(new NameValueItem
@@ -769,9 +769,9 @@ namespace Trace.Common.Transactions
                         });
                         // "Destination" and "Department" are skipped for inbound faxes. Paper
                         // faxes get "Department" but no "Destination".
-                        if (faxCertWork.ApplicationType != ApplicationEnum.FaxInbound)
+                        if (faxCertWork.ApplicationType != ApplicationEnum.FaxCertInbound)
                         {
-                            if (faxCertWork.ApplicationType != ApplicationEnum.FaxPhysical && faxCertWork.TranslatedStatus != "Unsuccessful")
+                            if (faxCertWork.ApplicationType != ApplicationEnum.FaxCertArchive && faxCertWork.TranslatedStatus != "Unsuccessful")
                             {
                                 retVal.Add(new NameValueItem
                                 {
@@ -786,7 +786,7 @@ namespace Trace.Common.Transactions
                             });
                         }
                         // "Status" is left out for paper faxes and for failed faxes.
-                        if (faxCertWork.ApplicationType != ApplicationEnum.FaxPhysical && faxCertWork.TranslatedStatus != "Unsuccessful")
+                        if (faxCertWork.ApplicationType != ApplicationEnum.FaxCertArchive && faxCertWork.TranslatedStatus != "Unsuccessful")
                         {
                             retVal.Add(new NameValueItem
                             {
@@ -798,7 +798,7 @@ namespace Trace.Common.Transactions
                     break;
 
                 //Voice Anywhere
-                case ApplicationEnum.VoiceAnywhere:
+                case ApplicationEnum.TraceVoiceAnywhere:
                     VoiceAnywhereDetails anywhereWork = GetVoiceAnywhereDetails(userId, trackingNumber);
                     if (!anywhereWork.IsEmpty)
                     {
@@ -831,7 +831,7 @@ namespace Trace.Common.Transactions
                     break;
 
                 //VoiCentral
-                case ApplicationEnum.SelfCertification:
+                case ApplicationEnum.VoiCentral:
                     SelfCertDetails selfCertWork = GetSelfCertDetails(trackingNumber);
                     if (!selfCertWork.IsEmpty)
                     {
@@ -1084,7 +1084,7 @@ namespace Trace.Common.Transactions
             TransactionDataAccess TDA = new TransactionDataAccess(CurrentServer.AldavoDb);
             string tranType = TDA.GetAldavoTransactionType(trackingNumber);
             // The sub-type is not read here, so AV and CCM records resolve to their base type
-            // (Voice and VoiceAutoRecord).
+            // (VoiceOnDemand and TraceVoiceAutoRecord).
             return GetTransactionType(tranType);
         }
 
@@ -1144,13 +1144,13 @@ namespace Trace.Common.Transactions
             switch (row["TranType"].ToString())
             {
                 case "FC":
-                    myTransaction.ApplicationType = ApplicationEnum.FaxOutbound;
+                    myTransaction.ApplicationType = ApplicationEnum.FaxCert;
                     break;
                 case "FCA":
-                    myTransaction.ApplicationType = ApplicationEnum.FaxPhysical;
+                    myTransaction.ApplicationType = ApplicationEnum.FaxCertArchive;
                     break;
                 case "FCI":
-                    myTransaction.ApplicationType = ApplicationEnum.FaxInbound;
+                    myTransaction.ApplicationType = ApplicationEnum.FaxCertInbound;
                     break;
             }
             myTransaction.DateSent = GetNullableDate(row["DateSent"]);

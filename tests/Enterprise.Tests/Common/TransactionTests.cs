@@ -9,13 +9,13 @@ namespace Enterprise.Tests.Common
         [Fact]
         public void TransactionTypeCodesMapBothWays()
         {
-            Assert.Equal("FC", Transaction.GetTransactionType(ApplicationEnum.OutboundFax));
-            Assert.Equal(ApplicationEnum.FaxOutbound, Transaction.GetTransactionType("FC"));
-            Assert.Equal(ApplicationEnum.InboundFax, Transaction.GetTransactionType("FCI"));
-            Assert.Equal(ApplicationEnum.VoiceDischarge, Transaction.GetTransactionType("AV", "CL"));
-            Assert.Equal(ApplicationEnum.Voice, Transaction.GetTransactionType("AV", "XX"));
-            Assert.Equal(ApplicationEnum.VoiceImported, Transaction.GetTransactionType("CCM", "IMP"));
-            Assert.Equal("CCM", Transaction.GetTransactionType(ApplicationEnum.VoiceImported));
+            Assert.Equal("FC", Transaction.GetTransactionType(ApplicationEnum.FaxCert));
+            Assert.Equal(ApplicationEnum.FaxCert, Transaction.GetTransactionType("FC"));
+            Assert.Equal(ApplicationEnum.FaxCertInbound, Transaction.GetTransactionType("FCI"));
+            Assert.Equal(ApplicationEnum.AudioDischarge, Transaction.GetTransactionType("AV", "CL"));
+            Assert.Equal(ApplicationEnum.VoiceOnDemand, Transaction.GetTransactionType("AV", "XX"));
+            Assert.Equal(ApplicationEnum.AudioImport, Transaction.GetTransactionType("CCM", "IMP"));
+            Assert.Equal("CCM", Transaction.GetTransactionType(ApplicationEnum.AudioImport));
             Assert.Equal(ApplicationEnum.Unknown, Transaction.GetTransactionType(""));
             Assert.Null(Transaction.GetTransactionType(ApplicationEnum.Tracker));
         }

@@ -35,6 +35,16 @@ namespace Enterprise.Tests.Core
         }
 
         [Fact]
+        public void LogNamesAnApplicationByItsOwnName()
+        {
+            var marker = "named " + Guid.NewGuid();
+
+            Log.LogDetail(ApplicationEnum.PixCert, "UtilityTests.Log", marker);
+
+            Assert.Contains("|PixCert|" + marker, ReadShared(FileUtility.ResolveKeyedPath(ConfigurationManager.AppSettings["LogTargetPath"])));
+        }
+
+        [Fact]
         public void PathsAreValidWhenRooted()
         {
             Assert.True(@"C:\data\cache".IsValidPath());

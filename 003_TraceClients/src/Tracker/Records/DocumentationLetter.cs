@@ -366,18 +366,18 @@ namespace Trace.Clients.Tracker.Records
 
             switch (transactionType)
             {
-                case ApplicationEnum.Pix:
+                case ApplicationEnum.PixCert:
                     doc.Append(AddPixCertDetails(trackingNumber, userID));
                     break;
-                case ApplicationEnum.TraceVoiceOnDemand:
+                case ApplicationEnum.VoiceOnDemand:
                 // Both on-demand voice types share the same detail lookup and layout.
                 case ApplicationEnum.VoiceBroadcastOnDemand:
                     doc.Append(AddTraceVoiceOnDemandDetails(trackingNumber, userID));
                     break;
-                case ApplicationEnum.FaxIn:
+                case ApplicationEnum.FaxCertInbound:
                     doc.Append(AddFaxInDetails(trackingNumber, userID));
                     break;
-                case ApplicationEnum.FaxOutComplete:
+                case ApplicationEnum.FaxCert:
                 case ApplicationEnum.FaxOutIncomplete:
                     doc.Append(AddFaxOutDetails(trackingNumber, userID));
                     break;
@@ -391,7 +391,7 @@ namespace Trace.Clients.Tracker.Records
                 case ApplicationEnum.HomeCareVoice:
                     doc.Append(AddTraceVoiceAutoRecordDetails(trackingNumber));
                     break;
-                case ApplicationEnum.VoiceCentral:
+                case ApplicationEnum.VoiCentral:
                     doc.Append(AddVoiceCentralDetails(trackingNumber));
                     break;
                 case ApplicationEnum.Document:

@@ -64,7 +64,7 @@ namespace Trace.Common.Clients.DataAccess
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return null;
             }
         }
@@ -191,7 +191,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetUserIDFromEmail", "Email: " + emailAddress, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetUserIDFromEmail", "Email: " + emailAddress, ex, System.Diagnostics.TraceEventType.Error);
                 return string.Empty;
             }
         }
@@ -220,7 +220,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetHospitalIdForUser", "UserId: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetHospitalIdForUser", "UserId: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return string.Empty;
             }
         }
@@ -277,7 +277,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetSKSettingValue", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetSKSettingValue", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return string.Empty;
             }
         }
@@ -314,7 +314,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetHDTDataForUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetHDTDataForUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return null;
             }
         }
@@ -363,7 +363,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetSystemFlag", "User ID: " + userId + "; Flag Name: " + flagName, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetSystemFlag", "User ID: " + userId + "; Flag Name: " + flagName, ex, System.Diagnostics.TraceEventType.Error);
                 return string.Empty;
             }
         }
@@ -400,7 +400,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetPayerList", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetPayerList", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new List<string>();
             }
         }
@@ -437,7 +437,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetBlacklistNumbers", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetBlacklistNumbers", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new List<string>();
             }
         }
@@ -478,7 +478,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetTrackingNumberBlock", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetTrackingNumberBlock", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new List<int>();
             }
         }
@@ -510,7 +510,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetUpdaterProductVersion", string.Format("Application Code: {0}; Server ID: {1}", applicationCode, serverId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetUpdaterProductVersion", string.Format("Application Code: {0}; Server ID: {1}", applicationCode, serverId), ex, System.Diagnostics.TraceEventType.Error);
                 return string.Empty;
             }
         }
@@ -562,7 +562,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetUpdaterProductVersionDirectory", string.Format("Application Code: {0}; Server ID: {1}", applicationCode, serverId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetUpdaterProductVersionDirectory", string.Format("Application Code: {0}; Server ID: {1}", applicationCode, serverId), ex, System.Diagnostics.TraceEventType.Error);
                 return string.Empty;
             }
         }
@@ -598,7 +598,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetFaxFavoritesForUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetFaxFavoritesForUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new List<FaxFavorite>();
             }
         }
@@ -626,7 +626,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetFaxFavoritesForTeam", "Team ID: " + teamId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetFaxFavoritesForTeam", "Team ID: " + teamId, ex, System.Diagnostics.TraceEventType.Error);
                 return new List<FaxFavorite>();
             }
         }
@@ -659,7 +659,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetStandardEmailFavorites", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetStandardEmailFavorites", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new List<StandardEmailFavorite>();
             }
         }
@@ -695,7 +695,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetFaxRecipients", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetFaxRecipients", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new ClientDataSet.FaxRecipientsDataTable();
             }
         }
@@ -793,7 +793,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetCustomFields", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetCustomFields", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new ClientDataSet.CustomFieldsDataTable();
             }
         }
@@ -826,7 +826,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetStandardFields", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetStandardFields", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return new ClientDataSet.StandardFieldsDataTable();
             }
         }
@@ -882,7 +882,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetPatientPhoto", string.Format("Visit ID: {0}; HL7 Visit ID: {1}", visitId, hl7VisitId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetPatientPhoto", string.Format("Visit ID: {0}; HL7 Visit ID: {1}", visitId, hl7VisitId), ex, System.Diagnostics.TraceEventType.Error);
                 return new byte[0];
             }
         }
@@ -928,7 +928,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetSelectionFieldValues", string.Format("User ID: {0}; Field ID: {1}", userId, fieldId), ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetSelectionFieldValues", string.Format("User ID: {0}; Field ID: {1}", userId, fieldId), ex, System.Diagnostics.TraceEventType.Error);
                 return new List<string>();
             }
         }
@@ -956,7 +956,7 @@ WHERE Flag = @FlagName
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "ClientDataAccess.GetHomeTeamForUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "ClientDataAccess.GetHomeTeamForUser", "User ID: " + userId, ex, System.Diagnostics.TraceEventType.Error);
                 return string.Empty;
             }
         }

@@ -81,7 +81,7 @@ namespace Trace.Common.Printers.DataAccess
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "PrintDataAccess.InsertAutoPrint", "SQL Error", ex, TraceEventType.Error);
+                Log.LogException(ApplicationEnum.CommonLibrary, "PrintDataAccess.InsertAutoPrint", "SQL Error", ex, TraceEventType.Error);
             }
         }
     }

@@ -318,7 +318,7 @@ namespace Trace.Integration.Export.Client
         /// <param name="application"></param>
         public bool IsTransactionEligibleForManualExport(ApplicationEnum application)
         {
-            if ((application != ApplicationEnum.InboundFax && application != ApplicationEnum.OutboundFax
+            if ((application != ApplicationEnum.FaxCertInbound && application != ApplicationEnum.FaxCert
                 && application != ApplicationEnum.WorkView && application != ApplicationEnum.ReportEditor  && application != ApplicationEnum.NuanceEditor
                 && application != ApplicationEnum.Email && application != ApplicationEnum.MedQuist && application != ApplicationEnum.PAsstReporting
                 && application != ApplicationEnum.SecureMessaging))
@@ -381,7 +381,7 @@ namespace Trace.Integration.Export.Client
             if ((transferSettings.IncludeTransactionTypes & (int) IncludeTransactionTypesBitMask.InboundFax) ==
                 (int) IncludeTransactionTypesBitMask.InboundFax)
             {
-                if (application == ApplicationEnum.InboundFax)
+                if (application == ApplicationEnum.FaxCertInbound)
                 {
                     isEligible = true;
                 }
@@ -390,7 +390,7 @@ namespace Trace.Integration.Export.Client
             if ((transferSettings.IncludeTransactionTypes & (int) IncludeTransactionTypesBitMask.OutboundFax) ==
                 (int) IncludeTransactionTypesBitMask.OutboundFax)
             {
-                if (application == ApplicationEnum.OutboundFax)
+                if (application == ApplicationEnum.FaxCert)
                 {
                     isEligible = true;
                 }

@@ -434,7 +434,7 @@ namespace Trace.Integration.Export.ExportTools
         {
             bool isOutboundFax = false;
             var objTransaction = new Transaction(BasicSettings.CurrentServer);
-            const LandaRen.Core.ApplicationEnum OUTBOUND_FAX = LandaRen.Core.ApplicationEnum.OutboundFax;
+            const LandaRen.Core.ApplicationEnum OUTBOUND_FAX = LandaRen.Core.ApplicationEnum.FaxCert;
 
             if (objTransaction.GetTransactionType(int.Parse(trackingNumber)) == OUTBOUND_FAX)
             {

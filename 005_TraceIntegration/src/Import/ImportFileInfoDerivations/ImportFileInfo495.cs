@@ -74,14 +74,14 @@ namespace Trace.Integration.Import.ImportFileInfoDerivations
                     }
                     else
                     {
-                        Log.LogDetail(ApplicationEnum.IMPORT, "ImportFileInfo495.DoParse", $"Importing {ImageFileName}; No user found with email address {sendingUserEmailAddress}; The fax forwarding of this import will fail.", null,
+                        Log.LogDetail(ApplicationEnum.ImportService, "ImportFileInfo495.DoParse", $"Importing {ImageFileName}; No user found with email address {sendingUserEmailAddress}; The fax forwarding of this import will fail.", null,
                             TraceEventType.Error);
                     }
                 }
             }
             else
             {
-                Log.LogDetail(ApplicationEnum.IMPORT, "ImportFileInfo495.DoParse", $"Importing {ImageFileName}; No email address given. The fax forwarding of this import will fail.", null,
+                Log.LogDetail(ApplicationEnum.ImportService, "ImportFileInfo495.DoParse", $"Importing {ImageFileName}; No email address given. The fax forwarding of this import will fail.", null,
                     TraceEventType.Error);
             }
 

@@ -31,7 +31,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "Note.GetNotesByTypeAndSource", "Error getting notes", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "Note.GetNotesByTypeAndSource", "Error getting notes", ex);
                 // A database failure and a type/source pair with no notes both come back as an
                 // empty list, so callers cannot tell them apart.
                 return new List<Note>();
@@ -46,7 +46,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "Note.GetAssignedNotes", $"Error getting assigned notes; UserID {userId}", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "Note.GetAssignedNotes", $"Error getting assigned notes; UserID {userId}", ex);
                 return new List<Note>();
             }
         }
@@ -59,7 +59,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "Note.GetNote", $"Error getting specific note; NoteID {noteId}", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "Note.GetNote", $"Error getting specific note; NoteID {noteId}", ex);
                 // Null is returned both when the lookup fails and when no note has this ID.
                 return null;
             }
@@ -89,7 +89,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "Note.SaveNote", "Error saving", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "Note.SaveNote", "Error saving", ex);
             }
         }
 
@@ -101,7 +101,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "Note.DeleteNote", $"Error deleting note; NoteID {noteId}", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "Note.DeleteNote", $"Error deleting note; NoteID {noteId}", ex);
             }
         }
     }

@@ -35,7 +35,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "NoteAssignment.AssignNoteToTeam", $"Error assigning note to team; NoteID {noteId}; Team {teamId}", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "NoteAssignment.AssignNoteToTeam", $"Error assigning note to team; NoteID {noteId}; Team {teamId}", ex);
                 return 0;
             }
         }
@@ -52,7 +52,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "NoteAssignment.AssignNoteToUser", $"Error assigning note to user; NoteID {noteId}; UserID {userId}", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "NoteAssignment.AssignNoteToUser", $"Error assigning note to user; NoteID {noteId}; UserID {userId}", ex);
                 return 0;
             }
         }
@@ -69,7 +69,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "NoteAssignment.DeleteAssignment", $"Error deleting assignment; AssignmentID {assignmentId}", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "NoteAssignment.DeleteAssignment", $"Error deleting assignment; AssignmentID {assignmentId}", ex);
             }
         }
 
@@ -81,7 +81,7 @@ namespace Trace.Common.Transactions.Faxes.Notes
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "NoteAssignment.GetAssignmentsForNote", $"Error getting assignments note; NoteID {noteId}", ex);
+                Log.LogException(ApplicationEnum.CommonLibrary, "NoteAssignment.GetAssignmentsForNote", $"Error getting assignments note; NoteID {noteId}", ex);
                 // An empty list covers both a failed query and a note with no assignments.
                 return new List<NoteAssignment>();
             }

@@ -18,10 +18,6 @@ namespace Trace.Common.Transactions.Transcriptions
         /// </summary>
         AutomatedTranscritionNew = 12,
         AutomatedTranscriptionSubmitted = 13,
-        AutomatedTranscriptionRetrieved = 14,
-
-        // Other names of the import results, as the transcription import writes them.
-        CompletedAccepted = SuccessfulImport,
-        CompletedError = FailedToImport
+        AutomatedTranscriptionRetrieved = 14
     }
 }

@@ -15,9 +15,9 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
         {
             // point the transcription request to this transaction
             DocumentTransactionDataAccess da = new DocumentTransactionDataAccess(this.CurrentServer.AldavoDb);
-            // Any exception recorded on the file marks the request CompletedError; otherwise it is
-            // CompletedAccepted.
-            TranscriptionStatus status = this.FileInfo.LastException == null ? TranscriptionStatus.CompletedAccepted : TranscriptionStatus.CompletedError;
+            // Any exception recorded on the file marks the request FailedToImport; otherwise it is
+            // SuccessfulImport.
+            TranscriptionStatus status = this.FileInfo.LastException == null ? TranscriptionStatus.SuccessfulImport : TranscriptionStatus.FailedToImport;
             da.CloseTranscriptionRequest(this.FileInfo.RelatedTrackingNumber, this.TrackingNumber, status, DateTime.Now);
         }
     }

@@ -15,22 +15,10 @@ namespace Trace.Common.CustomFields
         Connector = 7,
 
         // Other names of the types above, as the export's callers write them.
-        TEXT = Text,
-        YEAR = Date,
-        BINARY = Boolean,
-        SelectList = Dropdown,
-        PICKLIST = Dropdown,
         NUMBER = Number,
-        DATETIME = DateTime,
-        NUMBERS = LargeList,
 
-        // Names the Tracker search (Trace.Clients) uses. SSN has its own number because the
-        // Tracker format switch lists it beside Dropdown; the others name the types above.
-        SSN = 8,
-        Bool = Boolean,
-        Select = Dropdown,
-        PatientRoom = LargeList,
-        DateOnly = DateTime,
-        EventDate = DateTime
+        // The Tracker search (Trace.Clients) uses SSN. It has its own number because the
+        // Tracker format switch lists it beside Dropdown.
+        SSN = 8
     }
 }

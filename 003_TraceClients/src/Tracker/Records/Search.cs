@@ -192,7 +192,7 @@ namespace Trace.Clients.Tracker.Records
                 case "S":
                     return FieldTypeEnum.SSN;
                 case "B":
-                    return FieldTypeEnum.Bool;
+                    return FieldTypeEnum.Boolean;
                 case "N":
                     return FieldTypeEnum.Number;
                 case "D":
@@ -214,9 +214,9 @@ namespace Trace.Clients.Tracker.Records
                 case FieldTypeEnum.Text:
                     return "T";
                 case FieldTypeEnum.Date:
-                case FieldTypeEnum.DateOnly:
+                case FieldTypeEnum.DateTime:
                     return "D";
-                case FieldTypeEnum.Bool:
+                case FieldTypeEnum.Boolean:
                     return "B";
                 case FieldTypeEnum.SSN:
                     return "S";

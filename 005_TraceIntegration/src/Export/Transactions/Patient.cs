@@ -160,16 +160,16 @@ namespace Trace.Integration.Export.Transactions
         {
             switch (fieldEntry.FieldType)
             {
-                case FieldTypeEnum.BINARY:
+                case FieldTypeEnum.Boolean:
                     return fieldEntry.SavedBoolValue.ToString();
-                case FieldTypeEnum.DATETIME:
-                case FieldTypeEnum.YEAR:
+                case FieldTypeEnum.DateTime:
+                case FieldTypeEnum.Date:
                     return fieldEntry.SavedDateValue.ToString();
                 case FieldTypeEnum.NUMBER:
                     return fieldEntry.SavedNumberValue.ToString();
-                case FieldTypeEnum.NUMBERS:
-                case FieldTypeEnum.PICKLIST:
-                case FieldTypeEnum.TEXT:
+                case FieldTypeEnum.LargeList:
+                case FieldTypeEnum.Dropdown:
+                case FieldTypeEnum.Text:
                     return fieldEntry.SavedTextValue;
                 default:
                     return string.Empty;

@@ -914,12 +914,12 @@ ORDER BY {orderByClause}";
                 case FieldTypeEnum.Text:
                     return GetCustomFieldTextFilter(filter, searchParameterHelper);
                 case FieldTypeEnum.Date:
-                case FieldTypeEnum.EventDate:
+                case FieldTypeEnum.DateTime:
                     return GetCustomFieldDateFilter(filter, searchParameterHelper);
                 case FieldTypeEnum.Boolean:
                     return GetCustomFieldBooleanFilter(filter, searchParameterHelper);
-                case FieldTypeEnum.Select:
-                case FieldTypeEnum.PatientRoom:
+                case FieldTypeEnum.Dropdown:
+                case FieldTypeEnum.LargeList:
                     return GetCustomFieldDropdownFilter(filter, searchParameterHelper);
                 case FieldTypeEnum.Number:
                     return GetCustomFieldNumberFilter(filter, searchParameterHelper);

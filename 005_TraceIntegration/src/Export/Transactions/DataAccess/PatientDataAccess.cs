@@ -58,15 +58,15 @@ FROM Aldavo as V
 
 WHERE V.TrackNo = @TrackingNumber and P.PatientNo = @PatientNumber";
             // The query that joins a document-type field is used only when both arguments are
-            // supplied and the field type is SelectList or Text. Any other field type falls back
+            // supplied and the field type is Dropdown or Text. Any other field type falls back
             // to the base query, so DocType stays null.
-            if (docTypeId.HasValue && docTypeFieldType.HasValue && (docTypeFieldType == FieldTypeEnum.SelectList || docTypeFieldType == FieldTypeEnum.Text))
+            if (docTypeId.HasValue && docTypeFieldType.HasValue && (docTypeFieldType == FieldTypeEnum.Dropdown || docTypeFieldType == FieldTypeEnum.Text))
             {
                 // The table name and value column are spliced into the SQL text. They can only be
                 // one of the two fixed pairs chosen here, either Custom.SelectValue with
                 // SelectValue or Custom.TextValue with TextValue.
-                var docTypeFieldTable = docTypeFieldType == FieldTypeEnum.SelectList ? "Custom.SelectValue" : "Custom.TextValue";
-                var docTypeValue = docTypeFieldType == FieldTypeEnum.SelectList ? "SelectValue" : "TextValue";
+                var docTypeFieldTable = docTypeFieldType == FieldTypeEnum.Dropdown ? "Custom.SelectValue" : "Custom.TextValue";
+                var docTypeValue = docTypeFieldType == FieldTypeEnum.Dropdown ? "SelectValue" : "TextValue";
                 sql = @"
 SELECT
     Top 1

@@ -26,7 +26,6 @@ namespace Trace.Common.Clients
     public enum StandardFieldIDTypes
     {
         InvalidFieldID = 0,
-        None = InvalidFieldID,
         PatientLastName,
         PatientFirstName,
         AccountNumber,

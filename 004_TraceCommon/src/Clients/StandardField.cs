@@ -41,7 +41,7 @@ namespace Trace.Common.Clients
 
             return new StandardField
             {
-                FieldID = row.IsStandardFieldIDNull() ? StandardFieldIDTypes.None : (StandardFieldIDTypes)row.StandardFieldID,
+                FieldID = row.IsStandardFieldIDNull() ? StandardFieldIDTypes.InvalidFieldID : (StandardFieldIDTypes)row.StandardFieldID,
                 FieldDescription = row.IsDescriptionNull() ? string.Empty : row.Description,
                 IsRequired = !row.IsIsRequiredNull() && row.IsRequired
             };

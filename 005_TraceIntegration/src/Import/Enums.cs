@@ -27,7 +27,6 @@ namespace Trace.Integration.Import
     {
         User,
         SecurityGroup,
-        TraceUser = User,
         TraceTeam = SecurityGroup
     }
 

@@ -59,7 +59,7 @@ namespace Enterprise.Tests.Integration
             Assert.Equal(1234, info.RelatedTrackingNumber);
             Assert.Equal(("General", "S1", "u1", "t1"), (info.SiteName, info.SiteID, info.AssignmentUserID, info.AssignmentTeamID));
 
-            Assert.Equal(new[] { (ImportNotificationRecipientTypes.TraceUser, "u2"), (ImportNotificationRecipientTypes.TraceTeam, "g1") },
+            Assert.Equal(new[] { (ImportNotificationRecipientTypes.User, "u2"), (ImportNotificationRecipientTypes.TraceTeam, "g1") },
                 info.NotificationList.Select(n => (n.NotificationRecipientType, n.NotificationRecipientID)));
 
             Assert.Equal(new[] { (ImportDestinationTypes.Email, "ward@example.org"), (ImportDestinationTypes.Fax, "5551234") },

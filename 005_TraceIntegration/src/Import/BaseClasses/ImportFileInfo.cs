@@ -334,7 +334,7 @@ namespace Trace.Integration.Import.BaseClasses
         {
           var dest = new ImportNotificationRecipient()
           {
-            NotificationRecipientType = itm.Attribute(ATTRIBUTE_TYPE)?.Value == "user" ? ImportNotificationRecipientTypes.TraceUser : ImportNotificationRecipientTypes.TraceTeam,
+            NotificationRecipientType = itm.Attribute(ATTRIBUTE_TYPE)?.Value == "user" ? ImportNotificationRecipientTypes.User : ImportNotificationRecipientTypes.TraceTeam,
             NotificationRecipientID = itm.Attribute(ATTRIBUTE_ID)?.Value
           };
 

@@ -61,7 +61,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Information")),
                 new XElement("Notes", "User logged into Tracker"));
-            InsertAuditEvent(AuditChangeType.Login, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TrackerLogin, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -73,7 +73,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("Address", addressEntry)),
                 new XElement("Notes", "Address book was modified: " + action));
-            InsertAuditEvent(AuditChangeType.AB_AddressModified, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TrackerAddressBook, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -85,7 +85,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Custom Report")),
                 new XElement("Notes", "Deleted Custom Report ID: " + queryId));
-            InsertAuditEvent(AuditChangeType.CustomReport_Delete, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.ReportCustomDelete, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Trace.Clients.Tracker.Auditing
 
             // Filed under the parent tracking number, because this is the parent's side of the
             // move.
-            InsertAuditEvent(AuditChangeType.Doc_DeletePagesParent, true, userId, parentTrackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionDeletedPagesParent, true, userId, parentTrackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Trace.Clients.Tracker.Auditing
                     new XElement("PagesDeletedFromParent", pageChanges),
                     new XElement("Notes", string.Format("Transaction created via pages deleted from parent: {0}", parentTrackingNumber))));
 
-            InsertAuditEvent(AuditChangeType.Doc_DeletePagesChild, true, userId, childTrackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionDeletedPagesChild, true, userId, childTrackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void DeleteScorecard(string userId, int scorecardId, int trackingNumber, string referenceNumber, string enteredByName)
@@ -147,7 +147,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Scorecard Deleted")),
                 new XElement("Notes", string.Format("User {0} deleted scorecard {1} for transaction with tracking number {2} and reference number {3} created by {4}.", userId, scorecardId, trackingNumber, referenceNumber, enteredByName)));
-            InsertAuditEvent(AuditChangeType.Scorecard_DeleteScorecard, true, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.QualityManagerScorecardDelete, true, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void SaveCustomReport(string userId, string description)
@@ -155,7 +155,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Custom Report")),
                 new XElement("Notes", "Saved Custom Report: " + description));
-            InsertAuditEvent(AuditChangeType.CustomReport_Save, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.ReportCustomSave, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void RunCustomReport(string userId)
@@ -163,7 +163,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Custom Report")),
                 new XElement("Notes", "Run Custom Report"));
-            InsertAuditEvent(AuditChangeType.CustomReport_Run, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.ReportCustomQuery, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -184,7 +184,7 @@ namespace Trace.Clients.Tracker.Auditing
                     new XElement("UserToken", token),
                     new XElement("UtcTime", time)),
                 new XElement("Notes", "Outside application viewed/downloaded transaction"));
-            InsertAuditEvent(AuditChangeType.DownloadRequestAuth, false, null, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.ExternalDownloadRequest, false, null, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace Trace.Clients.Tracker.Auditing
                     new XElement("UserToken", token),
                     new XElement("IPAddress", ipAddress)),
                 new XElement("Notes", "Outside application viewed/downloaded transaction"));
-            InsertAuditEvent(AuditChangeType.DownloadRequestAuth, false, null, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.ExternalDownloadRequest, false, null, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Notes", "Transaction was split into another transaction"));
             // Keyed by parentTrackingNumber; the FromParent variant keys by the child number
             // instead.
-            InsertAuditEvent(AuditChangeType.FaxSplitToChild, false, userId, parentTrackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxSplitChild, false, userId, parentTrackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         public void FaxSplitFromParent(string userId, int parentTrackingNumber, int trackingNumber, int patientNumber, int? visitId, int? hl7VisitId, Collection<int> pageRange)
@@ -240,7 +240,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Notes", "Transaction originated from a transaction that was split"));
             // Keyed by the child tracking number, so the split shows up in the new transaction's
             // own history.
-            InsertAuditEvent(AuditChangeType.FaxSplitFromParent, false, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxSplitParent, false, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         #endregion
@@ -261,7 +261,7 @@ namespace Trace.Clients.Tracker.Auditing
                         new XAttribute("userName", userIdAssignedName ?? string.Empty),
                         new XAttribute("groupName", groupIdAssignedName ?? string.Empty))),
                 new XElement("Notes", "Assignment Set"));
-            InsertAuditEvent(AuditChangeType.Assignment_Setx, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AssignmentAdd, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Transaction"),
                     new XElement("Assignment", new XAttribute("userID", userIdAssigned ?? string.Empty), new XAttribute("groupID", groupIdAssigned ?? string.Empty))),
                 new XElement("Notes", "Assignment Removed"));
-            InsertAuditEvent(AuditChangeType.Assignment_Removex, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AssignmentDelete, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction")),
                 new XElement("Notes", "All Assignments Removed"));
-            InsertAuditEvent(AuditChangeType.Assignment_Removex, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AssignmentDelete, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -305,7 +305,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Transaction"),
                     new XElement("Archive", new XAttribute("trackingNumber", trackingNumber))),
                 new XElement("Notes", archiveSource));
-            InsertAuditEvent(AuditChangeType.Transaction_Archive, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionArchive, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Transaction"),
                     new XElement("Reconciled", new XAttribute("trackingNumber", trackingNumber))),
                 new XElement("Notes", archiveSource));
-            InsertAuditEvent(AuditChangeType.BackgroundTask_OrderExceptionReconciled, false, null, trackingNumber, ApplicationEnum.WindowsService, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.OrderExceptionReconciliation, false, null, trackingNumber, ApplicationEnum.WindowsService, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes", new XElement("Change", new XAttribute("group", "Transaction"),
                 new XElement("Unarchive", new XAttribute("trackingNumber", trackingNumber))),
                 new XElement("Notes", "Unarchive Transaction"));
-            InsertAuditEvent(AuditChangeType.Transaction_Unarchive, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionUnarchive, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -358,7 +358,7 @@ namespace Trace.Clients.Tracker.Auditing
                         new XElement("Reconcile", new XAttribute("patientNumber", patientNumber), new XAttribute("visitID", visitId), new XAttribute("hl7VisitID", hl7VisitId))),
                         new XElement("Notes", visitId == -1 ? "Reconciled HL7 unassigned patient" : "Reconciled user-entered patient to HL7"));
             // hl7VisitId is always passed to the column, even when it is -1.
-            InsertAuditEvent(AuditChangeType.Patient_Reconcile, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId != -1 ? (int?)visitId : null, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.PatientReconcile, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId != -1 ? (int?)visitId : null, hl7VisitId, xml.GetXmlNode());
         }
 
         #endregion
@@ -376,7 +376,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Export", new XAttribute("patientNumber", patientNumber ?? -1), new XAttribute("visitID", visitId ?? -1), new XAttribute("hl7VisitID", hl7VisitId ?? -1))),
                 new XElement("Notes", patientNumber.HasValue ? "Export Patient #" + patientNumber : "Whole transaction submitted - no patient data"));
 
-            InsertAuditEvent(AuditChangeType.Export, false, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionExport, false, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         #endregion
@@ -392,7 +392,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), new XElement("Snooze", new XAttribute("setting", isSnoozing), new XAttribute("date", snoozeDate ?? DateTime.MinValue))),
                 new XElement("Notes", !isSnoozing ? "Record snoozing turned off" : "Patient record being snoozed until " + (snoozeDate ?? DateTime.MinValue)));
-            InsertAuditEvent(AuditChangeType.PatientSnooze, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.PatientSetSnooze, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -409,7 +409,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Transaction"), new XElement("Transcription"),
                 new XAttribute("audioTrackingNumber", audioTrackingNumber)),
                 new XElement("Notes", "Transcription saved"));
-            InsertAuditEvent(AuditChangeType.Transcription_Save, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TranscriptionSaved, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -423,7 +423,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.Owner_ModifyDestinationCodes, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminDestinationCodeChange, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -435,7 +435,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.Owner_ModifyCustomFields, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminCustomFieldsChange, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -447,7 +447,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.Owner_ModifyStandardFields, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminStandardFieldsChange, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -471,7 +471,7 @@ namespace Trace.Clients.Tracker.Auditing
         {
             var xml = new XElement("Changes", new XElement("Change", new XAttribute("group", "Information")),
                 new XElement("Notes", "User displayed help"));
-            InsertAuditEvent(AuditChangeType.Owner_DisplayHelp, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TrackerDisplayHelp, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -498,7 +498,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), trackingNumbers),
                 new XElement("Notes", "Transaction was created by combining other transactions"));
-            InsertAuditEvent(AuditChangeType.Transaction_Combine, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionCombine, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -519,7 +519,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), recipients),
                 new XElement("Notes", isLink ? "Link to transaction was sent to recipients" : "Copy of transaction was sent to recipients"));
-            InsertAuditEvent(AuditChangeType.Transaction_Email, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionEmail, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -531,7 +531,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), new XElement("Email", new XCData(emailDetails))),
                 new XElement("Notes", "Emailed item"));
-            InsertAuditEvent(AuditChangeType.Transaction_EmailComplete, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionUnifiedSendEmail, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -543,7 +543,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction")),
                 new XElement("Notes", "Deleted transaction"));
-            InsertAuditEvent(AuditChangeType.Transaction_Delete, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionDelete, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -555,7 +555,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Notification")),
                 new XElement("Notes", "Marked notification as read"));
-            InsertAuditEvent(AuditChangeType.Notification_MarkRead, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.NotificationRead, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -570,7 +570,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction")),
                 new XElement("Notes", "Inbound fax marked complete"));
-            InsertAuditEvent(AuditChangeType.InboundFax_MarkComplete, true, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxMarkComplete, true, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -586,7 +586,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.Remote_RemoteIdChanged, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminRemoteIDChange, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -601,7 +601,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent((isAdding ? AuditChangeType.RA_SecurityGroupAdded : AuditChangeType.RA_SecurityGroupRemoved), false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent((isAdding ? AuditChangeType.AdminSecurityGroupAdd : AuditChangeType.AdminSecurityGroupRemove), false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -613,7 +613,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.Remote_InsuranceProvidersAdded, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminAddInsuranceProviders, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -633,7 +633,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Patient"),
                     new XElement("Patient", new XAttribute("visitID", visitId.HasValue ? visitId.Value.ToString() : string.Empty), new XAttribute("hl7VisitID", hl7VisitId.HasValue ? hl7VisitId.Value.ToString() : string.Empty))),
                     new XElement("Notes", hl7VisitId.HasValue ? "Updating HL7 Patient Information" : "Updating User Entered Patient Information"));
-            InsertAuditEvent(AuditChangeType.Patient_UpdateData, true, userId, null, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.PatientUpdate, true, userId, null, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -645,7 +645,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Patient"),
                     new XElement("Patient", new XAttribute("visitID", visitId.HasValue ? visitId.Value.ToString() : string.Empty), new XAttribute("hl7VisitID", hl7VisitId.HasValue ? hl7VisitId.Value.ToString() : string.Empty))),
                     new XElement("Notes", hl7VisitId.HasValue ? "Updating HL7 Patient Information" : "Updating User Entered Patient Information"));
-            await InsertAuditEventAsync(AuditChangeType.Patient_UpdateData, true, userId, null, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            await InsertAuditEventAsync(AuditChangeType.PatientUpdate, true, userId, null, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         #endregion
@@ -662,7 +662,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Patient"),
                     new XElement("Patient", new XAttribute("number", patientNumber), new XAttribute("VisitID", visitId ?? -1), new XAttribute("hl7VisitID", hl7VisitId ?? -1)),
                     new XElement("Notes", "Updating custom field data in transaction for patient")));
-            InsertAuditEvent(AuditChangeType.Patient_UpdateCustomFields, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.PatientUpdateCustomFields, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -674,7 +674,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Patient"),
                     new XElement("Patient", new XAttribute("number", patientNumber), new XAttribute("VisitID", visitId ?? -1), new XAttribute("hl7VisitID", hl7VisitId ?? -1)),
                     new XElement("Notes", "Updating custom field data in transaction for patient")));
-            await InsertAuditEventAsync(AuditChangeType.Patient_UpdateCustomFields, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            await InsertAuditEventAsync(AuditChangeType.PatientUpdateCustomFields, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         #endregion
@@ -686,7 +686,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes", new XElement("Change", new XAttribute("group", "Patient"),
                         new XElement("Patient", new XAttribute("number", patientNumber), new XAttribute("visitID", visitId ?? -1), new XAttribute("hl7VisitID", hl7VisitId ?? -1))),
                     new XElement("Notes", "Removing patient from transaction"));
-            InsertAuditEvent(AuditChangeType.Patient_Remove, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.PatientRemove, true, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         #endregion
@@ -700,7 +700,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("Fax", new XAttribute("number", faxNumber))),
                 new XElement("Notes", "Fax number removed from blacklist"));
-            InsertAuditEvent(AuditChangeType.Fax_RemoveNumberFromBlacklist, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxBlacklistRemove, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -712,7 +712,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("Fax", new XAttribute("number", faxNumber))),
                 new XElement("Notes", "Fax number added to blacklist"));
-            InsertAuditEvent(AuditChangeType.Fax_AddNumberToBlacklist, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxBlacklistAdd, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -724,7 +724,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("Fax", new XAttribute("number", faxNumber))),
                 new XElement("Notes", "Fax number removed from whitelist"));
-            InsertAuditEvent(AuditChangeType.Fax_RemoveNumberFromWhitelist, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxWhitelistRemove, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -736,7 +736,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("Fax", new XAttribute("number", faxNumber))),
                 new XElement("Notes", "Fax number added to whitelist"));
-            InsertAuditEvent(AuditChangeType.Fax_AddNumberToWhitelist, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxWhitelistAdd, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -751,7 +751,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), new XElement("Fax", new XCData(faxDetail))),
                 new XElement("Notes", "Forwarded fax"));
-            InsertAuditEvent(AuditChangeType.Fax_SendFax, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxForward, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -763,7 +763,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), new XElement("Fax", new XCData(faxDetail))),
                 new XElement("Notes", "Resending fax"));
-            InsertAuditEvent(AuditChangeType.Fax_SendFax, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxForward, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -775,7 +775,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), new XElement("Fax", new XCData(faxDetail))),
                 new XElement("Notes", string.Format("Fax originated from TN# {0}", originalTrackingNumber)));
-            InsertAuditEvent(AuditChangeType.Fax_SentFax, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.FaxForwardChild, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
         #endregion
 
@@ -788,7 +788,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("User", new XAttribute("modified", userIdModified))),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.UserAccount_Change, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminUserAccountInfoUpdate, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void UserAccountView(string userId, string userIdViewed)
@@ -796,7 +796,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("User", new XAttribute("viewed", userIdViewed))),
                 new XElement("Notes", "Viewed user details"));
-            InsertAuditEvent(AuditChangeType.UserAccount_View, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminUserAccountInfoViewed, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void UserSetSignature(string userId, string userIdModified)
@@ -804,7 +804,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "System Change"), new XElement("User", new XAttribute("modified", userIdModified))),
                 new XElement("Notes", "Set user signature"));
-            InsertAuditEvent(AuditChangeType.UserAccount_SetSignature, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AdminUserSignatureAdd, false, userId, null, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -820,7 +820,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Transaction"),
                     new XElement("Patient", new XAttribute("number", patientNumber.HasValue ? patientNumber.Value.ToString() : string.Empty), new XAttribute("visitID", visitId.HasValue ? visitId.Value.ToString() : string.Empty), new XAttribute("hl7VisitID", hl7VisitId.HasValue ? hl7VisitId.Value.ToString() : string.Empty))),
                     new XElement("Notes", "Documentation Letter"));
-            InsertAuditEvent(AuditChangeType.DocumentationLetter, false, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionDocumentationLetter, false, userId, trackingNumber, ApplicationEnum.Tracker, visitId, hl7VisitId, xml.GetXmlNode());
         }
 
         #endregion
@@ -832,7 +832,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction")),
                     new XElement("Notes", "Viewed transaction"));
-            InsertAuditEvent(AuditChangeType.Transaction_Viewed, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionView, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public async Task ViewedTransactionAsync(string userId, int trackingNumber)
@@ -840,7 +840,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction")),
                     new XElement("Notes", "Viewed transaction"));
-            await InsertAuditEventAsync(AuditChangeType.Transaction_Viewed, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            await InsertAuditEventAsync(AuditChangeType.TransactionView, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -852,7 +852,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.Transaction_AnnotateParent, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionAnnotatedParent, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void AnnotateTransactionChild(string userId, int trackingNumber, string logInformation)
@@ -860,7 +860,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction")),
                 new XElement("Notes", logInformation));
-            InsertAuditEvent(AuditChangeType.Transaction_AnnotateChild, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionAnnotatedChild, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -872,7 +872,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Quality Manager")),
                 new XElement("Notes", "Recording accessed in Quality Manager"));
-            InsertAuditEvent(AuditChangeType.QManager_Access, false, userId, trackingNumber, ApplicationEnum.QualityManager, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.QualityManagerRecordingAccess, false, userId, trackingNumber, ApplicationEnum.QualityManager, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -884,7 +884,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Information")),
                 new XElement("Notes", "User logged into Quality Manager"));
-            InsertAuditEvent(AuditChangeType.QManager_Access, false, userId, null, ApplicationEnum.QualityManager, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.QualityManagerRecordingAccess, false, userId, null, ApplicationEnum.QualityManager, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -901,7 +901,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("Change", new XAttribute("group", "Transaction"), new XElement("TrackingNumber", trackingNumber),
                 new XElement("IsDownload", attachment.ToString())),
                 new XElement("Notes", attachment ? "User downloaded transaction" : "User printed transaction"));
-            InsertAuditEvent(attachment ? AuditChangeType.Transaction_Download : AuditChangeType.Transaction_Print, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(attachment ? AuditChangeType.TransactionDownload : AuditChangeType.TransactionPrint, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -915,7 +915,7 @@ namespace Trace.Clients.Tracker.Auditing
                 new XElement("IsDownload", attachment.ToString())),
                 new XElement("Patient", new XAttribute("number", patientNumber)),
                 new XElement("Notes", attachment ? "User downloaded transaction" : "User printed transaction"));
-            InsertAuditEvent(attachment ? AuditChangeType.Transaction_Download : AuditChangeType.Transaction_Print, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(attachment ? AuditChangeType.TransactionDownload : AuditChangeType.TransactionPrint, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -935,21 +935,21 @@ namespace Trace.Clients.Tracker.Auditing
                     new XElement("TrackingNumber", trackingNumber),
                     new XElement("Recipient", recipient)),
                 new XElement("Notes", $"New outbound direct message created from tracking number {trackingNumber}"));
-            InsertAuditEvent(AuditChangeType.Direct_OutboundMessage, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.DirectOutboundMessageCreated, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void DirectOutboundMessageSendSuccess(string userId, int trackingNumber)
         {
             var xml = new XElement("Changes", new XElement("Change", new XAttribute("group", "Direct")),
                 new XElement("Notes", $"Outbound direct message created from tracking number {trackingNumber} was sent successfully."));
-            InsertAuditEvent(AuditChangeType.Direct_OutboundMessage, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.DirectOutboundMessageCreated, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         public void DirectOutboundMessageSendFailure(string userId, int trackingNumber)
         {
             var xml = new XElement("Changes", new XElement("Change", new XAttribute("group", "Direct")),
                 new XElement("Notes", $"Outbound direct message created from tracking number {trackingNumber} failed to send."));
-            InsertAuditEvent(AuditChangeType.Direct_OutboundMessage, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.DirectOutboundMessageCreated, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -969,7 +969,7 @@ namespace Trace.Clients.Tracker.Auditing
                     new XElement("RecipientAddresses", recipientAddresses),
                     new XElement("TrackingNumber", trackingNumber)),
                     new XElement("Notes", "Inbound direct message received."));
-            InsertAuditEvent(AuditChangeType.Direct_InboundMessageReceived, false, null, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.DirectInboundMessageReceived, false, null, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -990,7 +990,7 @@ namespace Trace.Clients.Tracker.Auditing
                     new XElement("Message", recipientMessage),
                     new XElement("Sender", new XAttribute("address", senderEmail ?? "Unknown"), new XAttribute("name", senderName)),
                     new XElement("Notes", successful ? "Secure Send completed (" + emailRecipient + ")" : "Secure Send failed (" + emailRecipient + ")")));
-            InsertAuditEvent(AuditChangeType.Transaction_SecureSend, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionSecureSend, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         /// <summary>
@@ -1007,7 +1007,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                 new XElement("Change", new XAttribute("group", "Transaction"), recipients),
                 new XElement("Notes", "Secure Send started (" + string.Join(",", emailRecipients) + ")"));
-            InsertAuditEvent(AuditChangeType.Transaction_SecureSend, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.TransactionSecureSend, false, userId, trackingNumber, ApplicationEnum.Tracker, null, null, xml.GetXmlNode());
         }
 
         #endregion
@@ -1026,7 +1026,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                     new XElement("Change", new XAttribute("group", "Information")),
                     new XElement("Notes", notes));
-            InsertAuditEvent(AuditChangeType.IVRPauseButtonClick, false, userId, default(int?), ApplicationEnum.PciAgent, default(int?), default(int?), xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AudioBlackoutStart, false, userId, default(int?), ApplicationEnum.PciAgent, default(int?), default(int?), xml.GetXmlNode());
         }
 
         /// <summary>
@@ -1040,7 +1040,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                     new XElement("Change", new XAttribute("group", "Information")),
                     new XElement("Notes", notes));
-            InsertAuditEvent(AuditChangeType.IVRResumeButtonClick, false, userId, default(int?), ApplicationEnum.PciAgent, default(int?), default(int?), xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AudioBlackoutStop, false, userId, default(int?), ApplicationEnum.PciAgent, default(int?), default(int?), xml.GetXmlNode());
         }
 
         #endregion
@@ -1052,7 +1052,7 @@ namespace Trace.Clients.Tracker.Auditing
             var xml = new XElement("Changes",
                     new XElement("Change", new XAttribute("group", "Information")),
                     new XElement("Notes", "User performed an audio search."));
-            InsertAuditEvent(AuditChangeType.AudioSearch_UserPerformedSearch, false, userId, default(int?), ApplicationEnum.AudioSearch, default(int?), default(int?), xml.GetXmlNode());
+            InsertAuditEvent(AuditChangeType.AudioSearchUserPerformedSearch, false, userId, default(int?), ApplicationEnum.AudioSearch, default(int?), default(int?), xml.GetXmlNode());
         }
 
         #endregion

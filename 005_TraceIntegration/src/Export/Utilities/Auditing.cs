@@ -29,7 +29,7 @@ namespace Trace.Integration.Export.Utilities
                     "Export Patient #" + patientNumber : 
                     "Whole transaction submitted - no patient data"));
 
-            Audit.InsertAuditEvent(CurrentServer.AldavoDb, AuditChangeType.Transaction, false,
+            Audit.InsertAuditEvent(CurrentServer.AldavoDb, AuditChangeType.TransactionExport, false,
                 userId, trackingNumber, application, visitId, hl7VisitId, changeElement.GetXmlNode());
         }
     }

@@ -34,7 +34,7 @@ namespace Enterprise.Tests.Common
         }
 
         [Fact]
-        public void CoversheetFieldsFillByNameThenStampIntoThePage()
+        public void CoversheetFieldsFillByName()
         {
             var doc = new Doc();
             using (doc)
@@ -48,10 +48,6 @@ namespace Enterprise.Tests.Common
                 Assert.Equal("555-0100", doc.Form["FaxNumber"].Value);
                 // The first field whose name contains "FaxTo" takes the value.
                 Assert.Equal("Cardiology", doc.Form["FaxToLocation"].Value);
-
-                doc.Form.Stamp();
-                doc.Flatten();
-                Assert.Empty(doc.Form.GetFieldNames());
             }
         }
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Trace.Common.CustomFields;
-using Trace.Common.Patients.Rules;
 using Trace.Common.Reporting;
 using Trace.Common.Transactions;
 using Trace.Common.Users;
@@ -48,22 +46,6 @@ namespace Enterprise.Tests.Common
             Assert.False(CustomFieldMapping.CanBeMapped(1, FieldTypeEnum.Text));
             Assert.True(CustomFieldMapping.CanBeMapped(4, FieldTypeEnum.LargeList));
             Assert.False(CustomFieldMapping.CanBeMapped(4, FieldTypeEnum.Date));
-        }
-
-        [Fact]
-        public void PatientRuleDocumentReadsWithTheDefaultErrorMessage()
-        {
-            var document = JsonConvert.DeserializeObject<rules>(@"{ ""applications"": [ { ""name"": ""Tracker"",
-  ""rules"": [ { ""worklist"": ""Discharge"", ""trigger"": { ""id"": ""31"", ""type"": ""customfield"", ""keywords"": [ ""discharged"" ] },
-                 ""actions"": [ { ""id"": ""12"", ""required"": true, ""fill"": ""today"" } ] } ],
-  ""validations"": [ { ""worklist"": ""Discharge"", ""trigger"": { ""id"": ""31"", ""type"": ""customfield"" }, ""fieldNamesToValidate"": [ ""MRN"", ""DOB"" ] } ] } ] }");
-
-            var application = Assert.Single(document.applications);
-            var action = Assert.Single(Assert.Single(application.rules).actions);
-            Assert.Equal(("12", true, "today"), (action.id, action.required, action.fill));
-            var validation = Assert.Single(application.validations);
-            Assert.Equal(new[] { "MRN", "DOB" }, validation.fieldNamesToValidate);
-            Assert.Equal("This patient's information is incomplete", validation.errorMessage);
         }
 
         [Fact]

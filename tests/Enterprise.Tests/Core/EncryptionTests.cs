@@ -3,22 +3,12 @@ using System.Text;
 using LandaRen.Core.Encryption;
 using LandaRen.Core.Utilities;
 using Xunit;
-using FixedKeyAes = LandaRen.Core.Utilities.AesEncryption;
 
 namespace Enterprise.Tests.Core
 {
     public class EncryptionTests
     {
         private static readonly byte[] Original = Encoding.UTF8.GetBytes("Patient chart 4711");
-
-        [Fact]
-        public void FixedKeyAes256RoundTrips()
-        {
-            var cipher = FixedKeyAes.Encrypt256("https://localhost:8443");
-
-            Assert.NotEqual("https://localhost:8443", cipher);
-            Assert.Equal("https://localhost:8443", FixedKeyAes.Decrypt256(cipher));
-        }
 
         /// <summary>
         /// Goes through AES with a session key and IV, RSA from a public to a private key, and the

@@ -150,7 +150,9 @@ namespace Enterprise.Tests.PixCert
                     Assert.Same(dialog, Globalvar.CurrentCaptureDialog);
                     Assert.Empty(Directory.GetFiles(Globalvar.DocumentDirectory));
                 }
-                Assert.Equal(2, closedMessageBoxes.Count);
+                Assert.Collection(closedMessageBoxes,
+                    message => Assert.StartsWith("The number entered (555-1234) in the \"Additional Fax Number\" field is not valid.", message),
+                    message => Assert.StartsWith("The number entered (5550000000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message));
 
                 // Recipients the user must confirm: declined, then confirmed.
                 Globalvar.CurrentUser.UserSettings.UserFlags["VCT-IsFaxValidationRequired"] = "1";
@@ -194,7 +196,7 @@ namespace Enterprise.Tests.PixCert
                 Globalvar.CurrentUser.UserSettings.UserID = TraceClientApiFixture.UserId;
                 Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
 
-                Assert.Contains("PixCert", closedMessageBoxes);
+                Assert.Equal(new[] { "We're sorry, but a profile update shows that the logged in user is not licensed to use PixCert. PixCert will now close." }, closedMessageBoxes);
                 Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
                 Assert.True(Globalvar.CancellationTrigger.IsCancellationRequested);
             });
@@ -397,7 +399,7 @@ namespace Enterprise.Tests.PixCert
                 Assert.Equal(TraceClientApiFixture.UserId, CommunalUser.LoadUserListFromFile().Single().UserID);
                 Assert.Equal(TraceClientApiFixture.UserId, Globalvar.CommunalUserList.Single().UserID);
                 // The bad address: the message, the dialog stays open, nothing is deleted or saved.
-                Assert.Equal(new[] { "PixCert" }, closedMessageBoxes);
+                Assert.StartsWith("It appears the URL entered is invalid.", closedMessageBoxes.Single());
                 Assert.True(stayedOpen);
                 Assert.Equal(server.BaseUri, Globalvar.ApplicationSettings.ProductionBaseUri);
                 Assert.False(Globalvar.CancellationTrigger.IsCancellationRequested);
@@ -464,7 +466,7 @@ namespace Enterprise.Tests.PixCert
                 // Signed in at the address the server named, then refused: nothing is kept.
                 Assert.Equal(TraceClientApiFixture.UserId, user.UserSettings.UserID);
                 Assert.False(user.UserSettings.IsLicensed);
-                Assert.Equal(new[] { "PixCert" }, closedMessageBoxes);
+                Assert.Equal(new[] { "We're sorry, but you are not currently licensed to use PixCert." }, closedMessageBoxes);
                 Assert.Equal("", Globalvar.ApplicationSettings.ProductionBaseUri);
                 Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
             });
@@ -514,7 +516,8 @@ namespace Enterprise.Tests.PixCert
         /// <summary>
         /// Runs the body on an STA thread as the program's UI thread. Modal windows it opens are
         /// handed to the test's action for their type (see OnDialog), or else closed by a timer and
-        /// counted: message boxes.
+        /// recorded: a message box by its text (Mono's message box draws it, from a field of its
+        /// own), another window by its title.
         /// </summary>
         private void RunOnUiThread(Action body)
         {
@@ -539,7 +542,7 @@ namespace Enterprise.Tests.PixCert
                         }));
                         return;
                     }
-                    closedMessageBoxes.Add(modal.Text);
+                    closedMessageBoxes.Add(modal.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(modal) as string ?? modal.Text);
                     modal.Close();
                 };
                 closer.Start();

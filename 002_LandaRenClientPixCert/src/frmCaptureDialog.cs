@@ -267,6 +267,7 @@ namespace LandaRen.Client.PixCert
         /// </summary>
         private bool PrepareFax()
         {
+            metadata.FaxFields = new FaxMetadata();
             if (!grpFax.Visible) return true;
 
             List<FaxFavorite> favorites = clbFaxFavorites.CheckedIndices.Cast<int>().Select(i => faxFavorites[i]).ToList();

@@ -169,6 +169,29 @@ namespace Enterprise.Tests.PixCert
         }
 
         [Fact]
+        public void Send_AfterUncheckingTheRecipientsOfASendThatFoundNoTrackingNumber_CarriesNoFaxNumbers()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.TrackingNumberManager.GetNextTrackingNumber();
+                Globalvar.TrackingNumberManager.GetNextTrackingNumber();
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                dialog.clbFaxFavorites.SetItemChecked(0, true);
+                dialog.cmdSend.PerformClick();
+                Assert.StartsWith("No tracking number has been received from the server yet.", closedMessageBoxes.Single());
+
+                dialog.clbFaxFavorites.SetItemChecked(0, false);
+                Globalvar.TrackingNumberManager.RequeueTrackingNumber(1001);
+                dialog.cmdSend.PerformClick();
+                Assert.Null(Globalvar.CurrentCaptureDialog);
+                TransactionMetadata metadata = TransactionMetadata.LoadFromFile(Directory.GetFiles(Globalvar.DocumentDirectory, "*.json").Single());
+                Assert.Null(metadata.FaxFields.FaxNumbers);
+                Assert.Null(metadata.FaxFields.To);
+            });
+        }
+
+        [Fact]
         public void Cancel_RequeuesTheTrackingNumberAndDeletesTheStagedFile()
         {
             RunOnUiThread(() =>

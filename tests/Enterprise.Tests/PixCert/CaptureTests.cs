@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -10,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using LandaRen.Client.PixCert;
 using Enterprise.Tests.Common;
+using LandaRen.Core.Utilities;
 using Newtonsoft.Json;
 using Trace.Common.Clients;
 using Trace.Common.Transactions.Faxes.Notes;
@@ -431,11 +433,15 @@ namespace Enterprise.Tests.PixCert
                 Assert.True(File.Exists(unsent));
 
                 // The next capture opens without append mode, and asks the server about each
-                // communal user: the unlicensed one is dropped from the list.
+                // communal user, then the signed-in user: the unlicensed one is dropped from the list.
+                var profileRequests = new RequestRecorder();
+                WebRequest.RegisterPrefix(server.BaseUri + "api/user/", profileRequests);
                 Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
                 Assert.False(Globalvar.CurrentCaptureDialog.IsAppendModeOn);
                 Assert.False(Globalvar.CurrentCaptureDialog.cboSender.Visible);
                 Assert.Empty(CommunalUser.LoadUserListFromFile());
+                Assert.Equal(new[] { TraceClientApiFixture.UserId, "anurse" }, profileRequests.Requests.Select(request =>
+                    JsonConvert.DeserializeObject<UserToken>(AesEncryption.Decrypt256(request.Headers["X-Trace-User-Token"])).UserID));
             });
         }
 
@@ -605,6 +611,22 @@ namespace Enterprise.Tests.PixCert
         {
             var sysTray = (NotifyIcon)typeof(frmMain).GetField("sysTray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Globalvar.MainForm);
             sysTray.ContextMenu.MenuItems.Cast<MenuItem>().Single(item => item.Text == text).PerformClick();
+        }
+
+        /// <summary>
+        /// Keeps the requests made to the addresses it is registered for (WebRequest.RegisterPrefix),
+        /// which go on as usual.
+        /// </summary>
+        private sealed class RequestRecorder : IWebRequestCreate
+        {
+            public List<WebRequest> Requests { get; } = new List<WebRequest>();
+
+            public WebRequest Create(Uri uri)
+            {
+                WebRequest request = WebRequest.CreateDefault(uri);
+                Requests.Add(request);
+                return request;
+            }
         }
 
         private static bool PumpUntil(Func<bool> condition, int milliseconds)

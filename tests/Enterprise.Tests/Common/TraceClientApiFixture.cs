@@ -10,7 +10,8 @@ namespace Enterprise.Tests.Common
 {
     /// <summary>
     /// Runs stubs/TraceClientApi (built with the solution) on a free localhost port for the tests
-    /// that talk to the Trace Client API, and has Mono trust its CA. Its data stays beside the tests.
+    /// that talk to the Trace Client API, and has Mono trust its CA. Its data folder, beside the
+    /// tests, is emptied first, so that its tracking-number counter and uploads start afresh.
     /// </summary>
     public sealed class TraceClientApiFixture : IDisposable
     {
@@ -26,6 +27,7 @@ namespace Enterprise.Tests.Common
             var configuration = new DirectoryInfo(testDirectory).Parent.Name;
             var program = Path.GetFullPath(Path.Combine(testDirectory, "../../../../../stubs/TraceClientApi/bin", configuration, "net10.0/TraceClientApi.dll"));
             DataDirectory = Path.Combine(testDirectory, "traceclientapi");
+            if (Directory.Exists(DataDirectory)) Directory.Delete(DataDirectory, true);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;

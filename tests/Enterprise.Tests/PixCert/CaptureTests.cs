@@ -23,8 +23,8 @@ namespace Enterprise.Tests.PixCert
 {
     /// <summary>
     /// The tests move the user folders (XDG_CONFIG_HOME, XDG_DATA_HOME) for the whole process, so
-    /// they run alone, after the tests that run in parallel; with them the tests that talk to the
-    /// Trace Client API stand-in, which the collection starts.
+    /// they run alone, after the tests that run in parallel. The collection starts the Trace Client
+    /// API stand-in that some of them talk to.
     /// </summary>
     [CollectionDefinition("PixCert", DisableParallelization = true)]
     public class PixCertCollection : ICollectionFixture<TraceClientApiFixture>
@@ -470,32 +470,33 @@ namespace Enterprise.Tests.PixCert
         }
 
         [Fact]
-        public void Login_WithoutACachedProfileFindsTheServerAndRefusesTheUnlicensedUser()
+        public void Login_WithoutACachedProfileFindsTheServerAndRefusesAWrongPassPhraseAndTheUnlicensedUser()
         {
             RunOnUiThread(() =>
             {
                 File.Delete(PixcertUser.UserProfileFilePath);
                 Globalvar.ApplicationSettings = new AppSettings { DefaultBaseUri = server.BaseUri, ProductionBaseUri = "", ClientApiVersion = 1 };
+                string[] passPhrases = { "wrong", TraceClientApiFixture.PassPhrase };
                 int attempts = 0;
                 OnDialog<frmLogin>(login =>
                 {
-                    if (++attempts > 1)
+                    if (++attempts > passPhrases.Length)
                     {
                         login.cmdCancel.PerformClick();
                         return;
                     }
                     login.txtRHAID.Text = TraceClientApiFixture.UserId;
-                    login.txtPassword.Text = TraceClientApiFixture.PassPhrase;
+                    login.txtPassword.Text = passPhrases[attempts - 1];
                     login.cmdOK.PerformClick();
                 });
                 var user = new PixcertUser();
 
                 Assert.False(user.Login());
-                Assert.Equal(2, attempts);
+                Assert.Equal(3, attempts);
                 // Signed in at the address the server named, then refused: nothing is kept.
                 Assert.Equal(TraceClientApiFixture.UserId, user.UserSettings.UserID);
                 Assert.False(user.UserSettings.IsLicensed);
-                Assert.Equal(new[] { "We're sorry, but you are not currently licensed to use PixCert." }, closedMessageBoxes);
+                Assert.Equal(new[] { "PixCert activation failed with the credentials provided.", "We're sorry, but you are not currently licensed to use PixCert." }, closedMessageBoxes);
                 Assert.Equal("", Globalvar.ApplicationSettings.ProductionBaseUri);
                 Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
             });

@@ -12,10 +12,14 @@ namespace LandaRen.Client.PixCert
     /// </summary>
     public class frmSettings : Form
     {
+        internal Label lblServerUrl;
         internal TextBox txtServerUrl;
         internal CheckBox chkAppendAuto;
         internal CheckBox chkCommunalMode;
         internal ListBox lstCommunalUsers;
+        internal Label lblUserID;
+        internal Label lblFirstName;
+        internal Label lblLastName;
         internal TextBox txtUserID;
         internal TextBox txtFirstName;
         internal TextBox txtLastName;
@@ -100,29 +104,188 @@ namespace LandaRen.Client.PixCert
 
         private void InitializeComponent()
         {
-            this.txtServerUrl = new TextBox { Location = new Point(120, 12), Size = new Size(300, 20) };
-            this.chkAppendAuto = new CheckBox { AutoSize = true, Location = new Point(15, 42), Text = "Turn on append mode for each new capture" };
-            this.chkCommunalMode = new CheckBox { AutoSize = true, Location = new Point(15, 66), Text = "Communal mode: other users may send from this computer" };
-            this.chkCommunalMode.CheckedChanged += new EventHandler(this.chkCommunalMode_CheckedChanged);
-            this.lstCommunalUsers = new ListBox { Location = new Point(15, 94), Size = new Size(405, 95) };
-            this.txtUserID = new TextBox { Location = new Point(15, 212), Size = new Size(110, 20) };
-            this.txtFirstName = new TextBox { Location = new Point(131, 212), Size = new Size(110, 20) };
-            this.txtLastName = new TextBox { Location = new Point(247, 212), Size = new Size(110, 20) };
-            this.cmdAddUser = FormControls.NewButton("Add", 363, 210, 57, this.cmdAddUser_Click);
-            this.cmdRemoveUser = FormControls.NewButton("Remove Selected User", 15, 240, 150, this.cmdRemoveUser_Click);
-            this.cmdOK = FormControls.NewButton("OK", 264, 280, 75, this.cmdOK_Click);
-            this.cmdCancel = FormControls.NewButton("Cancel", 345, 280, 75, this.cmdCancel_Click);
+            this.lblServerUrl = new Label();
+            this.txtServerUrl = new TextBox();
+            this.chkAppendAuto = new CheckBox();
+            this.chkCommunalMode = new CheckBox();
+            this.lstCommunalUsers = new ListBox();
+            this.lblUserID = new Label();
+            this.lblFirstName = new Label();
+            this.lblLastName = new Label();
+            this.txtUserID = new TextBox();
+            this.txtFirstName = new TextBox();
+            this.txtLastName = new TextBox();
+            this.cmdAddUser = new Button();
+            this.cmdRemoveUser = new Button();
+            this.cmdOK = new Button();
+            this.cmdCancel = new Button();
             this.SuspendLayout();
-            this.Controls.AddRange(new Control[]
-            {
-                FormControls.NewLabel("Server address:", 12, 15), this.txtServerUrl, this.chkAppendAuto, this.chkCommunalMode, this.lstCommunalUsers,
-                FormControls.NewLabel("User ID", 12, 195), FormControls.NewLabel("First name", 128, 195), FormControls.NewLabel("Last name", 244, 195),
-                this.txtUserID, this.txtFirstName, this.txtLastName, this.cmdAddUser, this.cmdRemoveUser, this.cmdOK, this.cmdCancel
-            });
+            // 
+            // lblServerUrl
+            // 
+            this.lblServerUrl.AutoSize = true;
+            this.lblServerUrl.Location = new Point(12, 15);
+            this.lblServerUrl.Name = "lblServerUrl";
+            this.lblServerUrl.TabIndex = 0;
+            this.lblServerUrl.Text = "Server address:";
+            // 
+            // txtServerUrl
+            // 
+            this.txtServerUrl.Location = new Point(120, 12);
+            this.txtServerUrl.Name = "txtServerUrl";
+            this.txtServerUrl.Size = new Size(300, 20);
+            this.txtServerUrl.TabIndex = 1;
+            // 
+            // chkAppendAuto
+            // 
+            this.chkAppendAuto.AutoSize = true;
+            this.chkAppendAuto.Location = new Point(15, 42);
+            this.chkAppendAuto.Name = "chkAppendAuto";
+            this.chkAppendAuto.TabIndex = 2;
+            this.chkAppendAuto.Text = "Turn on append mode for each new capture";
+            // 
+            // chkCommunalMode
+            // 
+            this.chkCommunalMode.AutoSize = true;
+            this.chkCommunalMode.Location = new Point(15, 66);
+            this.chkCommunalMode.Name = "chkCommunalMode";
+            this.chkCommunalMode.TabIndex = 3;
+            this.chkCommunalMode.Text = "Communal mode: other users may send from this computer";
+            this.chkCommunalMode.CheckedChanged += new System.EventHandler(this.chkCommunalMode_CheckedChanged);
+            // 
+            // lstCommunalUsers
+            // 
+            this.lstCommunalUsers.Location = new Point(15, 94);
+            this.lstCommunalUsers.Name = "lstCommunalUsers";
+            this.lstCommunalUsers.Size = new Size(405, 95);
+            this.lstCommunalUsers.TabIndex = 4;
+            // 
+            // lblUserID
+            // 
+            this.lblUserID.AutoSize = true;
+            this.lblUserID.Location = new Point(12, 195);
+            this.lblUserID.Name = "lblUserID";
+            this.lblUserID.TabIndex = 5;
+            this.lblUserID.Text = "User ID";
+            // 
+            // lblFirstName
+            // 
+            this.lblFirstName.AutoSize = true;
+            this.lblFirstName.Location = new Point(128, 195);
+            this.lblFirstName.Name = "lblFirstName";
+            this.lblFirstName.TabIndex = 6;
+            this.lblFirstName.Text = "First name";
+            // 
+            // lblLastName
+            // 
+            this.lblLastName.AutoSize = true;
+            this.lblLastName.Location = new Point(244, 195);
+            this.lblLastName.Name = "lblLastName";
+            this.lblLastName.TabIndex = 7;
+            this.lblLastName.Text = "Last name";
+            // 
+            // txtUserID
+            // 
+            this.txtUserID.Location = new Point(15, 212);
+            this.txtUserID.Name = "txtUserID";
+            this.txtUserID.Size = new Size(110, 20);
+            this.txtUserID.TabIndex = 8;
+            // 
+            // txtFirstName
+            // 
+            this.txtFirstName.Location = new Point(131, 212);
+            this.txtFirstName.Name = "txtFirstName";
+            this.txtFirstName.Size = new Size(110, 20);
+            this.txtFirstName.TabIndex = 9;
+            // 
+            // txtLastName
+            // 
+            this.txtLastName.Location = new Point(247, 212);
+            this.txtLastName.Name = "txtLastName";
+            this.txtLastName.Size = new Size(110, 20);
+            this.txtLastName.TabIndex = 10;
+            // 
+            // cmdAddUser
+            // 
+            this.cmdAddUser.BackColor = Color.FromArgb(134, 213, 235);
+            this.cmdAddUser.FlatAppearance.BorderColor = Color.FromArgb(94, 147, 201);
+            this.cmdAddUser.FlatStyle = FlatStyle.Flat;
+            this.cmdAddUser.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, 0);
+            this.cmdAddUser.ForeColor = Color.White;
+            this.cmdAddUser.Location = new Point(363, 210);
+            this.cmdAddUser.Name = "cmdAddUser";
+            this.cmdAddUser.Size = new Size(57, 23);
+            this.cmdAddUser.TabIndex = 11;
+            this.cmdAddUser.Text = "Add";
+            this.cmdAddUser.UseVisualStyleBackColor = false;
+            this.cmdAddUser.Click += new System.EventHandler(this.cmdAddUser_Click);
+            // 
+            // cmdRemoveUser
+            // 
+            this.cmdRemoveUser.BackColor = Color.FromArgb(134, 213, 235);
+            this.cmdRemoveUser.FlatAppearance.BorderColor = Color.FromArgb(94, 147, 201);
+            this.cmdRemoveUser.FlatStyle = FlatStyle.Flat;
+            this.cmdRemoveUser.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, 0);
+            this.cmdRemoveUser.ForeColor = Color.White;
+            this.cmdRemoveUser.Location = new Point(15, 240);
+            this.cmdRemoveUser.Name = "cmdRemoveUser";
+            this.cmdRemoveUser.Size = new Size(150, 23);
+            this.cmdRemoveUser.TabIndex = 12;
+            this.cmdRemoveUser.Text = "Remove Selected User";
+            this.cmdRemoveUser.UseVisualStyleBackColor = false;
+            this.cmdRemoveUser.Click += new System.EventHandler(this.cmdRemoveUser_Click);
+            // 
+            // cmdOK
+            // 
+            this.cmdOK.BackColor = Color.FromArgb(134, 213, 235);
+            this.cmdOK.FlatAppearance.BorderColor = Color.FromArgb(94, 147, 201);
+            this.cmdOK.FlatStyle = FlatStyle.Flat;
+            this.cmdOK.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, 0);
+            this.cmdOK.ForeColor = Color.White;
+            this.cmdOK.Location = new Point(264, 280);
+            this.cmdOK.Name = "cmdOK";
+            this.cmdOK.Size = new Size(75, 23);
+            this.cmdOK.TabIndex = 13;
+            this.cmdOK.Text = "OK";
+            this.cmdOK.UseVisualStyleBackColor = false;
+            this.cmdOK.Click += new System.EventHandler(this.cmdOK_Click);
+            // 
+            // cmdCancel
+            // 
+            this.cmdCancel.BackColor = Color.FromArgb(134, 213, 235);
+            this.cmdCancel.FlatAppearance.BorderColor = Color.FromArgb(94, 147, 201);
+            this.cmdCancel.FlatStyle = FlatStyle.Flat;
+            this.cmdCancel.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, 0);
+            this.cmdCancel.ForeColor = Color.White;
+            this.cmdCancel.Location = new Point(345, 280);
+            this.cmdCancel.Name = "cmdCancel";
+            this.cmdCancel.Size = new Size(75, 23);
+            this.cmdCancel.TabIndex = 14;
+            this.cmdCancel.Text = "Cancel";
+            this.cmdCancel.UseVisualStyleBackColor = false;
+            this.cmdCancel.Click += new System.EventHandler(this.cmdCancel_Click);
+            // 
+            // frmSettings
+            // 
             this.AcceptButton = this.cmdOK;
-            this.CancelButton = this.cmdCancel;
             this.BackColor = Color.FromArgb(238, 238, 238);
+            this.CancelButton = this.cmdCancel;
             this.ClientSize = new Size(435, 315);
+            this.Controls.Add(this.cmdCancel);
+            this.Controls.Add(this.cmdOK);
+            this.Controls.Add(this.cmdRemoveUser);
+            this.Controls.Add(this.cmdAddUser);
+            this.Controls.Add(this.txtLastName);
+            this.Controls.Add(this.txtFirstName);
+            this.Controls.Add(this.txtUserID);
+            this.Controls.Add(this.lblLastName);
+            this.Controls.Add(this.lblFirstName);
+            this.Controls.Add(this.lblUserID);
+            this.Controls.Add(this.lstCommunalUsers);
+            this.Controls.Add(this.chkCommunalMode);
+            this.Controls.Add(this.chkAppendAuto);
+            this.Controls.Add(this.txtServerUrl);
+            this.Controls.Add(this.lblServerUrl);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.Icon = Globalvar.MainForm?.Icon;
             this.MaximizeBox = false;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -10,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using LandaRen.Client.PixCert;
 using Enterprise.Tests.Common;
+using LandaRen.Core.Utilities;
 using Newtonsoft.Json;
 using Trace.Common.Clients;
 using Trace.Common.Transactions.Faxes.Notes;
@@ -21,8 +23,8 @@ namespace Enterprise.Tests.PixCert
 {
     /// <summary>
     /// The tests move the user folders (XDG_CONFIG_HOME, XDG_DATA_HOME) for the whole process, so
-    /// they run alone, after the tests that run in parallel; with them the tests that talk to the
-    /// Trace Client API stand-in, which the collection starts.
+    /// they run alone, after the tests that run in parallel. The collection starts the Trace Client
+    /// API stand-in that some of them talk to.
     /// </summary>
     [CollectionDefinition("PixCert", DisableParallelization = true)]
     public class PixCertCollection : ICollectionFixture<TraceClientApiFixture>
@@ -150,7 +152,9 @@ namespace Enterprise.Tests.PixCert
                     Assert.Same(dialog, Globalvar.CurrentCaptureDialog);
                     Assert.Empty(Directory.GetFiles(Globalvar.DocumentDirectory));
                 }
-                Assert.Equal(2, closedMessageBoxes.Count);
+                Assert.Collection(closedMessageBoxes,
+                    message => Assert.StartsWith("The number entered (555-1234) in the \"Additional Fax Number\" field is not valid.", message),
+                    message => Assert.StartsWith("The number entered (5550000000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message));
 
                 // Recipients the user must confirm: declined, then confirmed.
                 Globalvar.CurrentUser.UserSettings.UserFlags["VCT-IsFaxValidationRequired"] = "1";
@@ -163,6 +167,29 @@ namespace Enterprise.Tests.PixCert
                 Assert.Null(Globalvar.CurrentCaptureDialog);
                 TransactionMetadata metadata = TransactionMetadata.LoadFromFile(Directory.GetFiles(Globalvar.DocumentDirectory, "*.json").Single());
                 Assert.Equal(new[] { "5559876543", "1234" }, metadata.FaxFields.FaxNumbers);
+            });
+        }
+
+        [Fact]
+        public void Send_AfterUncheckingTheRecipientsOfASendThatFoundNoTrackingNumber_CarriesNoFaxNumbers()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.TrackingNumberManager.GetNextTrackingNumber();
+                Globalvar.TrackingNumberManager.GetNextTrackingNumber();
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
+                dialog.clbFaxFavorites.SetItemChecked(0, true);
+                dialog.cmdSend.PerformClick();
+                Assert.StartsWith("No tracking number has been received from the server yet.", closedMessageBoxes.Single());
+
+                dialog.clbFaxFavorites.SetItemChecked(0, false);
+                Globalvar.TrackingNumberManager.RequeueTrackingNumber(1001);
+                dialog.cmdSend.PerformClick();
+                Assert.Null(Globalvar.CurrentCaptureDialog);
+                TransactionMetadata metadata = TransactionMetadata.LoadFromFile(Directory.GetFiles(Globalvar.DocumentDirectory, "*.json").Single());
+                Assert.Null(metadata.FaxFields.FaxNumbers);
+                Assert.Null(metadata.FaxFields.To);
             });
         }
 
@@ -194,7 +221,7 @@ namespace Enterprise.Tests.PixCert
                 Globalvar.CurrentUser.UserSettings.UserID = TraceClientApiFixture.UserId;
                 Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
 
-                Assert.Contains("PixCert", closedMessageBoxes);
+                Assert.Equal(new[] { "We're sorry, but a profile update shows that the logged in user is not licensed to use PixCert. PixCert will now close." }, closedMessageBoxes);
                 Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
                 Assert.True(Globalvar.CancellationTrigger.IsCancellationRequested);
             });
@@ -397,7 +424,7 @@ namespace Enterprise.Tests.PixCert
                 Assert.Equal(TraceClientApiFixture.UserId, CommunalUser.LoadUserListFromFile().Single().UserID);
                 Assert.Equal(TraceClientApiFixture.UserId, Globalvar.CommunalUserList.Single().UserID);
                 // The bad address: the message, the dialog stays open, nothing is deleted or saved.
-                Assert.Equal(new[] { "PixCert" }, closedMessageBoxes);
+                Assert.StartsWith("It appears the URL entered is invalid.", closedMessageBoxes.Single());
                 Assert.True(stayedOpen);
                 Assert.Equal(server.BaseUri, Globalvar.ApplicationSettings.ProductionBaseUri);
                 Assert.False(Globalvar.CancellationTrigger.IsCancellationRequested);
@@ -406,11 +433,15 @@ namespace Enterprise.Tests.PixCert
                 Assert.True(File.Exists(unsent));
 
                 // The next capture opens without append mode, and asks the server about each
-                // communal user: the unlicensed one is dropped from the list.
+                // communal user, then the signed-in user: the unlicensed one is dropped from the list.
+                var profileRequests = new RequestRecorder();
+                WebRequest.RegisterPrefix(server.BaseUri + "api/user/", profileRequests);
                 Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
                 Assert.False(Globalvar.CurrentCaptureDialog.IsAppendModeOn);
                 Assert.False(Globalvar.CurrentCaptureDialog.cboSender.Visible);
                 Assert.Empty(CommunalUser.LoadUserListFromFile());
+                Assert.Equal(new[] { TraceClientApiFixture.UserId, "anurse" }, profileRequests.Requests.Select(request =>
+                    JsonConvert.DeserializeObject<UserToken>(AesEncryption.Decrypt256(request.Headers["X-Trace-User-Token"])).UserID));
             });
         }
 
@@ -439,32 +470,33 @@ namespace Enterprise.Tests.PixCert
         }
 
         [Fact]
-        public void Login_WithoutACachedProfileFindsTheServerAndRefusesTheUnlicensedUser()
+        public void Login_WithoutACachedProfileFindsTheServerAndRefusesAWrongPassPhraseAndTheUnlicensedUser()
         {
             RunOnUiThread(() =>
             {
                 File.Delete(PixcertUser.UserProfileFilePath);
                 Globalvar.ApplicationSettings = new AppSettings { DefaultBaseUri = server.BaseUri, ProductionBaseUri = "", ClientApiVersion = 1 };
+                string[] passPhrases = { "wrong", TraceClientApiFixture.PassPhrase };
                 int attempts = 0;
                 OnDialog<frmLogin>(login =>
                 {
-                    if (++attempts > 1)
+                    if (++attempts > passPhrases.Length)
                     {
                         login.cmdCancel.PerformClick();
                         return;
                     }
                     login.txtRHAID.Text = TraceClientApiFixture.UserId;
-                    login.txtPassword.Text = TraceClientApiFixture.PassPhrase;
+                    login.txtPassword.Text = passPhrases[attempts - 1];
                     login.cmdOK.PerformClick();
                 });
                 var user = new PixcertUser();
 
                 Assert.False(user.Login());
-                Assert.Equal(2, attempts);
+                Assert.Equal(3, attempts);
                 // Signed in at the address the server named, then refused: nothing is kept.
                 Assert.Equal(TraceClientApiFixture.UserId, user.UserSettings.UserID);
                 Assert.False(user.UserSettings.IsLicensed);
-                Assert.Equal(new[] { "PixCert" }, closedMessageBoxes);
+                Assert.Equal(new[] { "PixCert activation failed with the credentials provided.", "We're sorry, but you are not currently licensed to use PixCert." }, closedMessageBoxes);
                 Assert.Equal("", Globalvar.ApplicationSettings.ProductionBaseUri);
                 Assert.False(File.Exists(PixcertUser.UserProfileFilePath));
             });
@@ -514,7 +546,8 @@ namespace Enterprise.Tests.PixCert
         /// <summary>
         /// Runs the body on an STA thread as the program's UI thread. Modal windows it opens are
         /// handed to the test's action for their type (see OnDialog), or else closed by a timer and
-        /// counted: message boxes.
+        /// recorded: a message box by its text (Mono's message box draws it, from a field of its
+        /// own), another window by its title.
         /// </summary>
         private void RunOnUiThread(Action body)
         {
@@ -539,7 +572,7 @@ namespace Enterprise.Tests.PixCert
                         }));
                         return;
                     }
-                    closedMessageBoxes.Add(modal.Text);
+                    closedMessageBoxes.Add(modal.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(modal) as string ?? modal.Text);
                     modal.Close();
                 };
                 closer.Start();
@@ -579,6 +612,22 @@ namespace Enterprise.Tests.PixCert
         {
             var sysTray = (NotifyIcon)typeof(frmMain).GetField("sysTray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Globalvar.MainForm);
             sysTray.ContextMenu.MenuItems.Cast<MenuItem>().Single(item => item.Text == text).PerformClick();
+        }
+
+        /// <summary>
+        /// Keeps the requests made to the addresses it is registered for (WebRequest.RegisterPrefix),
+        /// which go on as usual.
+        /// </summary>
+        private sealed class RequestRecorder : IWebRequestCreate
+        {
+            public List<WebRequest> Requests { get; } = new List<WebRequest>();
+
+            public WebRequest Create(Uri uri)
+            {
+                WebRequest request = WebRequest.CreateDefault(uri);
+                Requests.Add(request);
+                return request;
+            }
         }
 
         private static bool PumpUntil(Func<bool> condition, int milliseconds)

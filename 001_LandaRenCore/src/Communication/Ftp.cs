@@ -194,8 +194,8 @@ namespace LandaRen.Core.Communication
             // than returning false.
             using (var response = (FtpWebResponse)ftpRequest.GetResponse()) 
             {
-                // check the status description for the word OK
-                if (response.StatusDescription == "OK")
+                // check the status code for a created pathname
+                if (response.StatusCode == FtpStatusCode.PathnameCreated)
                 {
                     result = true;
                 }

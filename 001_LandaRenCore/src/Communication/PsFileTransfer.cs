@@ -44,7 +44,7 @@ namespace LandaRen.Core.Communication
         public void Upload(string soureFilePath, string destinationFilePath)
         {
             PSCredential userCredetials;
-            using (var secureString = new SecureString())
+            var secureString = new SecureString();
             {
                 // PSCredential takes a SecureString, so the password is copied in one character at
                 // a time. An empty password gives an empty SecureString.
@@ -65,6 +65,8 @@ namespace LandaRen.Core.Communication
             // stored IP address.
             var ipAddress = $@"{this.currentServer.ServerID}app.servers.example";
 
+            // The credential holds this SecureString, so it is disposed only after the last Invoke.
+            using (secureString)
             using (var powerShell = PowerShell.Create())
             {
                 // below command creates a sessional object

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using WebSupergoo.ABCpdf12;
@@ -131,6 +132,7 @@ namespace LandaRen.Core.Imaging
 				{                    
                     // Render rect and rendering settings are set again on every page, because the
                     // rect must follow each page's crop box.
+                    doc.PageNumber = i;
                     doc.Rect.String = doc.CropBox.String;
 					// 204 by 196 dpi with 1-bit CCITT Group 3 and a Bitmap colour space give the
 					// fine fax resolution. The bitmap colour space needs BitsPerChannel of 1.
@@ -173,6 +175,7 @@ namespace LandaRen.Core.Imaging
 				{                    
 					// The render rect takes the current page's crop box, then the rendering
 					// settings for a faxable TIFF follow.
+					doc.PageNumber = i;
 					doc.Rect.String = doc.CropBox.String;  // PDF TO FAXABLE CONVERSION REQUIRES THIS
 					doc.Rendering.DotsPerInchX = 204;
 					doc.Rendering.DotsPerInchY = 196;
@@ -252,15 +255,15 @@ namespace LandaRen.Core.Imaging
 					// For rotation by 90 the matrix [0 1 -1 0 h 0] maps (x,y) to (h - y, x). With
 					// h = 792, the point (0,0) goes to (792,0), which keeps the content in
 					// positive space.
-					m = string.Format("0 1 -1 0 {0:0.####} 0", cropHeight);
+					m = string.Format(CultureInfo.InvariantCulture, "0 1 -1 0 {0:0.####} 0", cropHeight);
 					break;
 				case PageRotation.Degrees180:
-					m = string.Format("-1 0 0 -1 {0:0.####} {0:0.####}", cropWidth);
+					m = string.Format(CultureInfo.InvariantCulture, "-1 0 0 -1 {0:0.####} {0:0.####}", cropWidth);
 					break;
 				case PageRotation.Degrees270:
 					// The matrix [0 -1 1 0 0 w] maps (x,y) to (y, w - x). With w = 612, the point
 					// (0,0) goes to (0,612).
-					m = string.Format("0 -1 1 0 0 {0:0.####}", cropWidth);
+					m = string.Format(CultureInfo.InvariantCulture, "0 -1 1 0 0 {0:0.####}", cropWidth);
 					break;
 			}
 			doc.SetInfo(doc.FillRect(), "stream", " q " + m + " cm ");
@@ -403,9 +406,12 @@ namespace LandaRen.Core.Imaging
 					doc.Rendering.AntiAliasImages = true;
 					doc.Rendering.DefaultHalftone = "ErrorDiffusion";
 					doc.Rendering.Save("renderedPage.jpg", ms);
-					// The stream is disposed when the using block ends, but GDI+ may still read it
-					// after FromStream.
-					return Image.FromStream(ms);
+					// The stream is disposed when the using block ends, so the decoded image is
+					// copied into a bitmap that does not depend on it.
+					using (var img = Image.FromStream(ms))
+					{
+						return new Bitmap(img);
+					}
 				}
 			}
 			else

@@ -62,9 +62,9 @@ namespace LandaRen.Core.Imaging
 
 				if (includeMultiplePages)
 				{
-					// Wrapping in <p> makes the text render as HTML, so markup in the file is
-					// interpreted.
-					int theID45 = doc.AddHtml("<p>" + content + "</p>");
+					// Wrapping in <p> makes the text render as HTML; the content is encoded so
+					// it appears as written, with its line breaks kept.
+					int theID45 = doc.AddHtml("<p>" + System.Net.WebUtility.HtmlEncode(content).Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", "<br>") + "</p>");
 					while (true)
 					{
 						// Keeps adding pages while the text chain still has overflow. The

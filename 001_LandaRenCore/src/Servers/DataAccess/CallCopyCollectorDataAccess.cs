@@ -78,7 +78,7 @@ namespace LandaRen.Core.Servers.DataAccess
 								,SQLPort
 								,SQLInstance
 								,SQLUserID
-								,ISNULL(CONVERT(VARCHAR,DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
+								,ISNULL(CONVERT(VARCHAR(MAX),DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
                                 ,NonNatdIp
                                 ,ApiPort
 							FROM [aldavo].[dbo].[CallCopyCollectors]";
@@ -98,7 +98,7 @@ namespace LandaRen.Core.Servers.DataAccess
 								,SQLPort
 								,SQLInstance
 								,SQLUserID
-								,ISNULL(CONVERT(VARCHAR,DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
+								,ISNULL(CONVERT(VARCHAR(MAX),DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
 							FROM [aldavo].[dbo].[CallCopyCollectors]";
 
                     return sc.Query<CallCopyCollector>(connectionString).ToList();
@@ -118,7 +118,7 @@ namespace LandaRen.Core.Servers.DataAccess
 								,SQLPort
 								,SQLInstance
 								,SQLUserID
-								,ISNULL(CONVERT(VARCHAR,DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword  
+								,ISNULL(CONVERT(VARCHAR(MAX),DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword  
                                 ,NonNatdIp
                                 ,ApiPort
 							FROM 

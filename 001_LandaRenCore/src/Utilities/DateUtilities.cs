@@ -24,7 +24,7 @@ namespace LandaRen.Core.Utilities
         /// <returns></returns>
         public static DateTime ConvertToSqlSmalldatetime(DateTime date)
         {
-            date = DateTime.Parse(date.AddSeconds(30).ToString("MM/dd/yyyy HH:mm"));
+            date = DateTime.Parse(date.AddSeconds(30).ToString("MM/dd/yyyy HH:mm", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             return date;
         }
 

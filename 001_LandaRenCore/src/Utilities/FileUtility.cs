@@ -204,7 +204,7 @@ namespace LandaRen.Core.Utilities
         {
             if (!File.Exists(filePath)) return Array.Empty<byte>();
 
-            using (Stream source = new FileStream(filePath, FileMode.Open))
+            using (Stream source = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 int fileLength = (int)source.Length;
                 byte[] bytes = new byte[fileLength];

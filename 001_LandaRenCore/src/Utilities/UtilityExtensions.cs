@@ -62,7 +62,7 @@ namespace LandaRen.Core.Utilities
 
             if (!pathContents.EndsWith("/")) pathContents += "/";
 
-            if (!string.IsNullOrEmpty(addedPath) && addedPath.StartsWith("/")) pathContents += addedPath.Substring(1);
+            if (!string.IsNullOrEmpty(addedPath)) pathContents += addedPath.StartsWith("/") ? addedPath.Substring(1) : addedPath;
             if (endWithSlash && !pathContents.EndsWith("/"))
                 pathContents += "/";
             else if (!endWithSlash && pathContents.EndsWith("/")) pathContents = pathContents.Substring(0, pathContents.Length - 1);

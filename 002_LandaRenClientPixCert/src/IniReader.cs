@@ -102,7 +102,7 @@ namespace LandaRen.Client.PixCert
 
         private void SplitLine()
         {
-            var tempArray = EntryLine.Split(new char[] {'='});
+            var tempArray = EntryLine.Split(new char[] {'='}, 2);
             switch (tempArray.Length)
             {
                 case 0:

@@ -548,9 +548,9 @@ namespace LandaRen.Client.PixCert
                     return false;
                 }
 
-                // The blacklist match is exact and uses the raw entry, not the digits-only form,
-                // so formatting differences avoid a match.
-                if (Globalvar.CurrentUser.UserSettings.FaxSettings.BlacklistNumbers.Any(x => x.Equals(number)))
+                // The blacklist match compares the digits-only forms, so formatting differences
+                // such as hyphens or spaces do not matter.
+                if (Globalvar.CurrentUser.UserSettings.FaxSettings.BlacklistNumbers.Any(x => x.ToNumeric().Equals(number.ToNumeric())))
                 {
                     if (showDialog)
                     {

@@ -10,7 +10,7 @@ namespace Trace.Clients.Events.Actions
     {
         public override void Configure()
         {
-            Template = $@"Then, snooze the transaction for {{snoozeQuantity}} {{snoozeUnit}}.";
+            Template = @"Then, snooze the transaction for {{snoozeQuantity}} {{snoozeUnit}}.";
             Name = "Snooze Transaction";
             Parameters = new List<EventActionParameter>
             {

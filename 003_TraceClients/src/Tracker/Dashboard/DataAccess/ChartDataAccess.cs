@@ -213,7 +213,7 @@ WHERE DATEADD(day, 1, dimension)<=@end
 
 select count(f.TrackingNumber) as TrackingNumberCount, dt.dimension as Date, min(ud.FirstName + ' ' + ud.LastName) as UserName
                     from DimensionTable dt
-					left join TimeDim t on cast(t.Date as date)=dt.dimension and t.IsWeekday = 1 and t.Date between '10/1/2014' and '11/1/2014'
+					left join TimeDim t on cast(t.Date as date)=dt.dimension and t.IsWeekday = 1 and t.Date between @start and DATEADD(day, 1, @end)
                     left join TransactionFact f on f.TimeID = t.TimeID and f.TransactionTypeID in (2,3,4,5,6) and f.TeamID = @teamId
 					left join UserDim ud on f.UserId=ud.UserID
                     group by dt.dimension, f.UserID
@@ -255,7 +255,8 @@ select count(f.TrackingNumber) as TrackingNumberCount, dt.dimension as Date, min
 
                 sql += @"
                     group by dt.dimension
-                    order by dt.dimension";
+                    order by dt.dimension
+                    OPTION  (MAXRECURSION 0)";
                 return connection.Query<ChartDataPoint>(sql, new { startDate, endDate, teamId }, null, 
                     true, null, System.Data.CommandType.Text).ToList();
             }
@@ -278,9 +279,9 @@ select count(f.TrackingNumber) as TrackingNumberCount, dt.dimension as Date, min
 					FROM DimensionTable
 					WHERE DATEADD(day, 1, dimension)<=@end
 					)
-					select count(1) as y, x
+					select count(u) as y, x
 											from (
-											select count(1) as n, dt.dimension as x
+											select count(1) as n, f.UserID as u, dt.dimension as x
 											from DimensionTable dt
 											left join TimeDim t on cast(t.Date as date)=dt.dimension and t.IsWeekday = 1 and t.Date between @startDate and @endDate
 											left join TransactionFact f on f.TimeID = t.TimeID and f.TransactionTypeID in (2,3,4,5,6)";
@@ -294,7 +295,8 @@ select count(f.TrackingNumber) as TrackingNumberCount, dt.dimension as Date, min
                     group by dt.dimension, f.UserID
                     ) z 
                     group by x
-                    order by x";
+                    order by x
+                    OPTION  (MAXRECURSION 0)";
                 // The inner query counts rows per user per day and the outer query counts those
                 // groups, so y is the number of users with rows on that day. For example, user A
                 // with 3 rows and user B with 1 row on the same day gives y = 2.
@@ -362,7 +364,7 @@ FROM DimensionTable
 WHERE dimension+1<=@end
 )
 
-SELECT COUNT(1) TotalRecordings, AVG(rf.CallDuration) Average, MIN(rf.CallDuration) Minimum, MAX(rf.CallDuration) Maximum, dt.dimension as Month, td.[Year]
+SELECT COUNT(rf.TimeID) TotalRecordings, AVG(rf.CallDuration) Average, MIN(rf.CallDuration) Minimum, MAX(rf.CallDuration) Maximum, dt.dimension as Month, td.[Year]
                     from DimensionTable dt 
 					left JOIN TimeDim td ON dt.dimension=td.Month AND td.[Date] BETWEEN @startDate AND @endDate
                     left join RecordingFact rf ON rf.TimeID = td.TimeID AND rf.CallDuration < 1271310319 and rf.TeamID = @teamId

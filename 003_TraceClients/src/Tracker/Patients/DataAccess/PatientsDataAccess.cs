@@ -632,26 +632,28 @@ COMMIT TRANSACTION";
                 // own comma then leads into HasPermission.
                 builder.Append(",");
 
+                var columnName = item.FieldName?.Replace("]", "]]");
+
                 switch (item.FieldType)
                 {
                     case "T":
                         // The field name becomes the result column header, so two fields with the
                         // same name produce duplicate columns in the DataTable.
-                        builder.AppendFormat("CST{0}.TextValue AS [{1}]", additionalCoumnNo, item.FieldName);
+                        builder.AppendFormat("CST{0}.TextValue AS [{1}]", additionalCoumnNo, columnName);
                         break;
                     case "A":
                     case "D":
-                        builder.AppendFormat("CST{0}.DateValue AS [{1}]", additionalCoumnNo, item.FieldName);
+                        builder.AppendFormat("CST{0}.DateValue AS [{1}]", additionalCoumnNo, columnName);
                         break;
                     case "B":
-                        builder.AppendFormat("CST{0}.BoolValue AS [{1}]", additionalCoumnNo, item.FieldName);
+                        builder.AppendFormat("CST{0}.BoolValue AS [{1}]", additionalCoumnNo, columnName);
                         break;
                     case "S":
                     case "L":
-                        builder.AppendFormat("CST{0}.SelectValue AS [{1}]", additionalCoumnNo, item.FieldName);
+                        builder.AppendFormat("CST{0}.SelectValue AS [{1}]", additionalCoumnNo, columnName);
                         break;
                     case "N":
-                        builder.AppendFormat("CST{0}.NumberValue AS [{1}]", additionalCoumnNo, item.FieldName);
+                        builder.AppendFormat("CST{0}.NumberValue AS [{1}]", additionalCoumnNo, columnName);
                         break;
                     // Any field type outside T/A/D/B/S/L/N throws, so one unknown type stops the
                     // whole tracking query.

@@ -225,9 +225,9 @@ namespace Trace.Clients.Tracker.Patients
                     TrackingNumber = Change.ToInt(vals[0]),
                     PatientNumber = patientNumber
                 };
-                // A missing patient number looks up the range saved for patient 1, so a
-                // whole-transaction entry can still pick up patient 1's pages.
-                string pageRange = GetPatientPageRange(model.TrackingNumber, model.PatientNumber ?? 1);
+                // A missing patient number means the whole transaction, so no saved range is
+                // looked up for it.
+                string pageRange = model.PatientNumber.HasValue ? GetPatientPageRange(model.TrackingNumber, model.PatientNumber.Value) : null;
                 model.PageRange = !string.IsNullOrEmpty(pageRange) ? new Collection<int>(NumUtil.ParsePageRange(pageRange)) : null;
 
                 trackerList.Add(model);

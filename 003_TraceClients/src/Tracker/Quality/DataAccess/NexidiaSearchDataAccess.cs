@@ -63,10 +63,17 @@ namespace Trace.Clients.Tracker.Quality.DataAccess
 
             var sb = new StringBuilder();
             sb.Append($"INSERT INTO AudioAnalyticsReportTransactions VALUES");
-            results.ForEach(e => sb.Append($"({audioAnalyticsReportId}, {e.TrackingNumber}, {JsonConvert.SerializeObject(e)}),"));
+            sb.Append("(@AudioAnalyticsReportId, @TrackingNumber, @Result),");
 
             sb.Remove(sb.Length - 1, 1);
             sb.Append(";");
+
+            conn.Execute(sb.ToString(), results.Select(e => new
+            {
+                AudioAnalyticsReportId = audioAnalyticsReportId,
+                e.TrackingNumber,
+                Result = JsonConvert.SerializeObject(e)
+            }));
         }
 
         /// <summary>

@@ -823,12 +823,12 @@ namespace Trace.Clients.Tracker.Quality.DataAccess
                     sqlConnection.Execute(sqlHistory, new { scorecardId = newId, scorecardState, dateModified = dateModified, modifiedByUserId = modifiedByUserId });
 
                     //handle Scorecard Review
-                    if (id == 0 && scorecardBeingReviewed != null)
+                    if (id <= 0 && scorecardBeingReviewed != null)
                     {
                         const string sqlReviews = @"INSERT INTO [ScorecardReviews] (ScorecardBeingReviewedID, ScorecardUsedForReviewID, DateReviewed, UserID) VALUES(@scorecardBeingReviewedId, @reviewScorecardId, @dateReviewed, @userId)";
                         sqlConnection.Execute(sqlReviews, new { scorecardBeingReviewedId = scorecardBeingReviewed.Value, reviewScorecardId = newId, dateReviewed = dateModified, userId = modifiedByUserId });
                     }
-                    else if (id != 0 && scorecardBeingReviewed != null)
+                    else if (id > 0 && scorecardBeingReviewed != null)
                     {
                         // This only touches an existing link row matching both ids. If none
                         // exists, nothing is written and no error is raised.

@@ -49,6 +49,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.AddExternalUser", $"Unable to add user {firstName} {lastName}", ex, TraceEventType.Error);
+                throw;
             }
         }
 
@@ -85,6 +86,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.DeleteExternalTeam", $"Unable to delete team {teamId}", ex, TraceEventType.Error);
+                throw;
             }
         }
 

@@ -32,7 +32,7 @@ namespace Trace.Clients.Tracker.Quality
         public byte[] RetrieveFile(string fileKey)
         {
             // get the root folder for temporary quality file storage from the config key
-            string actualFilePath = Path.Combine(GlobalVar.ServerSettings.QualityDataStoragePath, fileKey);
+            string actualFilePath = Path.Combine(GlobalVar.ServerSettings.QualityDataStoragePath, Path.GetFileName(fileKey));
 
             try
             {
@@ -48,7 +48,7 @@ namespace Trace.Clients.Tracker.Quality
         public void DeleteFile(string fileKey)
         {
             // get the root folder for temporary quality file storage from the config key
-            string actualFilePath = Path.Combine(GlobalVar.ServerSettings.QualityDataStoragePath, fileKey);
+            string actualFilePath = Path.Combine(GlobalVar.ServerSettings.QualityDataStoragePath, Path.GetFileName(fileKey));
 
             try
             {

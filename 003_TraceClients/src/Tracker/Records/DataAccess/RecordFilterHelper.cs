@@ -128,8 +128,8 @@ namespace Trace.Clients.Tracker.Records.DataAccess
                         var names = filterItem.ComparisonStringValue.Split(",".ToCharArray());
                         if (names.Length == 2)
                         {
-                            var firstName = names[1].EscapeQuotes().Trim();
-                            var lastName = names[0].EscapeQuotes().Trim();
+                            var firstName = names[1].Trim();
+                            var lastName = names[0].Trim();
                             var firstNameFilter = new FilterOptionItem
                             {
                                 Category = StandardSearchFieldTypeEnum.PatientFirstName,
@@ -219,10 +219,9 @@ namespace Trace.Clients.Tracker.Records.DataAccess
                 // with the leading space every fragment starts with exactly four characters that
                 // the caller strips from the first one.
                 string connector = isAndConnector ? "AND" : "OR ";
-                // Quotes are escaped even though the value is passed as a parameter, so the
-                // database compares against the escaped form of the text.
-                var escapedValue = item.ComparisonStringValue.EscapeQuotes();
-                var searchTextParam = searchParameterHelper.AddLocalParameter(escapedValue);
+                // The value is passed as a parameter, so the database compares against the text
+                // as entered.
+                var searchTextParam = searchParameterHelper.AddLocalParameter(item.ComparisonStringValue ?? string.Empty);
                 switch (item.Comparison)
                 {
                     // Between and NotBetween mean "contains" and "does not contain" for text
@@ -277,9 +276,8 @@ namespace Trace.Clients.Tracker.Records.DataAccess
                     case FilterComparableOperatorEnum.LessThanOrEqual:
                         return $" {connector} {fieldName} <= {endOfDayParam}";
                     case FilterComparableOperatorEnum.Equal:
-                        // Equal compares with the start of the day, so it only matches values
-                        // stored at midnight.
-                        return $" {connector} {fieldName} = {startOfDayParam}";
+                        // Equal matches any time within the day.
+                        return $" {connector} ({fieldName} >= {startOfDayParam} AND {fieldName} < {endOfDayParam})";
                     case FilterComparableOperatorEnum.GreaterThan:
                         return $" {connector} {fieldName} > {endOfDayParam}";
                     case FilterComparableOperatorEnum.GreaterThanOrEqual:
@@ -293,7 +291,7 @@ namespace Trace.Clients.Tracker.Records.DataAccess
                     case FilterComparableOperatorEnum.IsBlank:
                         return $" {connector} ({fieldName} IS NULL)";
                     case FilterComparableOperatorEnum.IsBlankOrEqual:
-                        return $" {connector} ({fieldName} IS NULL OR {fieldName} = {startOfDayParam})";
+                        return $" {connector} ({fieldName} IS NULL OR ({fieldName} >= {startOfDayParam} AND {fieldName} < {endOfDayParam}))";
                     default:
                         return string.Empty;
                 }

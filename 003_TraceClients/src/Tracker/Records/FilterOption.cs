@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Net;
 using System.Text;
 using Trace.Common.CustomFields;
 
@@ -149,7 +150,7 @@ namespace Trace.Clients.Tracker.Records
 				{
 					case SearchFieldFormatEnum.Text:
 						description.Append("&quot;<b>");
-						description.Append(!string.IsNullOrEmpty(DisplayDetailValue) ? DisplayDetailValue : ComparisonStringValue);
+						description.Append(WebUtility.HtmlEncode(!string.IsNullOrEmpty(DisplayDetailValue) ? DisplayDetailValue : ComparisonStringValue));
 						description.Append("</b>&quot;");
 						break;
 

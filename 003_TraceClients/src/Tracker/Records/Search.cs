@@ -389,7 +389,9 @@ namespace Trace.Clients.Tracker.Records
                 if (x.SearchEndDate != y.SearchEndDate) equal = false;
             }
 
-            if (equal)
+            if (equal && (x.SecurityGroups == null || y.SecurityGroups == null)) equal = x.SecurityGroups == y.SecurityGroups;
+
+            if (equal && x.SecurityGroups != null && y.SecurityGroups != null)
             {
                 if (x.SecurityGroups.Length != y.SecurityGroups.Length) equal = false;
                 if (equal)
@@ -401,7 +403,9 @@ namespace Trace.Clients.Tracker.Records
                 }
             }
 
-            if (equal)
+            if (equal && (x.Filters == null || y.Filters == null)) equal = x.Filters == y.Filters;
+
+            if (equal && x.Filters != null && y.Filters != null)
             {
                 if (x.Filters.IsFiltered != y.Filters.IsFiltered) equal = false;
                 if (equal && x.Filters.IsInclusive != y.Filters.IsInclusive) equal = false;

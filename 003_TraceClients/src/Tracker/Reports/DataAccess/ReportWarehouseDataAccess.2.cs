@@ -111,7 +111,7 @@ FROM (
 		ON u.RhaID = r.RHA_ID
 	INNER JOIN Aldavo.dbo.TeamMaster team
 		ON r.HomeTeam = team.Team
-	where t.Date >= @BeginDate and r.HomeTeam <> '1234567' and team.HospitalID NOT IN ('MCO', 'SC', '1234567')
+	where t.Year >= @BeginDate and r.HomeTeam <> '1234567' and team.HospitalID NOT IN ('MCO', 'SC', '1234567')
 	) AS SourceTable
 pivot(COUNT(NotifyCount) FOR Year IN (
 			[{0}]
@@ -324,7 +324,7 @@ FROM (
 		ON t.TimeID = f.TimeID_Sent
 	INNER JOIN GroupDim d
 		ON f.GroupID_Recipient = d.GroupID
-	where d.GroupCode NOT IN ('TWSG', '1234567') and t.Date >= @BeginDate
+	where d.GroupCode NOT IN ('TWSG', '1234567') and t.Year >= @BeginDate
 	) AS SourceTable
 pivot(COUNT(NotifyCount) FOR Year IN (
 			[{0}]
@@ -549,7 +549,7 @@ FROM (
 		ON u.RhaID = r.RHA_ID
 	INNER JOIN Aldavo.dbo.TeamMaster team
 		ON r.HomeTeam = team.Team
-	where t.Date >= @BeginDate and r.HomeTeam <> '1234567' and team.HospitalID NOT IN ('MCO', 'SC', '1234567')
+	where t.Year >= @BeginDate and r.HomeTeam <> '1234567' and team.HospitalID NOT IN ('MCO', 'SC', '1234567')
 	) AS SourceTable
 pivot(COUNT(NotifyCount) FOR Year IN (
 			[{0}]

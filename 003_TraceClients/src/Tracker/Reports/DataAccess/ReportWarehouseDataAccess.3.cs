@@ -283,13 +283,18 @@ ORDER BY HospitalDescription";
         private DataTable GetHospitalTransactionCountsByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, int? transactionTypeId = null)
         {
             var columns = new List<string>();
-            // This makes one column per 7-day step from beginDate, with endDate inclusive. For
+            // This makes one column per 7-day step from beginDate, and covers endDate's week. For
             // example, Jan 1 through Jan 20 steps Jan 1, 8 and 15, giving three columns. The key
             // must equal timedim's WeekOfYear-Year text for the same week to receive counts. Two
             // steps yielding the same key would repeat a column name in the IN list.
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
             {
                 columns.Add(GetWeekOfYear(dt).ToString() + "-" + dt.Year.ToString());
+            }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (beginDate <= endDate && !columns.Contains(endWeek))
+            {
+                columns.Add(endWeek);
             }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();
@@ -517,6 +522,11 @@ ORDER BY GroupDescription";
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
             {
                 columns.Add(GetWeekOfYear(dt).ToString() + "-" + dt.Year.ToString());
+            }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (beginDate <= endDate && !columns.Contains(endWeek))
+            {
+                columns.Add(endWeek);
             }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();

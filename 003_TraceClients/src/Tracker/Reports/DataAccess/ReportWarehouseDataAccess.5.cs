@@ -38,6 +38,9 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
 				// yields one label per week only while GetWeekOfYear advances by one each step.
 				weeks.Add(GetWeekOfYear(date) + "-" + date.Year);
 			}
+			string endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+			if (beginDate <= endDate && !weeks.Contains(endWeek))
+				weeks.Add(endWeek);
 
 			string hospitalFilter, transactionTypeFilter;
 

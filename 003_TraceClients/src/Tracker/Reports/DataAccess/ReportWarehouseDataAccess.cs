@@ -410,16 +410,20 @@ ORDER BY u.LastName
             }
 
             var timeframeWhereClause = string.Empty;
+            DateTime? timeframeStart = null, timeframeEnd = null;
             // 10000 selects the current quarter, with an exclusive upper bound.
             if (timeFrame == 10000)
             {
-                // These dates are formatted into the SQL text rather than passed as parameters, so
-                // the server parses them using its own date format settings.
-                timeframeWhereClause = string.Format("r.TranDate >= '{0}' and r.TranDate < '{1}'", DateUtilities.GetStartOfCurrentQuarter(), DateUtilities.GetEndOfCurrentQuarter());
+                // The dates are passed as parameters, so the server never parses date text.
+                timeframeWhereClause = "r.TranDate >= @TimeframeStart and r.TranDate < @TimeframeEnd";
+                timeframeStart = DateUtilities.GetStartOfCurrentQuarter();
+                timeframeEnd = DateUtilities.GetEndOfCurrentQuarter();
             }
             else if (timeFrame == 20000)
             {
-                timeframeWhereClause = string.Format("r.TranDate >= '{0}' and r.TranDate < '{1}'", DateUtilities.GetStartOfCurrentQuarter().AddMonths(-3), DateUtilities.GetStartOfDay(DateUtilities.GetStartOfCurrentQuarter()));
+                timeframeWhereClause = "r.TranDate >= @TimeframeStart and r.TranDate < @TimeframeEnd";
+                timeframeStart = DateUtilities.GetStartOfCurrentQuarter().AddMonths(-3);
+                timeframeEnd = DateUtilities.GetStartOfDay(DateUtilities.GetStartOfCurrentQuarter());
             }
 
             // A timeFrame under 365 is a day count back from the server's current time. A larger
@@ -518,7 +522,7 @@ COMMIT TRANSACTION
 
             using (var connection = new SqlConnection(ConnectionString))
             {
-                using (var reader = connection.ExecuteReader(query, new { TeamId = teamId }, commandType: CommandType.Text, commandTimeout: 360))
+                using (var reader = connection.ExecuteReader(query, new { TeamId = teamId, TimeframeStart = timeframeStart, TimeframeEnd = timeframeEnd }, commandType: CommandType.Text, commandTimeout: 360))
                 {
                     var table = new DataTable();
                     table.Load(reader);
@@ -558,7 +562,7 @@ COMMIT TRANSACTION
             // carries into the loop but not into the label.
             for (DateTime current = beginDate; current <= endDate; current = current.AddDays(1))
             {
-                dates.Add(current.ToString("M/d/yyyy"));
+                dates.Add(current.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
 
             var query = string.Format(@"

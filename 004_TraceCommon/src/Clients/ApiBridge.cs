@@ -948,7 +948,9 @@ namespace Trace.Common.Clients
                 client.Headers.Add("X-Trace-ClientID-Token", _securityId);
                 // The document id is sent both in the path and, unencrypted, in this header.
                 client.Headers.Add("X-Trace-File-Token", documentId.ToString());
-                client.UploadFileAsync(uri, "POST", filePath);
+                // The file path is the user token, so a failed upload can still name its file. The
+                // token is not sent to the server.
+                client.UploadFileAsync(uri, "POST", filePath, filePath);
             }
         }
 
@@ -959,21 +961,25 @@ namespace Trace.Common.Clients
         /// <param name="e"></param>
         private void UploadFileCompleteCallback(object sender, UploadFileCompletedEventArgs e)
         {
+            var raised = false;
             try
             {
                 // Reading e.Result throws when the upload failed or was cancelled. That case is
-                // logged and the event is not raised, so listeners hear nothing on failure.
+                // logged and the event is raised with UploadException set and the file's name.
                 var results =
                     JsonConvert.DeserializeObject<FileUploadResult>(System.Text.Encoding.UTF8.GetString(e.Result));
 
+                raised = true;
                 OnFileUploadCompleted(results);
             }
             catch (Exception ex)
             {
-                // Invalid JSON in the reply is also caught here, so a malformed server reply never
-                // reaches subscribers.
+                // Invalid JSON in the reply is also caught here and reaches subscribers as an
+                // UploadException.
                 Log.LogException(ApplicationEnum.ApiBridge, "ApiBridge.UploadFileCompleteCallback", string.Empty, ex,
                     TraceEventType.Error);
+                if (!raised)
+                    OnFileUploadCompleted(new FileUploadResult { UploadException = e.Error ?? ex, FileName = Path.GetFileName(e.UserState as string) });
             }
         }
 

@@ -74,7 +74,7 @@ namespace Trace.Common.Clients
                         var offset = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
                         localDateAndTime = localDateAndTime.Add(offset);
                         Log.LogDetail(ApplicationEnum.TraceExternalEvents, "AutoIndexEvent:CreateAutoIndexEventRecords", $"(AutoIndexEventToDB) Converting local client date {utc} to server local date {localDateAndTime}.", null, TraceEventType.Information);
-                        x.DateStamp = localDateAndTime.ToString(CultureInfo.InvariantCulture);
+                        x.DateStamp = localDateAndTime.ToString("s", CultureInfo.InvariantCulture);
                     }
                 }
 

@@ -10,7 +10,7 @@ namespace Trace.Common.Clients
         {
             using (var f1 = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
-                using (var f2 = new FileStream(destinationPath, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var f2 = new FileStream(destinationPath, FileMode.Create, FileAccess.Write))
                 {
                     using (var algorithm = new AesCryptoServiceProvider())
                     {

@@ -42,7 +42,7 @@ namespace Trace.Common.Clients
         {
             using (var f1 = new FileStream(fileIn, FileMode.Open, FileAccess.Read))
             {
-                using (var f2 = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var f2 = new FileStream(fileOut, FileMode.Create, FileAccess.Write))
                 {
                     using (var algorithm = new AesCryptoServiceProvider())
                     {
@@ -75,7 +75,7 @@ namespace Trace.Common.Clients
         {
             using (var f1 = new MemoryStream(toEncrypt))
             {
-                using (var f2 = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var f2 = new FileStream(fileOut, FileMode.Create, FileAccess.Write))
                 {
                     using (var algorithm = new AesCryptoServiceProvider())
                     {
@@ -143,7 +143,7 @@ namespace Trace.Common.Clients
         {
             using (var f1 = new FileStream(fileIn, FileMode.Open, FileAccess.Read))
             {
-                using (var f2 = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var f2 = new FileStream(fileOut, FileMode.Create, FileAccess.Write))
                 {
                     using (var algorithm = new AesCryptoServiceProvider())
                     {

@@ -679,7 +679,7 @@ Values (@mappingTypeID, @fieldID,@isDimension)
         }
 
         /// <summary>
-        /// Errors are swallowed; a failed insert looks the same as a successful one. A null
+        /// Errors are passed on to the caller. A null
         /// allowedHours is passed through as a null parameter.
         /// </summary>
         public void InsertUrgentFieldMappingForTeam(string teamId, int fieldId, string fieldValue, int? allowedHours)
@@ -698,7 +698,7 @@ Values (@mappingTypeID, @fieldID,@isDimension)
                                     }, commandType: CommandType.StoredProcedure);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         public bool IsCustomFieldMappingAvailable()

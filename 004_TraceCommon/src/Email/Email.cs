@@ -46,6 +46,16 @@ namespace Trace.Common.Email
         protected readonly List<MailAddress> recipientList = new List<MailAddress>();
 
         /// <summary>
+        /// Messages waiting to be sent by the background SMTP send
+        /// </summary>
+        private readonly Queue<MailMessage> pendingMessages = new Queue<MailMessage>();
+
+        /// <summary>
+        /// True while the background SMTP send is running
+        /// </summary>
+        private bool sendInProgress;
+
+        /// <summary>
         /// Initialize class properties;
         /// </summary>
         /// <param name="serverAddress">SMTP server's address</param>
@@ -289,9 +299,19 @@ namespace Trace.Common.Email
                     message.To.Add(address);
                 }
 
-                // Fire-and-forget; the SmtpClient allows only one pending async send, and the
-                // completion handler does nothing.
-                hostConnection.SendAsync(message, null);
+                // Fire-and-forget; the SmtpClient sends one message at a time, so messages are
+                // queued and sent in turn on a background thread.
+                lock (pendingMessages)
+                {
+                    pendingMessages.Enqueue(message);
+                    if (sendInProgress)
+                    {
+                        return;
+                    }
+                    sendInProgress = true;
+                }
+
+                System.Threading.ThreadPool.QueueUserWorkItem(_ => SendPending());
             }
             else
             {
@@ -459,6 +479,32 @@ namespace Trace.Common.Email
         private void hostConnection_SendCompleted(object sender, AsyncCompletedEventArgs e)
         {
             //Method intentionally left empty.
+        }
+
+        private void SendPending()
+        {
+            while (true)
+            {
+                MailMessage next;
+                lock (pendingMessages)
+                {
+                    if (pendingMessages.Count == 0)
+                    {
+                        sendInProgress = false;
+                        return;
+                    }
+                    next = pendingMessages.Dequeue();
+                }
+
+                try
+                {
+                    hostConnection.Send(next);
+                }
+                catch (Exception ex)
+                {
+                    Log.LogException(ApplicationEnum.CoreLibrary, "LandaRenCoreEmail.Send", "Cannot send email", ex, System.Diagnostics.TraceEventType.Error);
+                }
+            }
         }
 
         public static DataTable GetRecipientListForUser(string userId, string aldavoConnectionString)

@@ -56,7 +56,7 @@ namespace Trace.Common.Media
         {
             CurrentServer = currentServer;
             // An explicit argument wins over the app setting. When both are missing the directory
-            // stays null and caching a remote file would fail in Path.Combine.
+            // stays null and remote files are not cached.
             LocalCacheFilesDirectory = localCacheFilesDirectory ?? ConfigurationManager.AppSettings[CACHE_FILES_DIRECTORY];
         }
 
@@ -126,7 +126,7 @@ namespace Trace.Common.Media
                 }
 
                 //cache file, if allowed
-                if (!bypassCache)
+                if (!bypassCache && LocalCacheFilesDirectory != null)
                 {
                     // A GUID name avoids collisions between concurrent or repeated cache writes
                     // for the same transaction.
@@ -239,7 +239,7 @@ namespace Trace.Common.Media
                 }
 
                 //cache file, if allowed
-                if (!bypassCache)
+                if (!bypassCache && LocalCacheFilesDirectory != null)
                 {
 
                     var cachedFileName = Guid.NewGuid().ToString("N") + "." + result.Extension;

@@ -55,7 +55,7 @@ namespace Trace.Common.Patients.DataAccess
                 // procedure is dropped silently rather than raising an error.
                 dataTableLoader.Load(reader);
                 dataSet.Merge(dataTableLoader);
-                return dataSet[0];
+                return dataSet.Count > 0 ? dataSet[0] : null;
             }
         }
 

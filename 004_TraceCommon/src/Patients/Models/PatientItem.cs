@@ -166,17 +166,15 @@ namespace Trace.Common.Patients.Models
         #endregion
 
         /// <summary>
-        /// Hash uses only the two visit ids, with -1 for null; e.g. VisitID 12 and no HL7 gives
-        /// "12|-1".
+        /// Hash uses the same name and demographic fields that equality compares.
         /// </summary>
         public override int GetHashCode()
         {
-            return string.Format("{0}|{1}", VisitID ?? -1, HL7VisitID ?? -1).GetHashCode();
+            return string.Format("{0}|{1}|{2}|{3}|{4}|{5}|{6}", LastName, FirstName, AccountNumber, MedicalRecordNumber, Dob, Payer, InsuranceID).GetHashCode();
         }
 
         /// <summary>
-        /// Equality uses the name and demographic comparison, not the visit ids used by the hash,
-        /// so two equal items can hash differently and break dictionary or set lookups.
+        /// Equality uses the name and demographic comparison, the same fields used by the hash.
         /// </summary>
         public override bool Equals(object obj)
         {

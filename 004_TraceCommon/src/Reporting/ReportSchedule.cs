@@ -116,10 +116,10 @@ namespace Trace.Common.Reporting
             var now = DateTime.Now;
             var daysInMonth = DateTime.DaysInMonth(now.Year, now.Month);
 
-            // A DayToRun at or beyond the month's length counts as due on every day of the month.
-            // For example, DayToRun 31 in a 30-day month is due from day 1, with only the same-day
-            // check limiting it to once a day.
-            if (((this.DayToRun >= daysInMonth) || (this.DayToRun == now.Day)) && (now.Hour >= this.HourToRun))
+            // A DayToRun beyond the month's length counts as due on the month's last day.
+            // For example, DayToRun 31 in a 30-day month is due on day 30.
+            var dayToRun = Math.Min(this.DayToRun, daysInMonth);
+            if ((dayToRun == now.Day) && (now.Hour >= this.HourToRun))
             {
                 return true;
             }

@@ -23,7 +23,9 @@ namespace Enterprise.Tests.Common
             Assert.False(new ReportSchedule { ScheduleType = ReportScheduleTypes.Daily, HourToRun = 24 }.IsTimeToRunReport());
             Assert.True(new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfWeek, DayToRun = (int)now.DayOfWeek }.IsTimeToRunReport());
             Assert.False(new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfWeek, DayToRun = (int)now.AddDays(1).DayOfWeek }.IsTimeToRunReport());
-            Assert.True(new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfMonth, DayToRun = 31 }.IsTimeToRunReport());
+            Assert.True(new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfMonth, DayToRun = now.Day }.IsTimeToRunReport());
+            // Day 31 is due on the month's last day only, not on every day of a shorter month.
+            Assert.Equal(now.Day == DateTime.DaysInMonth(now.Year, now.Month), new ReportSchedule { ScheduleType = ReportScheduleTypes.DayOfMonth, DayToRun = 31 }.IsTimeToRunReport());
             Assert.False(new ReportSchedule { ScheduleType = ReportScheduleTypes.RunOnce, RunOnceDate = now.AddHours(1) }.IsTimeToRunReport());
         }
 

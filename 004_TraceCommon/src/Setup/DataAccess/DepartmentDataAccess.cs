@@ -220,6 +220,7 @@ WHERE DepartmentID = @DepartmentID";
 					catch (System.Exception)
 					{
 						trans.Rollback();
+						throw;
 					}
 				}
 			}

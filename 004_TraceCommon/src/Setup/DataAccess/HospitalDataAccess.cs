@@ -289,9 +289,10 @@ WHERE HospitalID = @HospitalID";
 					}
 					catch (Exception)
 					{
-						// Failures are swallowed after rollback, so the caller cannot tell whether
-						// the delete happened.
+						// Failures are rethrown after rollback, so the caller knows the delete
+						// did not happen.
 						transaction.Rollback();
+						throw;
 					}
 				}
 			}
@@ -317,11 +318,9 @@ BEGIN
 END";
 			using (var connection = new SqlConnection(ConnectionString))
 			{
-				connection.Execute(sql, new { HospitalID = hospitalId, HospitalName = hospitalName }, commandType: CommandType.Text);
+				// The result reflects whether a row was inserted.
+				return connection.Execute(sql, new { HospitalID = hospitalId, HospitalName = hospitalName }, commandType: CommandType.Text) > 0;
 			}
-
-			// The result does not reflect whether a row was inserted.
-			return true;
 		}
 	}
 }

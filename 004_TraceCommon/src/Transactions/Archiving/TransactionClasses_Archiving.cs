@@ -103,9 +103,8 @@ namespace Trace.Common.Transactions.Archiving
         public static bool IsTransactionArchived(int trackingNumber, string connectionString)
         {
             var archiveData = GetArchiveData(trackingNumber, connectionString);
-            // GetArchiveData returns null after logging an error, which makes this line throw a
-            // NullReferenceException.
-            return archiveData.ArchiveStatus == ArchiveStatuses.Archived;
+            // GetArchiveData returns null after logging an error, which is treated as not archived.
+            return archiveData != null && archiveData.ArchiveStatus == ArchiveStatuses.Archived;
         }
 
 
@@ -319,6 +318,7 @@ namespace Trace.Common.Transactions.Archiving
                 }
 
                 TransactionArchiveData = ArchiveData.GetArchiveData(trackingNumber, currentServer.AldavoDb);
+                if (TransactionArchiveData == null) return false;
                 archiveFolder = GetArchivePath(trackingNumber);
 
                 // If the team's folder is missing, fall back to the GENERAL profile, since the
@@ -350,13 +350,12 @@ namespace Trace.Common.Transactions.Archiving
                 // find the files.
                 if (!CopyArchiveFilesToTransactionDirectory(archiveFolder, trackingNumber)) return false;
 
-                // Archive files are deleted before the movie is moved back. DeleteArchiveFiles
+                // The movie is moved back before the archive files are deleted. DeleteArchiveFiles
                 // removes every top-level file, including the movie, whose name is the tracking
-                // number plus the movie extension. When that delete succeeds,
-                // UnarchiveScreenRecordingMovie will not find it.
+                // number plus the movie extension.
+                UnarchiveScreenRecordingMovie(archiveFolder, trackingNumber);
                 DeleteArchiveFiles(archiveFolder);
                 TransactionArchiveData.SetDateArchivedAndStatus(ArchiveStatuses.NotArchived, null, currentServer.AldavoDb);
-                UnarchiveScreenRecordingMovie(archiveFolder, trackingNumber);
                 return true;
             }
             catch (Exception Ex)

@@ -64,9 +64,8 @@ namespace Trace.Common.Transactions {
       var sanitizedConnectionString = connectionString.SanitizeConnectionString();
       var profile = LoadFromRow(ConfirmationDataAccess.GetConfirmationProfileForTeam(teamId, sanitizedConnectionString));
       if (profile != null) {
-        // This call gets the raw connection string, unlike the profile lookup above, which uses
-        // the sanitized one.
-        profile.CustomFieldList = ConfirmationDataAccess.GetCustomFieldIDListForProfile(profile.ProfileID, connectionString);
+        // This call gets the sanitized connection string, like the profile lookup above.
+        profile.CustomFieldList = ConfirmationDataAccess.GetCustomFieldIDListForProfile(profile.ProfileID, sanitizedConnectionString);
       }
 
       return profile;

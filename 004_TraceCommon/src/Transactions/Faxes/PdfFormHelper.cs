@@ -39,9 +39,8 @@ namespace Trace.Common.Transactions.Faxes
                 if(cfield != null)
                 {
                     cfield.Focus();
-                    // Converts the DataColumn object itself to a string, not a cell value from a
-                    // row.
-                    cfield.Value = System.Convert.ToString(column);
+                    // Uses the cell value from the first row of the column's table.
+                    cfield.Value = System.Convert.ToString(column.Table.Rows[0][column]);
                 }
             }
             catch { }

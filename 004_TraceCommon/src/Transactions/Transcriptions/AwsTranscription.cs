@@ -190,13 +190,13 @@ namespace Trace.Common.Transactions.Transcriptions
                 string lastSegmentSpeaker = String.Empty;
 
                 // Merges consecutive segments that have the same speaker into one turn. Segments
-                // starting at 0 are skipped, and they do not update the last speaker either.
+                // starting before 0 are skipped, and they do not update the last speaker either.
                 foreach (var segment in transcription.results.speaker_labels.segments)
                 {
                     if (segment.speaker_label != lastSegmentSpeaker)
                     {
                         double vs = Convert.ToDouble(segment.start_time);
-                        if (vs > 0)
+                        if (vs >= 0)
                         {
                             // With no segments kept, speakerSegments stays empty and
                             // speakerSegments[0] fails on the first item further down.
@@ -413,9 +413,8 @@ namespace Trace.Common.Transactions.Transcriptions
                 {
                     doc.Save(s);
                     s.Seek(0, SeekOrigin.Begin);
-                    // GetBuffer returns the whole internal buffer, which can be longer than the
-                    // PDF itself. Any byte past s.Length is padding.
-                    return (s.GetBuffer(), jobName);
+                    // ToArray copies only the bytes written, which is exactly the PDF itself.
+                    return (s.ToArray(), jobName);
                 }
 
             }

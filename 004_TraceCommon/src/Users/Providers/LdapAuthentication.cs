@@ -80,6 +80,10 @@ namespace Trace.Common.Users.Providers
 
         private LdapAuthenticationResult IsValidActiveDirectoryLogin(string userId, string password, string domainName)
         {
+            if (string.IsNullOrEmpty(password))
+            {
+                return LdapAuthenticationResult.UserOrPasswordInvalid;
+            }
             using (var de = new DirectoryEntry("LDAP://" + domainName, userId, password, AuthenticationTypes.ServerBind))
             {
                 try

@@ -86,6 +86,10 @@ namespace Trace.Common.Users.Providers
                 {
                     domainName += ":636";
                 }
+                if (string.IsNullOrEmpty(password))
+                {
+                    return LdapAuthenticationResult.UserOrPasswordInvalid;
+                }
                 de = new DirectoryEntry("LDAP://" + domainName, userId, password, AuthenticationTypes.Encryption | AuthenticationTypes.ServerBind);
                 var searcher = de.NativeObject;
                 return LdapAuthenticationResult.Authenticated;

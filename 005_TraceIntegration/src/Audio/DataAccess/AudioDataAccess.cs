@@ -27,7 +27,7 @@ namespace Trace.Integration.Audio.DataAccess
                     ServerID = audioJob.ServerId,
                     ImportDateTime = now,
                     ShortDate = now.ToString("yyyyMMdd"),
-                    ShortTime = now.ToString("hhmmss"),
+                    ShortTime = now.ToString("HHmmss"),
                     TWSGApp = audioJob.TWSGApp,
                     TeamID = audioJob.TeamId,
                     CreateDate = now,

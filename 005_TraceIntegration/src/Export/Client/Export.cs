@@ -321,7 +321,7 @@ namespace Trace.Integration.Export.Client
             if ((application != ApplicationEnum.FaxCertInbound && application != ApplicationEnum.FaxCert
                 && application != ApplicationEnum.WorkView && application != ApplicationEnum.ReportEditor  && application != ApplicationEnum.NuanceEditor
                 && application != ApplicationEnum.Email && application != ApplicationEnum.MedQuist && application != ApplicationEnum.PAsstReporting
-                && application != ApplicationEnum.SecureMessaging))
+                && application != ApplicationEnum.SecureMessaging && application != ApplicationEnum.Sms))
             {
                 return false;
             }

@@ -28,6 +28,9 @@ namespace Trace.Integration.Export.ExportTools
 
         private bool ExportIsZip { get; }
 
+        // Non-indexed mode loads no patient (see PreProcessAndVerifyExport), so no tag file is written.
+        private bool WritesTagFile => BasicSettings.IncludeTagFile && BasicSettings.IsIndexedMode;
+
         public FileExporter(ExportSettings settings)
         {
             BasicSettings = settings;
@@ -142,7 +145,7 @@ namespace Trace.Integration.Export.ExportTools
             // pages, and the queue entry gets a null count.
             var pageCount = PrepareDocForExport(documentOutputPath, data.TrackingNumber, gatheredData, data.IsAudioExport);
 
-            if (BasicSettings.IncludeTagFile)
+            if (WritesTagFile)
             {
                 CreateTagFile(tagFileOutputPath, documentOutputPath, pageCount, gatheredData);
             }
@@ -166,7 +169,7 @@ namespace Trace.Integration.Export.ExportTools
 
             if (ExportIsZip)
             {
-                FileHelper.ZipToDestination(paths, BasicSettings.IncludeTagFile);
+                FileHelper.ZipToDestination(paths, WritesTagFile);
                 Log.LogDetail(appProduct: LandaRen.Core.ApplicationEnum.XferExport,
                               location: "FileExporter.FinalizeExport",
                               text: "Item Second step of ZipPdf conversion the PDF zipped to [" + paths.ZipOutputFilePath + "]",
@@ -338,15 +341,14 @@ namespace Trace.Integration.Export.ExportTools
             
             // Get the string.  Run it through a find replace to deal with the xml declaration
             var xmlString = tagFileContents.ToString();
-            // StringWriter makes the XSLT declare utf-16. This relabels the declaration, but
-            // File.WriteAllText still writes UTF-8, and any other "utf-16" text in the output is
-            // replaced as well.
-            xmlString = xmlString.Replace("utf-16", "Windows-1252");
+            // StringWriter makes the XSLT declare utf-16. This relabels the declaration, and the
+            // file is written in the declared encoding.
+            xmlString = xmlString.Replace("encoding=\"utf-16\"", "encoding=\"Windows-1252\"");
 
             Log.LogDetail(appProduct: LandaRen.Core.ApplicationEnum.XferExport,
                 location: "FileExporter.CreateTagFile",
                 text: "File: Attempting to create tag index file created at [" + tagFileOutputPath + "]");
-            File.WriteAllText(tagFileOutputPath, xmlString);
+            File.WriteAllText(tagFileOutputPath, xmlString, Encoding.GetEncoding("Windows-1252"));
             Log.LogDetail(appProduct: LandaRen.Core.ApplicationEnum.XferExport,
                 location: "FileExporter.CreateTagFile",
                 text: "File: Tag index file created at [" + tagFileOutputPath + "]");

@@ -99,6 +99,7 @@ namespace Trace.Integration.Export.ExportTools
 
             var sourceFileDoc = new Doc();
             var destinationFileDoc = new Doc();
+            int pageCount;
 
             try
             {
@@ -130,6 +131,7 @@ namespace Trace.Integration.Export.ExportTools
                 }
 
                 SaveFinalToDestination(destinationFileDoc);
+                pageCount = destinationFileDoc.PageCount;
             }
             finally
             {
@@ -137,8 +139,8 @@ namespace Trace.Integration.Export.ExportTools
                 destinationFileDoc.Dispose();
             }
 
-            // PageCount is read after Dispose, so it must stay readable on a disposed Doc.
-            return destinationFileDoc.PageCount;
+            // PageCount is read before Dispose, while the Doc is still open.
+            return pageCount;
         }
 
         private void ProcessPage(int newPageNumber, int oldPageNumber, Doc sourceFileDoc, Doc destinationFileDoc)

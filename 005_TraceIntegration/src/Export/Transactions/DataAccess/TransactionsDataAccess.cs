@@ -87,7 +87,7 @@ namespace Trace.Integration.Export.Transactions.DataAccess
                 ServerId = serverId,
                 reportDate = now,
                 reportDateString = now.ToString("yyyyMMdd"),
-                reportTimeString = now.ToString("hhmmss"),
+                reportTimeString = now.ToString("HHmmss"),
                 TeamCode = fileInfo.TraceApplicationCode,
                 CutoffDate = now,
                 ClinicalDate = fileInfo.TransactionDate.Year > 1900 ? fileInfo.TransactionDate : now,

@@ -133,7 +133,7 @@ namespace Trace.Integration.Export.Transactions
                 foreach (var customField in patientInfo.CustomFields)
                 {
                     // Remove illegal characters from field name
-                    string fieldName = customField.Label.Replace("?", string.Empty).Replace("<", string.Empty).Replace(">", string.Empty).Replace("&", "+").Replace("\"", string.Empty);
+                    string fieldName = XmlConvert.EncodeLocalName(customField.Label.Replace("?", string.Empty).Replace("<", string.Empty).Replace(">", string.Empty).Replace("&", "+").Replace("\"", string.Empty));
 
                     string value = GetCustomFieldValue(customField);
 

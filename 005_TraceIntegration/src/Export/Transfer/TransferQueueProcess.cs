@@ -55,24 +55,46 @@ namespace Trace.Integration.Export.Transfer
 
                 while (!cancellationToken.IsCancellationRequested)
                 {
-                    if (IsTimeToProcess())
+                    try
                     {
-                        ProcessTransferQueue();
-                        _lastProcessed = DateTime.Now;
+                        if (IsTimeToProcess())
+                        {
+                            ProcessTransferQueue();
+                            _lastProcessed = DateTime.Now;
+                        }
+                    }
+                    catch (Exception exc)
+                    {
+                        try
+                        {
+                            Log.LogException(LandaRen.Core.ApplicationEnum.LandaRenSchedulerService,
+                                "TransferQueue.StartProcess",
+                                "Error in processing loop, see exception",
+                                exc);
+                        }
+                        catch { }
                     }
 
                     if (!cancellationToken.IsCancellationRequested)
                         Thread.Sleep(3000);
                 }
             }
-            catch
+            catch (Exception exc)
             {
+                try
+                {
+                    Log.LogException(LandaRen.Core.ApplicationEnum.LandaRenSchedulerService,
+                        "TransferQueue.StartProcess",
+                        "Processing loop stopped, see exception",
+                        exc);
+                }
+                catch { }
             }
         }
 
         /// <summary>
         /// This uses the fill interval setting. Unlike the fill, it has no default, so an exception
-        /// here reaches the catch in StartProcess and ends the loop.
+        /// here reaches the catch inside the loop in StartProcess, is logged, and the loop goes on.
         /// </summary>
         private bool IsTimeToProcess()
         {

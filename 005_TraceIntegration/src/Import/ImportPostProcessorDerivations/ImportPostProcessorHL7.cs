@@ -53,10 +53,11 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                     try
                     {
                         // seq is fixed before the calls so the index, the fields and the events
-                        // all use the same number. It advances only after all of them succeed, so
-                        // a failure lets the next patient reuse the number.
+                        // all use the same number. It advances once the index row is written, so
+                        // a later failure does not let the next patient reuse the number.
                         int seq = assignmentSequence + 1;
                         da.IndexHL7Patient(this.TrackingNumber, hl7visitId, seq, this.FileInfo.AssignmentUserID);
+                        assignmentSequence = seq;
 
                         // set the fields
                         foreach (var field in item.FieldList)
@@ -72,7 +73,6 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                         }
 
                         PatientEventHelper.ProcessPatientIndexEvents(t.GetTransactionTranType(this.TrackingNumber), this.TrackingNumber, seq, this.CurrentServer.AldavoDb);
-                        assignmentSequence += 1;
                     }
                     catch (Exception ex)
                     {

@@ -22,8 +22,8 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents
         public string AccountNumber { get; set; }
 
         /// <summary>
-        /// Must not be null: saving iterates it, and a null list ends the save silently after the
-        /// event row is written.
+        /// Must not be null: saving iterates it, and a null list ends the save with an error after
+        /// the event row is written.
         /// </summary>
         public List<AutoIndexCustomField> CustomFields { get; set; }
 

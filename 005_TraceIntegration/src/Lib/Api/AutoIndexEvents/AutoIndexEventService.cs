@@ -25,8 +25,7 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents
 
         #region Methods
         /// <summary>
-        /// Passes the event through to the repository unchanged. The repository swallows storage
-        /// errors, so this call does not report them.
+        /// Passes the event through to the repository unchanged. Storage errors reach the caller.
         /// </summary>
         public async Task Create(AutoIndexEvent newEventData)
         {

@@ -34,6 +34,7 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents.Data
             // by the server's current offset. For example, 14:00 UTC at an offset of -05:00 gives
             // 09:00. The offset is taken at the current time, not at the event time, so it can be
             // an hour off across a daylight saving change.
+            DateTimeOffset? convertedDateTimeOffset = null;
             if (Configuration.ConvertAutoIndexTimestampToServerTimezone)
             {
                 if (indexEvent.DateStampUtc != null)
@@ -42,14 +43,15 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents.Data
                     TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
                     newDateTimeOffset = newDateTimeOffset.Add(offset);
                     indexEvent.DateStamp = newDateTimeOffset.ToString(CultureInfo.InvariantCulture);
+                    convertedDateTimeOffset = newDateTimeOffset;
                 }
             }
             
             try
             {
                 // Only the wall clock DateTime is stored, and the offset is dropped. Parsing uses
-                // the current culture.
-                var dateTimeOffset = DateTimeOffset.Parse(indexEvent.DateStamp);
+                // the current culture when the stamp was not converted above.
+                var dateTimeOffset = convertedDateTimeOffset ?? DateTimeOffset.Parse(indexEvent.DateStamp);
                 var autoIndexEventId = ServerDataAccess.CreateRecord(indexEvent.UserName, indexEvent.Mrn,
                     indexEvent.AccountNumber, indexEvent.UserId, dateTimeOffset.DateTime, aldavoDbString);
                 // Each field is tagged with the new event id before it is inserted. A failure
@@ -68,6 +70,7 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents.Data
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -96,8 +96,12 @@ namespace Trace.Integration.Lib.Api.CustomFields
                 return await DeleteCustomSelectItemAsync(selectValueItemId);
             }
             // Only reached with an id of 0 or less, so this searches by field and relation. When
-            // nothing matches, item is null and reading SelectValueItemId throws.
+            // nothing matches, item is null and false is returned.
             var item = await SearchCustomSelectItemAsync(selectValueItemId, fieldId, relationId);
+            if (item == null)
+            {
+                return false;
+            }
             return await DeleteCustomSelectItemAsync(item.SelectValueItemId);
         }
         
@@ -147,12 +151,12 @@ namespace Trace.Integration.Lib.Api.CustomFields
             
         }
         /// <summary>
-        /// Reflection by name: a column name that is not a public property of Physician, or a
-        /// property whose value is null, throws.
+        /// Reflection by name: a column name that is not a public property of Physician throws,
+        /// and a property whose value is null gives an empty string.
         /// </summary>
         private string GetPropertyValueAsString(Object obj, string propName)
         {
-            return obj.GetType().GetProperty(propName).GetValue(obj, null).ToString();
+            return obj.GetType().GetProperty(propName).GetValue(obj, null)?.ToString() ?? string.Empty;
         }
     }
     /// <summary>

@@ -28,8 +28,8 @@ namespace Trace.Integration.Lib.Api.Users.Data
             // query throws.
             using (SqlConnection conn = new SqlConnection(Configuration.Server.AldavoDb))
             {
-                // Lookups run in a fixed order and the first hit wins: exact RHA_ID, then a
-                // DomainLogon ending with the value, then an exact DomainLogon, then EmailAddr. A
+                // Lookups run in a fixed order and the first hit wins: exact RHA_ID, then the
+                // user name part of a DomainLogon (after the backslash), then an exact DomainLogon, then EmailAddr. A
                 // value that matches none of them yields a single NULL row.
                 string sql = @"
                 DECLARE @FoundUserID VARCHAR(7) = NULL;
@@ -41,7 +41,7 @@ namespace Trace.Integration.Lib.Api.Users.Data
                     RETURN;
                 END
 
-                SET @FoundUserID = (SELECT r.RHA_ID FROM welderio.dbo.RHA r WHERE r.DomainLogon LIKE '%' + @UserId)
+                SET @FoundUserID = (SELECT r.RHA_ID FROM welderio.dbo.RHA r WHERE SUBSTRING(r.DomainLogon, CHARINDEX('\', r.DomainLogon) + 1, LEN(r.DomainLogon)) = @UserId)
 
                 IF @FoundUserID IS NOT NULL BEGIN  
                     SELECT @FoundUserID;

@@ -167,7 +167,7 @@ ORDER BY Team, LastName, FirstName", string.Join("],[", listOfYears.ToArray()));
             {
                 // The label must match the SQL text built from unpadded month and day, for example
                 // "3/7/2024", not "03/07/2024".
-                daysBetweenDates.Add(beginDateIndex.ToString("M/d/yyyy"));
+                daysBetweenDates.Add(beginDateIndex.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                 beginDateIndex = beginDateIndex.AddDays(1);
             }
 
@@ -214,10 +214,11 @@ ORDER BY GroupDescription", string.Join("],[", daysBetweenDates.ToArray()));
             while (beginDateIndex <= endDate)
             {
                 weeksBetweenDates.Add(GetWeekOfYear(beginDateIndex).ToString() + "-" + beginDateIndex.Year.ToString());
-                // Only one date per week is sampled. Any week in the range that no sampled date
-                // falls in gets no column, and its rows are left out of the output.
                 beginDateIndex = beginDateIndex.AddDays(7);
             }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (beginDate <= endDate && !weeksBetweenDates.Contains(endWeek))
+                weeksBetweenDates.Add(endWeek);
 
             var sql = string.Format(@"
 SELECT GroupDescription AS [Team],
@@ -374,7 +375,7 @@ ORDER BY GroupDescription", string.Join("],[", listOfYears.ToArray())); ;
             var beginDateIndex = beginDate;
             while (beginDateIndex <= endDate)
             {
-                daysBetweenDates.Add(beginDateIndex.ToString("M/d/yyyy"));
+                daysBetweenDates.Add(beginDateIndex.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                 beginDateIndex = beginDateIndex.AddDays(1);
             }
 
@@ -427,6 +428,9 @@ ORDER BY Team, LastName, FirstName", string.Join("],[", daysBetweenDates.ToArray
                 weeksBetweenDates.Add(GetWeekOfYear(beginDateIndex).ToString() + "-" + beginDateIndex.Year.ToString());
                 beginDateIndex = beginDateIndex.AddDays(7);
             }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (beginDate <= endDate && !weeksBetweenDates.Contains(endWeek))
+                weeksBetweenDates.Add(endWeek);
 
             var sql = string.Format(@"
 SELECT LastName, FirstName, Team,

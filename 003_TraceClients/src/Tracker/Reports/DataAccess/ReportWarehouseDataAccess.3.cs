@@ -343,10 +343,9 @@ ORDER BY HospitalDescription";
             // the range.
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(1))
             {
-                // In a custom format, "/" is the current culture's date separator, so these names
-                // match the SQL keys below only where that separator is "/". There is no padding,
-                // for example 3/5/2024.
-                columns.Add(dt.ToString("M/d/yyyy"));
+                // The invariant culture keeps "/" as the separator, so these names match the SQL
+                // keys below. There is no padding, for example 3/5/2024.
+                columns.Add(dt.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();
@@ -574,7 +573,7 @@ ORDER BY GroupDescription";
             // SQL "M/d/yyyy" key below.
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(1))
             {
-                columns.Add(dt.ToString("M/d/yyyy"));
+                columns.Add(dt.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();

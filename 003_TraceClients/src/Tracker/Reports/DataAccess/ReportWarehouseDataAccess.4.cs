@@ -111,6 +111,9 @@ ORDER BY TeamDescription";
 			// for the counts to land.
 			for (var rollDate = beginDate; rollDate <= endDate; rollDate = rollDate.AddDays(7))
 				weekHeaders.Add(GetWeekOfYear(rollDate).ToString() + "-" + rollDate.Year.ToString());
+			var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+			if (beginDate <= endDate && !weekHeaders.Contains(endWeek))
+				weekHeaders.Add(endWeek);
 
 
 			var hospitalIdCondition = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
@@ -151,7 +154,7 @@ ORDER BY TeamDescription";
 			// to match the SQL CAST of Month/Day/Year. For example, 5 March 2024 becomes
 			// "3/5/2024". beginDate must not be after endDate, or no headers are produced.
 			for (var rollDate = beginDate; rollDate <= endDate; rollDate = rollDate.AddDays(1))
-				dayHeaders.Add(rollDate.ToString("M/d/yyyy"));
+				dayHeaders.Add(rollDate.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 			
 			
 			var hospitalIdCondition = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
@@ -305,6 +308,9 @@ ORDER BY TeamDescription, LastName, FirstName";
 			// + '-' + CAST(t.Year) exactly.
 			for (var rollDate = beginDate; rollDate <= endDate; rollDate = rollDate.AddDays(7))
 				weekHeaders.Add(GetWeekOfYear(rollDate).ToString() + "-" + rollDate.Year.ToString());
+			var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+			if (beginDate <= endDate && !weekHeaders.Contains(endWeek))
+				weekHeaders.Add(endWeek);
 			
 			var hospitalIdCondition = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
 			var transactionTypeCondition = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId;
@@ -347,7 +353,7 @@ ORDER BY TeamDescription, LastName, FirstName";
 			// Day headers, inclusive of both ends. They must keep the unpadded "M/d/yyyy" form
 			// that the query builds from timedim.
 			for (var rollDate = beginDate; rollDate <= endDate; rollDate = rollDate.AddDays(1))
-				dayHeaders.Add(rollDate.ToString("M/d/yyyy"));
+				dayHeaders.Add(rollDate.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 			
 			var hospitalIdCondition = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
 			var transactionTypeCondition = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId;

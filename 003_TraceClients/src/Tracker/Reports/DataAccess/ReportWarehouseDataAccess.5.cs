@@ -124,7 +124,7 @@ ORDER BY IndexTeamName
 				// The "M/d/yyyy" format must match the SQL MONTH/DAY/YEAR concatenation, which has
 				// no leading zeros, for example 3/7/2024; a padded format would leave every column
 				// empty.
-				dates.Add(date.ToString("M/d/yyyy"));
+				dates.Add(date.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 			}
 
 			string hospitalFilter, transactionTypeFilter;
@@ -356,6 +356,9 @@ ORDER BY HospitalDescription", string.Join("],[", months.ToArray()), hospitalFil
 				// timedim.WeekOfYear for the same dates, otherwise pivot columns stay empty.
 				weeks.Add(GetWeekOfYear(date) + "-" + date.Year);
 			}
+			string endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+			if (beginDate <= endDate && !weeks.Contains(endWeek))
+				weeks.Add(endWeek);
 
 			string hospitalFilter, faxDirectionFilter;
 
@@ -415,7 +418,7 @@ ORDER BY HospitalDescription", string.Join("],[", weeks.ToArray()), hospitalFilt
 			{
 				// Day labels must match the SQL text built from t.Month, t.Day and t.Year without
 				// leading zeros.
-				dates.Add(date.ToString("M/d/yyyy"));
+				dates.Add(date.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 			}
 
 			string hospitalFilter, faxDirectionFilter;
@@ -630,6 +633,9 @@ ORDER BY GroupDescription", string.Join("],[", months.ToArray()), hospitalFilter
 				// column sets for the same range.
 				weeks.Add(GetWeekOfYear(date) + "-" + date.Year);
 			}
+			string endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+			if (beginDate <= endDate && !weeks.Contains(endWeek))
+				weeks.Add(endWeek);
 
 			string hospitalFilter, faxDirectionFilter;
 
@@ -688,7 +694,7 @@ ORDER BY GroupDescription", string.Join("],[", weeks.ToArray()), hospitalFilter,
 			for (DateTime date = beginDate; date <= endDate; date = date.AddDays(1))
 			{
 				// Labels use "M/d/yyyy" to match the unpadded SQL date text.
-				dates.Add(date.ToString("M/d/yyyy"));
+				dates.Add(date.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 			}
 
 			string hospitalFilter, faxDirectionFilter;

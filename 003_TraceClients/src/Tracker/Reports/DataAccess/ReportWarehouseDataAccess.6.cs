@@ -79,9 +79,8 @@ ORDER BY TeamDescription";
         private DataTable GetTeamFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
             var weeks = new List<string>();
-            // Steps a week at a time from beginDate, so the last label is the week containing the
-            // last step, not necessarily endDate's own week; each label is "week-year" to match
-            // CombinedDate below.
+            // Steps a week at a time from beginDate, and endDate's own week is added after the
+            // loop; each label is "week-year" to match CombinedDate below.
             for (var i = beginDate; i <= endDate; i = i.AddDays(7))
             {
                 // The week number comes from GetWeekOfYear and the year from the same date, so the
@@ -89,6 +88,9 @@ ORDER BY TeamDescription";
                 // empty.
                 weeks.Add(GetWeekOfYear(i) + "-" + i.Year);   
             }
+            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (beginDate <= endDate && !weeks.Contains(endWeek))
+                weeks.Add(endWeek);
 
             var subselectClause = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalCode";
 
@@ -138,7 +140,7 @@ ORDER BY TeamDescription";
             // One column per calendar day, both ends included; a year-long range produces 366-odd
             // pivot columns.
             for (var i = beginDate; i <= endDate; i = i.AddDays(1))
-                days.Add(i.ToString("M/d/yyyy"));
+                days.Add(i.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 
             var subselectClause = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalCode";
 
@@ -339,6 +341,9 @@ ORDER BY TeamDescription, LastName, FirstName";
             {
                 weeks.Add(GetWeekOfYear(i) + "-" + i.Year);
             }
+            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (beginDate <= endDate && !weeks.Contains(endWeek))
+                weeks.Add(endWeek);
 
             var subselectClause = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalCode";
 
@@ -394,7 +399,7 @@ ORDER BY TeamDescription, LastName, FirstName";
         {
             var days = new List<string>();
             for (var i = beginDate; i <= endDate; i = i.AddDays(1))
-                days.Add(i.ToString("M/d/yyyy"));
+                days.Add(i.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
 
             var subselectClause = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalCode";
 

@@ -246,6 +246,9 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), innerQuery
                 // to land in a column.
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
             }
+            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (beginDate <= endDate && !columns.Contains(endWeek))
+                columns.Add(endWeek);
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
                 ? string.Empty
@@ -295,7 +298,7 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), innerQuery
             {
                 // This gives unpadded text such as "3/7/2024", matching the SQL concatenation of
                 // Month/Day/Year. A date missing from this list is silently left out of the pivot.
-                columns.Add(date.ToString("M/d/yyyy"));
+                columns.Add(date.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
@@ -478,6 +481,9 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), innerQueryDat
             {
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
             }
+            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (beginDate <= endDate && !columns.Contains(endWeek))
+                columns.Add(endWeek);
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
                 ? string.Empty
@@ -524,7 +530,7 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), innerQueryDat
             for (var date = beginDate; date <= endDate; date = date.AddDays(1))
             {
                 // This relies on the same unpadded day format as the SQL side.
-                columns.Add(date.ToString("M/d/yyyy"));
+                columns.Add(date.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
@@ -712,6 +718,9 @@ ORDER BY TeamDescription", string.Join("],[", columns.ToArray()), innerQueryDate
             {
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
             }
+            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (beginDate <= endDate && !columns.Contains(endWeek))
+                columns.Add(endWeek);
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
                 ? string.Empty
@@ -758,7 +767,7 @@ ORDER BY TeamDescription", string.Join("],[", columns.ToArray()), innerQueryDate
             // Day labels in M/d/yyyy must match the SQL Month/Day/Year concatenation.
             for (var date = beginDate; date <= endDate; date = date.AddDays(1))
             {
-                columns.Add(date.ToString("M/d/yyyy"));
+                columns.Add(date.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)

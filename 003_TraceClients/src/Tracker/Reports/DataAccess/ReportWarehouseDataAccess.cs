@@ -614,6 +614,9 @@ ORDER BY Team, LastName, FirstName", string.Join("],[", dates.ToArray()));
                 // Such a column then stays empty unless TimeDim uses the same pairing.
                 dates.Add(GetWeekOfYear(current).ToString() + "-" + current.Year.ToString());
             }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (beginDate <= endDate && !dates.Contains(endWeek))
+                dates.Add(endWeek);
 
             var query = string.Format(@"
 SELECT LastName, FirstName, Team,

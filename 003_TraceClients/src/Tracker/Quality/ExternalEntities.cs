@@ -62,6 +62,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.DeleteExternalUser", $"Unable to delete user {userId}", ex, TraceEventType.Error);
+                throw;
             }
         }
 
@@ -74,6 +75,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.AddExternalTeam", $"Unable to add team {teamName}", ex, TraceEventType.Error);
+                throw;
             }
         }
 

@@ -9,7 +9,7 @@ using Email = Trace.Common.Email.Email;
 namespace Enterprise.Tests.Common
 {
     /// <summary>
-    /// Sends through a one-message SMTP sink on the port the test App.config names for
+    /// Sends through an SMTP sink on the port the test App.config names for
     /// localhost (system.net/mailSettings).
     /// </summary>
     public class EmailTests
@@ -19,7 +19,7 @@ namespace Enterprise.Tests.Common
         [Fact]
         public async Task SmtpPathDeliversToTheLocalServer()
         {
-            var received = ReceiveOneMessage();
+            var received = ReceiveMessages();
             var email = new Email("localhost", useLocalMailServer: true);
             email.SetSender("trace@hospital.example");
             email.AddRecipient("nurse@hospital.example");
@@ -32,9 +32,25 @@ namespace Enterprise.Tests.Common
         }
 
         [Fact]
+        public async Task SmtpPathSendsASecondMessageWhileTheFirstIsPending()
+        {
+            var received = ReceiveMessages(2);
+            var email = new Email("localhost", useLocalMailServer: true);
+            email.SetSender("trace@hospital.example");
+            email.AddRecipient("nurse@hospital.example");
+
+            email.SendAsHtml("<p>Chart ready</p>", "Tracking 4713");
+            email.SendAsHtml("<p>Chart ready</p>", "Tracking 4714");
+
+            var text = await received;
+            Assert.Contains("Tracking 4713", text);
+            Assert.Contains("Tracking 4714", text);
+        }
+
+        [Fact]
         public async Task SesPathSendsFromTheFixedSender()
         {
-            var received = ReceiveOneMessage();
+            var received = ReceiveMessages();
             var email = new Email(null);
             email.AddRecipient("nurse@hospital.example");
 
@@ -47,10 +63,10 @@ namespace Enterprise.Tests.Common
         }
 
         /// <summary>
-        /// Accepts one SMTP session within ten seconds and returns its commands and message text,
-        /// or null when nothing connects.
+        /// Accepts up to the given number of SMTP sessions, one after another, each within ten
+        /// seconds, and returns their commands and message text, or null when nothing connects.
         /// </summary>
-        private static Task<string> ReceiveOneMessage()
+        private static Task<string> ReceiveMessages(int sessions = 1)
         {
             var listener = new TcpListener(IPAddress.Loopback, SinkPort);
             listener.Start();
@@ -58,45 +74,48 @@ namespace Enterprise.Tests.Common
             {
                 try
                 {
-                    var accept = listener.AcceptTcpClientAsync();
-                    if (!accept.Wait(10000))
+                    var log = new StringBuilder();
+                    for (var session = 0; session < sessions; session++)
                     {
-                        return null;
-                    }
-
-                    using (var client = accept.Result)
-                    using (var stream = client.GetStream())
-                    using (var reader = new StreamReader(stream, Encoding.ASCII))
-                    using (var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
-                    {
-                        var log = new StringBuilder();
-                        writer.WriteLine("220 localhost");
-                        string line;
-                        while ((line = reader.ReadLine()) != null)
+                        var accept = listener.AcceptTcpClientAsync();
+                        if (!accept.Wait(10000))
                         {
-                            log.AppendLine(line);
-                            var command = line.ToUpperInvariant();
-                            if (command.StartsWith("DATA"))
+                            break;
+                        }
+
+                        using (var client = accept.Result)
+                        using (var stream = client.GetStream())
+                        using (var reader = new StreamReader(stream, Encoding.ASCII))
+                        using (var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
+                        {
+                            writer.WriteLine("220 localhost");
+                            string line;
+                            while ((line = reader.ReadLine()) != null)
                             {
-                                writer.WriteLine("354 go ahead");
-                                while ((line = reader.ReadLine()) != null && line != ".")
+                                log.AppendLine(line);
+                                var command = line.ToUpperInvariant();
+                                if (command.StartsWith("DATA"))
                                 {
-                                    log.AppendLine(line);
+                                    writer.WriteLine("354 go ahead");
+                                    while ((line = reader.ReadLine()) != null && line != ".")
+                                    {
+                                        log.AppendLine(line);
+                                    }
+                                    writer.WriteLine("250 queued");
                                 }
-                                writer.WriteLine("250 queued");
-                            }
-                            else if (command.StartsWith("QUIT"))
-                            {
-                                writer.WriteLine("221 bye");
-                                break;
-                            }
-                            else
-                            {
-                                writer.WriteLine("250 ok");
+                                else if (command.StartsWith("QUIT"))
+                                {
+                                    writer.WriteLine("221 bye");
+                                    break;
+                                }
+                                else
+                                {
+                                    writer.WriteLine("250 ok");
+                                }
                             }
                         }
-                        return log.ToString();
                     }
+                    return log.Length == 0 ? null : log.ToString();
                 }
                 finally
                 {

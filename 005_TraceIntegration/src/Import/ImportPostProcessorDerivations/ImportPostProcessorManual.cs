@@ -30,10 +30,12 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                 try
                 {
                     // A failure anywhere in one patient, including a single field, skips the rest
-                    // of that patient and leaves seq unchanged for the next one.
+                    // of that patient. seq advances once the patient row is written, so the next
+                    // patient never reuses it.
                     int seq = assignmentSequence + 1;
 
                     da.IndexManualPatient(item.LastName, item.FirstName, item.DOB, item.AccountNumber, item.MedicalRecordNumber, this.TrackingNumber, seq, this.FileInfo.AssignmentUserID);
+                    assignmentSequence = seq;
 
                     // set the fields
                     foreach (var field in item.FieldList)
@@ -42,8 +44,6 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                     }
 
                     PatientEventHelper.ProcessPatientIndexEvents(t.GetTransactionTranType(this.TrackingNumber), this.TrackingNumber, seq, this.CurrentServer.AldavoDb);
-
-                    assignmentSequence += 1;
                 }
                 catch (Exception ex)
                 {

@@ -125,7 +125,7 @@ namespace LandaRen.Core.Communication
         public static void Upload(string filePath, string destinationFilePath, string userID, string password) 
         {
             // The FileStream is disposed by the Stream overload once the transfer ends.
-            Upload(new FileStream(filePath, FileMode.Open), destinationFilePath, userID, password);
+            Upload(new FileStream(filePath, FileMode.Open, FileAccess.Read), destinationFilePath, userID, password);
         }
 
         /// <summary>
@@ -467,7 +467,7 @@ namespace LandaRen.Core.Communication
         public void Upload(string filePath, string destinationFilePath)
         {
             // Ownership of the stream passes to Upload(Stream, string), which disposes it.
-            var fileStream = new FileStream(filePath, FileMode.Open);
+            var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             this.Upload(fileStream, destinationFilePath);
         }
 

@@ -116,7 +116,8 @@ namespace Trace.Integration.Export.ExportTools
 
         /// <summary>
         /// Each selected frame is re-encoded into its own memory stream, so the page no longer
-        /// depends on the master image once that is disposed.
+        /// depends on the master image once that is disposed. The stream stays open with its
+        /// image, which reads from it until it is saved.
         /// </summary>
         private void ProcessMasterForPageBitmaps(Bitmap masterTiffImage, Image[] pageImages)
         {
@@ -125,11 +126,9 @@ namespace Trace.Integration.Export.ExportTools
                 //set active frame to a specific page
                 masterTiffImage.SelectActiveFrame(FrameDimension.Page, PagesToCopy[i] - 1);
 
-                using (var memoryStream = new MemoryStream())
-                {
-                    masterTiffImage.Save(memoryStream, ImageFormat.Tiff);
-                    pageImages[i] = Image.FromStream(memoryStream);
-                }
+                var memoryStream = new MemoryStream();
+                masterTiffImage.Save(memoryStream, ImageFormat.Tiff);
+                pageImages[i] = Image.FromStream(memoryStream);
             }
         }
 

@@ -74,7 +74,7 @@ namespace Trace.Common.Patients.DataAccess
             {
                 dataTableLoader.Load(reader);
                 dataSet.Merge(dataTableLoader);
-                return dataSet[0];
+                return dataSet.Count > 0 ? dataSet[0] : null;
             }
         }
 

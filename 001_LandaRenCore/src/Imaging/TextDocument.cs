@@ -64,17 +64,17 @@ namespace LandaRen.Core.Imaging
 				{
 					// Wrapping in <p> makes the text render as HTML; the content is encoded so
 					// it appears as written, with its line breaks kept.
-					int theID45 = doc.AddHtml("<p>" + System.Net.WebUtility.HtmlEncode(content).Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", "<br>") + "</p>");
+					int chainId = doc.AddHtml("<p>" + System.Net.WebUtility.HtmlEncode(content).Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", "<br>") + "</p>");
 					while (true)
 					{
 						// Keeps adding pages while the text chain still has overflow. The
 						// single-page branch cuts off anything that does not fit.
-						if (!doc.Chainable(theID45))
+						if (!doc.Chainable(chainId))
 						{
 							break;
 						}
 						doc.Page = doc.AddPage();
-						theID45 = doc.AddHtml("", theID45);
+						chainId = doc.AddHtml("", chainId);
 					}
 				}
 				else

@@ -91,9 +91,9 @@ namespace LandaRen.Core.Utilities
 
                             config.AddTarget(logTarget, target);
 
-                            var minutelogLevel = !string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["LogLevel"]) ?
+                            var minimumLogLevel = !string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["LogLevel"]) ?
                                                      LogLevel.FromString(ConfigurationManager.AppSettings["LogLevel"]) : LogLevel.Warn;
-                            var rule = new LoggingRule("*", minutelogLevel, target);
+                            var rule = new LoggingRule("*", minimumLogLevel, target);
 
                             config.LoggingRules.Add(rule);
                             LogManager.Configuration = config;

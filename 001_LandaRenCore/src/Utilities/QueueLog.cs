@@ -131,10 +131,10 @@ namespace LandaRen.Core.Utilities
 
                             config.AddTarget(logTarget, target);
 
-                            var minutelogLevel = LogLevel.Warn;
+                            var minimumLogLevel = LogLevel.Warn;
                             if (!string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["QueueLogLevel"]))
-                                minutelogLevel = LogLevel.FromString(ConfigurationManager.AppSettings["QueueLogLevel"]);
-                            var rule = new LoggingRule("*", minutelogLevel, target);
+                                minimumLogLevel = LogLevel.FromString(ConfigurationManager.AppSettings["QueueLogLevel"]);
+                            var rule = new LoggingRule("*", minimumLogLevel, target);
 
                             config.LoggingRules.Add(rule);
                             LogManager.Configuration = config;

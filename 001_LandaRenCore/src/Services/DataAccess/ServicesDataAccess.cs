@@ -11,17 +11,17 @@ namespace LandaRen.Core.Services.DataAccess
 		public static bool IsServiceAlive(int serviceId, string serviceName, string machineName, string connectionString)
 		{
 			var scrubbedConnectionString = connectionString.SanitizeConnectionString();
-			using var ts = new SqlConnection(scrubbedConnectionString);
+			using var connection = new SqlConnection(scrubbedConnectionString);
 			// No row gives false; more than one row makes SingleOrDefault throw.
-			var isAlive = ts.Query<bool>("Services_IsServiceAlive", new { @ServiceId  = serviceId, @ServiceName = serviceName, @MachineName = machineName}, commandType: CommandType.StoredProcedure).SingleOrDefault();
+			var isAlive = connection.Query<bool>("Services_IsServiceAlive", new { @ServiceId  = serviceId, @ServiceName = serviceName, @MachineName = machineName}, commandType: CommandType.StoredProcedure).SingleOrDefault();
 			return isAlive;
 		}
 		public static void UpdateHeartbeat(int serviceId, string machineName, string connectionString)
 		{
 			// The string is sanitised on every call, so an unparsable one throws ArgumentException
 			// here.
-			using var ts = new SqlConnection(connectionString.SanitizeConnectionString());
-			ts.Execute("Services_UpdateHeartbeat", new {@ServiceId = serviceId, @MachineName = machineName}, commandType: CommandType.StoredProcedure);
+			using var connection = new SqlConnection(connectionString.SanitizeConnectionString());
+			connection.Execute("Services_UpdateHeartbeat", new {@ServiceId = serviceId, @MachineName = machineName}, commandType: CommandType.StoredProcedure);
 		}
 	}
 }

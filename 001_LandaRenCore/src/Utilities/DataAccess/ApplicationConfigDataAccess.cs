@@ -25,8 +25,8 @@ namespace LandaRen.Core.Utilities.DataAccess
 		/// </summary>
 		public string GetSettingValue(ApplicationConfigTypes applicationCode, string settingName, string existingValue)
 		{
-			using var nts = new SqlConnection(this.ConnectionString);
-			var value = nts.Query<string>("ApplicationConfig_GetSettingValue", new { @ApplicationCode = applicationCode, @SettingName = settingName }, commandType: CommandType.StoredProcedure).FirstOrDefault();
+			using var connection = new SqlConnection(this.ConnectionString);
+			var value = connection.Query<string>("ApplicationConfig_GetSettingValue", new { @ApplicationCode = applicationCode, @SettingName = settingName }, commandType: CommandType.StoredProcedure).FirstOrDefault();
 			// An empty stored value is treated as missing: the caller's value is written back and
 			// returned, using a second connection.
 			if (string.IsNullOrEmpty(value))
@@ -39,40 +39,40 @@ namespace LandaRen.Core.Utilities.DataAccess
 
 		public string GetAndSetValue(ApplicationConfigTypes applicationCode, string settingName, string defaultValue)
 		{
-			using var nts = new SqlConnection(this.ConnectionString);
+			using var connection = new SqlConnection(this.ConnectionString);
 			// The stored procedure both reads and applies the default; null comes back if it
 			// returns no row.
-			return nts.Query<string>("ApplicationConfig_GetAndSetValue", new { @ApplicationCode = applicationCode, @SettingName = settingName, @DefaultValue = defaultValue }, commandType: CommandType.StoredProcedure).FirstOrDefault();
+			return connection.Query<string>("ApplicationConfig_GetAndSetValue", new { @ApplicationCode = applicationCode, @SettingName = settingName, @DefaultValue = defaultValue }, commandType: CommandType.StoredProcedure).FirstOrDefault();
 		}
 
 		public string GetSettingValueWithoutUpdate(ApplicationConfigTypes applicationCode, string settingName)
 		{
-			using var nts = new SqlConnection(this.ConnectionString);
+			using var connection = new SqlConnection(this.ConnectionString);
 			// Same procedure as GetSettingValue, but a missing setting gives null and nothing is
 			// written.
-			return nts.Query<string>("ApplicationConfig_GetSettingValue", new { @ApplicationCode = applicationCode, @SettingName = settingName }, commandType: CommandType.StoredProcedure).FirstOrDefault();
+			return connection.Query<string>("ApplicationConfig_GetSettingValue", new { @ApplicationCode = applicationCode, @SettingName = settingName }, commandType: CommandType.StoredProcedure).FirstOrDefault();
 		}
 
 		public void UpdateSettingValue(ApplicationConfigTypes applicationCode, string settingName, string settingValue)
 		{
-			using var nts = new SqlConnection(this.ConnectionString);
-			nts.Execute("ApplicationConfig_InsertOrUpdate", new { @ApplicationCode = (int)applicationCode, @SettingName = settingName, @SettingValue = settingValue }, commandType: CommandType.StoredProcedure);
+			using var connection = new SqlConnection(this.ConnectionString);
+			connection.Execute("ApplicationConfig_InsertOrUpdate", new { @ApplicationCode = (int)applicationCode, @SettingName = settingName, @SettingValue = settingValue }, commandType: CommandType.StoredProcedure);
 		}
 
 		public void DeleteSetting(ApplicationConfigTypes applicationCode, string settingName)
 		{
-			using var nts = new SqlConnection(this.ConnectionString);
-			nts.Execute("ApplicationConfig_DeleteSetting", new { @ApplicationCode = (int)applicationCode, @SettingName = settingName }, commandType: CommandType.StoredProcedure);
+			using var connection = new SqlConnection(this.ConnectionString);
+			connection.Execute("ApplicationConfig_DeleteSetting", new { @ApplicationCode = (int)applicationCode, @SettingName = settingName }, commandType: CommandType.StoredProcedure);
 		}
 		#endregion
 
 		public List<ApplicationConfigSetting> GetAllSettingsForApplication(ApplicationConfigTypes applicationCode)
 		{
-			using var c = new SqlConnection(this.ConnectionString);
+			using var connection = new SqlConnection(this.ConnectionString);
 			// Opened explicitly; the connection closes when the using scope ends, after ToList has
 			// read every row.
-			c.Open();
-			return c.Query<ApplicationConfigSetting>("ApplicationConfig_GetAllSettingsForApplication", new { @ApplicationCode = applicationCode }, commandType: CommandType.StoredProcedure).ToList();
+			connection.Open();
+			return connection.Query<ApplicationConfigSetting>("ApplicationConfig_GetAllSettingsForApplication", new { @ApplicationCode = applicationCode }, commandType: CommandType.StoredProcedure).ToList();
 		}
 	}
 }

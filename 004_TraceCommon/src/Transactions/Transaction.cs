@@ -667,48 +667,48 @@ namespace Trace.Common.Transactions
                 case ApplicationEnum.VoiceOnDemand:
                 case ApplicationEnum.AudioDischarge:
                 case ApplicationEnum.AudioFaceToFace:
-                    VoiceOnDemandDetails voAutoWork = GetVoiceOnDemandDetails(userId, trackingNumber);
-                    if (!voAutoWork.IsEmpty)
+                    VoiceOnDemandDetails voiceOnDemandWork = GetVoiceOnDemandDetails(userId, trackingNumber);
+                    if (!voiceOnDemandWork.IsEmpty)
                     {
                         retVal.Add(new NameValueItem
                         {
                             Name = "Team",
-                            Value = voAutoWork.TeamName
+                            Value = voiceOnDemandWork.TeamName
                         });
                         retVal.Add(new NameValueItem
                         {
                             Name = "Created",
-                            Value = voAutoWork.TransactionDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture)
+                            Value = voiceOnDemandWork.TransactionDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture)
                         });
                         retVal.Add(new NameValueItem
                         {
                             Name = "Entered By",
-                            Value = $"{voAutoWork.EnteredByLastName}, {voAutoWork.EnteredByFirstName}"
+                            Value = $"{voiceOnDemandWork.EnteredByLastName}, {voiceOnDemandWork.EnteredByFirstName}"
                         });
                         retVal.Add(new NameValueItem
                         {
                             Name = "Duration",
-                            Value = voAutoWork.CallDuration.ToString()
+                            Value = voiceOnDemandWork.CallDuration.ToString()
                         });
                         retVal.Add(new NameValueItem
                         {
                             Name = "Recording",
-                            Value = voAutoWork.RecordingLength.ToString()
+                            Value = voiceOnDemandWork.RecordingLength.ToString()
                         });
-                        if (!string.IsNullOrEmpty(voAutoWork.CallInformation))
+                        if (!string.IsNullOrEmpty(voiceOnDemandWork.CallInformation))
                         {
                             retVal.Add(new NameValueItem
                             {
                                 Name = "Information",
-                                Value = voAutoWork.CallInformation
+                                Value = voiceOnDemandWork.CallInformation
                             });
                         }
-                        if (!string.IsNullOrEmpty(voAutoWork.CallType))
+                        if (!string.IsNullOrEmpty(voiceOnDemandWork.CallType))
                         {
                             retVal.Add(new NameValueItem
                             {
                                 Name = "Type",
-                                Value = voAutoWork.CallType
+                                Value = voiceOnDemandWork.CallType
                             });
                         }
                     }

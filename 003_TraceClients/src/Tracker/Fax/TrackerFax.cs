@@ -77,10 +77,10 @@ namespace Trace.Clients.Tracker.Fax
             tracker.MarkInboundFaxComplete(userId, trackingNumber);
 
             // Process security change on edit
-            var audit = new RulesProcessor(CurrentServer);
+            var rulesProcessor = new RulesProcessor(CurrentServer);
             var transaction = new Transaction(CurrentServer);
             var creator = transaction.GetTeamCreator(trackingNumber);
-            audit.ProcessSecurityGroupAssignmentsForEvent(trackingNumber, creator, TransactionEventPropertySecurityTransferTypes.ById, TransactionEventTypes.TransactionEdit);
+            rulesProcessor.ProcessSecurityGroupAssignmentsForEvent(trackingNumber, creator, TransactionEventPropertySecurityTransferTypes.ById, TransactionEventTypes.TransactionEdit);
 
         }
 

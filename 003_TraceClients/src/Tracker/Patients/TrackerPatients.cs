@@ -75,9 +75,9 @@ namespace Trace.Clients.Tracker.Patients
 
             int j = 1;
 
-            foreach (int patNo in trackingNumberToCombine)
+            foreach (int sourceTrackingNumber in trackingNumberToCombine)
             {                
-                foreach (var pd in patientMethod.GetPatientCoreData(patNo, null))
+                foreach (var pd in patientMethod.GetPatientCoreData(sourceTrackingNumber, null))
                 {
                     int? visitId = pd.VisitID;
                     int? hl7VisitId = pd.HL7_VisitID;

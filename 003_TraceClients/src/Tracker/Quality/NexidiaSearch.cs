@@ -115,9 +115,9 @@ namespace Trace.Clients.Tracker.Quality
 
             var mediaIdLookups = new BitArray((potentialResults.Any() ? potentialResults.Max(pr => pr.MediaId) : 0) + 1);
 
-            foreach (var calculatedMediaIds in potentialResults)
+            foreach (var potentialResult in potentialResults)
             {
-                mediaIdLookups[calculatedMediaIds.MediaId] = true;
+                mediaIdLookups[potentialResult.MediaId] = true;
             }
 
             var mediaIdBytes = new byte[(int)Math.Ceiling((double)mediaIdLookups.Length / 8)];

@@ -712,14 +712,14 @@ WHERE Flag = @FlagName
 
             using (var con = new SqlConnection(connectionString.SanitizeConnectionString()))
             {
-                var idbrowser = con.Query<AddressBookItem>(cmd, new
+                var addressBookItems = con.Query<AddressBookItem>(cmd, new
                 {
                     HospitalId = hospitalId
                 }, commandType: CommandType.StoredProcedure).OrderBy(e => e.FaxDestination);
 
                 // ToList runs the query before the using block disposes the connection. Returning
                 // the lazy query instead would fail once the connection is gone.
-                return idbrowser.ToList();
+                return addressBookItems.ToList();
             }
         }
 
@@ -729,12 +729,12 @@ WHERE Flag = @FlagName
 
             using (var con = new SqlConnection(connectionString.SanitizeConnectionString()))
             {
-                var idbrowser = con.Query<AddressBookItemEntry>(cmd, new
+                var addressBookEntries = con.Query<AddressBookItemEntry>(cmd, new
                 {
                     HospitalId = hospitalId
                 }, commandType: CommandType.StoredProcedure).OrderBy(e => e.FaxDestination);
 
-                return idbrowser.ToList();
+                return addressBookEntries.ToList();
             }
         }
 
@@ -747,14 +747,14 @@ WHERE Flag = @FlagName
 
             using (var con = new SqlConnection(connectionString.SanitizeConnectionString()))
             {
-                var idbrowser = con.Query<AddressBookItemEntry>(cmd, new
+                var addressBookEntries = con.Query<AddressBookItemEntry>(cmd, new
                 {
                     DialId = dialId,
                     HospitalId = hospitalId
                 }, commandType: CommandType.StoredProcedure).OrderBy(e => e.FaxDestination);
 
                 // Must materialize inside the using block, as above.
-                return idbrowser.ToList();
+                return addressBookEntries.ToList();
             }
         }
 

@@ -18,10 +18,10 @@ namespace Trace.Integration.Import.ImportFileInfoDerivations
         internal override void DoParse(string metadataFilePath)
         {
             SetImageFilePath(metadataFilePath);
-            var userId                                                                              = Path.GetFileName(metadataFilePath).Split('_');
+            var fileNameParts                                                                       = Path.GetFileName(metadataFilePath).Split('_');
             // A name without an underscore yields the whole file name, extension included, as the
             // user ID.
-            AssignmentUserID                                                                        = userId[0];
+            AssignmentUserID                                                                        = fileNameParts[0];
             AssignmentTeamID                                                                        = Team.GetHomeTeamIDForUser(AssignmentUserID, CurrentServer.AldavoDb);
         }
 

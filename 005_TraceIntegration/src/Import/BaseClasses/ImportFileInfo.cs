@@ -262,14 +262,14 @@ namespace Trace.Integration.Import.BaseClasses
     {
       // This throws on a missing file or malformed XML, and Parse catches it. A document with no
       // root element is not possible here, since Load rejects it.
-      var itmXdoc = XDocument.Load(metadataFilePath);
-      var itmElements = itmXdoc.Root.Elements("ImageFile").Select(code => code).ToList();
+      var metadataDocument = XDocument.Load(metadataFilePath);
+      var imageFileElements = metadataDocument.Root.Elements("ImageFile").Select(code => code).ToList();
 
       // Only the first ImageFile element is used. Its presence with a blank name aborts the whole
       // parse, but its absence leaves ImageFileName unchanged.
-      if( itmElements.Any() )
+      if( imageFileElements.Any() )
       {
-        var imageFilename = itmElements.ElementAt(0).Attribute(ATTRIBUTE_NAME) == null ? string.Empty : itmElements.ElementAt(0).Attribute(ATTRIBUTE_NAME)?.Value;
+        var imageFilename = imageFileElements.ElementAt(0).Attribute(ATTRIBUTE_NAME) == null ? string.Empty : imageFileElements.ElementAt(0).Attribute(ATTRIBUTE_NAME)?.Value;
         if( string.IsNullOrWhiteSpace(imageFilename) )
         {
           throw new InvalidOperationException("No image file name found in metadata file.");
@@ -281,7 +281,7 @@ namespace Trace.Integration.Import.BaseClasses
       }
 
 
-      var transDateElements = itmXdoc.Root.Elements("TransactionDate").Select(code => code).ToList();
+      var transDateElements = metadataDocument.Root.Elements("TransactionDate").Select(code => code).ToList();
       if( transDateElements.Any() )
       {
         // An unparsable date leaves both dates at their previous values. A valid one sets the
@@ -299,7 +299,7 @@ namespace Trace.Integration.Import.BaseClasses
       }
 
 
-      var transElements = itmXdoc.Root.Elements("RelatedTrackingNumber").Select(code => code).ToList();
+      var transElements = metadataDocument.Root.Elements("RelatedTrackingNumber").Select(code => code).ToList();
       if( transElements.Any() )
       {
         // A missing or non-numeric value yields 0.
@@ -309,28 +309,28 @@ namespace Trace.Integration.Import.BaseClasses
 
       // Only the first Hospital and Assignment elements count. Missing attributes give empty
       // strings, not null.
-      var itmElements2 = itmXdoc.Root.Elements("Hospital").Select(code => code).ToList();
-      if( itmElements2.Any() )
+      var hospitalElements = metadataDocument.Root.Elements("Hospital").Select(code => code).ToList();
+      if( hospitalElements.Any() )
       {
-        SiteName = itmElements2.ElementAt(0).Attribute(ATTRIBUTE_FACILITY) == null ? string.Empty : itmElements2.ElementAt(0).Attribute(ATTRIBUTE_FACILITY)?.Value;
-        SiteID = itmElements2.ElementAt(0).Attribute(ATTRIBUTE_SITEID) == null ? string.Empty : itmElements2.ElementAt(0).Attribute(ATTRIBUTE_SITEID)?.Value;
+        SiteName = hospitalElements.ElementAt(0).Attribute(ATTRIBUTE_FACILITY) == null ? string.Empty : hospitalElements.ElementAt(0).Attribute(ATTRIBUTE_FACILITY)?.Value;
+        SiteID = hospitalElements.ElementAt(0).Attribute(ATTRIBUTE_SITEID) == null ? string.Empty : hospitalElements.ElementAt(0).Attribute(ATTRIBUTE_SITEID)?.Value;
       }
 
 
-      var itmElements3 = itmXdoc.Root.Elements("Assignment").Select(code => code).ToList();
-      if( itmElements3.Any() )
+      var assignmentElements = metadataDocument.Root.Elements("Assignment").Select(code => code).ToList();
+      if( assignmentElements.Any() )
       {
-        AssignmentUserID = itmElements3.ElementAt(0).Attribute(ATTRIBUTE_USERID) == null ? string.Empty : itmElements3.ElementAt(0).Attribute(ATTRIBUTE_USERID)?.Value;
-        AssignmentTeamID = itmElements3.ElementAt(0).Attribute(ATTRIBUTE_TEAMID) == null ? string.Empty : itmElements3.ElementAt(0).Attribute(ATTRIBUTE_TEAMID)?.Value;
+        AssignmentUserID = assignmentElements.ElementAt(0).Attribute(ATTRIBUTE_USERID) == null ? string.Empty : assignmentElements.ElementAt(0).Attribute(ATTRIBUTE_USERID)?.Value;
+        AssignmentTeamID = assignmentElements.ElementAt(0).Attribute(ATTRIBUTE_TEAMID) == null ? string.Empty : assignmentElements.ElementAt(0).Attribute(ATTRIBUTE_TEAMID)?.Value;
       }
 
 
       // Any type other than exactly "user" (case-sensitive), including a missing one, becomes a
       // team recipient. A missing id leaves the ID null.
-      var itmElements4 = itmXdoc.Root.Elements("Notifications").Elements("Recipient").Select(code => code).ToList();
-      if( itmElements4.Any() )
+      var recipientElements = metadataDocument.Root.Elements("Notifications").Elements("Recipient").Select(code => code).ToList();
+      if( recipientElements.Any() )
       {
-        foreach( var itm in itmElements4 )
+        foreach( var itm in recipientElements )
         {
           var dest = new ImportNotificationRecipient()
           {
@@ -343,11 +343,11 @@ namespace Trace.Integration.Import.BaseClasses
       }
 
 
-      var itmElements5 = itmXdoc.Root.Elements("Destinations").Elements("Destination").Select(code => code).ToList();
+      var destinationElements = metadataDocument.Root.Elements("Destinations").Elements("Destination").Select(code => code).ToList();
 
-      if( itmElements5.Any() )
+      if( destinationElements.Any() )
       {
-        foreach( var itmElement in itmElements5 )
+        foreach( var itmElement in destinationElements )
         {
           var dest = new ImportDestination
           {
@@ -396,11 +396,11 @@ namespace Trace.Integration.Import.BaseClasses
       }
 
 
-      var itmElements6 = itmXdoc.Root.Elements("PatientData").Elements("Patient").Select(code => code).ToList();
+      var patientElements = metadataDocument.Root.Elements("PatientData").Elements("Patient").Select(code => code).ToList();
 
-      if( itmElements6.Any() )
+      if( patientElements.Any() )
       {
-        foreach( var itmElement in itmElements6 )
+        foreach( var itmElement in patientElements )
         {
           // A missing or unparsable DOB leaves the patient's default DOB. Each missing attribute
           // becomes an empty string.
@@ -419,10 +419,10 @@ namespace Trace.Integration.Import.BaseClasses
           pat.MedicalRecordNumber = itmElement.Attribute(ATTRIBUTE_MRN) == null ? string.Empty : itmElement.Attribute(ATTRIBUTE_MRN)?.Value;
           pat.PrimaryPatientID = itmElement.Attribute(ATTRIBUTE_ID) == null ? string.Empty : itmElement.Attribute(ATTRIBUTE_ID)?.Value;
 
-          var itmElements7 = itmElement.Elements("AdditionalData").Elements("Data").Select(code => code).ToList();
-          if( itmElements7.Any() )
+          var additionalDataElements = itmElement.Elements("AdditionalData").Elements("Data").Select(code => code).ToList();
+          if( additionalDataElements.Any() )
           {
-            foreach( var itm in itmElements7 )
+            foreach( var itm in additionalDataElements )
             {
               var field = new ImportPatientField
               {

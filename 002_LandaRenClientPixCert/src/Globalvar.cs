@@ -40,10 +40,10 @@ namespace LandaRen.Client.PixCert
 		public static void ResetForRedirect(string newUrl)
 		{
 			// Test url
-			ApiBridge pses = Utilities.GetApiConnection(newUrl);
+			ApiBridge apiBridge = Utilities.GetApiConnection(newUrl);
 			// Nothing is cancelled or deleted until the new address passes this test, so a failed
 			// test leaves the client untouched.
-			if (!pses.TestUrl(Globalvar.CurrentUser.UserSettings.UserID))
+			if (!apiBridge.TestUrl(Globalvar.CurrentUser.UserSettings.UserID))
 			{
 				string Msg = "It appears the URL entered is invalid. Enter a valid URL and try again.";
 				Msg += System.Environment.NewLine;
@@ -142,8 +142,8 @@ namespace LandaRen.Client.PixCert
 			{
 				// An empty string is passed instead of a URL, unlike ResetForRedirect, which
 				// passes the address under test.
-				ApiBridge pses = Utilities.GetApiConnection("");
-				List<int> trackingNumberList = pses.GetTrackingNumbers(Globalvar.CurrentUser.UserSettings.UserID, Globalvar.ApplicationSettings.MinimumTrackingNumberCount);
+				ApiBridge apiBridge = Utilities.GetApiConnection("");
+				List<int> trackingNumberList = apiBridge.GetTrackingNumbers(Globalvar.CurrentUser.UserSettings.UserID, Globalvar.ApplicationSettings.MinimumTrackingNumberCount);
 				if (trackingNumberList.Count > 0)
 					Globalvar.TrackingNumberManager.AddBlock(trackingNumberList);
 			}

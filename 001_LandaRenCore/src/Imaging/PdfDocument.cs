@@ -681,17 +681,17 @@ namespace LandaRen.Core.Imaging
 
 			using (Doc doc = new Doc())
 			{
-				String doc1 = fileList[0];
+				String sourcePath = fileList[0];
 				// The first file becomes the base, and the rest are appended in list order.
-				doc.Read(doc1);  // get the target document
+				doc.Read(sourcePath);  // get the target document
 
 				// take every other document (no need to pick up the first one again, that would duplicate pages)
 				for (int i = 1; i < fileList.Length; i++)
 				{
-					doc1 = fileList[i];
+					sourcePath = fileList[i];
 					using (Doc source = new Doc())
 					{
-						source.Read(doc1);
+						source.Read(sourcePath);
 
 						doc.Append(source); // append the source file to the target
 						source.Clear();

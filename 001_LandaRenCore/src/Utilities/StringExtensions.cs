@@ -133,7 +133,7 @@ namespace LandaRen.Core.Utilities
 		public static bool IsValidPath(this string path)
 		{
 			var driveRootCheck = new Regex(@"^[a-zA-Z]:\\$");
-			var unconScheck = new Regex(@"^\\\\$");
+			var uncRootCheck = new Regex(@"^\\\\$");
 
 			// The length check keeps the Substring calls below in range.
 			if (string.IsNullOrWhiteSpace(path) || path.Length < 3)
@@ -144,7 +144,7 @@ namespace LandaRen.Core.Utilities
 			// Only absolute paths pass: a drive root prefix such as C:\ or a UNC prefix \\, or a
 			// rooted path where the directory separator is '/'.
 			var isSlashRooted = Path.DirectorySeparatorChar == '/' && path[0] == '/';
-			if (!isSlashRooted && driveRootCheck.IsMatch(path.Substring(0, 3)) == false && unconScheck.IsMatch(path.Substring(0, 2)) == false)
+			if (!isSlashRooted && driveRootCheck.IsMatch(path.Substring(0, 3)) == false && uncRootCheck.IsMatch(path.Substring(0, 2)) == false)
 			{
 				return false;
 			}

@@ -15,21 +15,21 @@ namespace Trace.Common.Clients
 
         public static List<StandardField> GetStandardFields(string userId, string connectionString)
         {
-            var cafields = new List<StandardField>();
+            var standardFields = new List<StandardField>();
             try
             {
                 foreach (var row in ClientDataAccess.GetStandardFields(userId, connectionString))
                 {
                     var sf = LoadFieldFromRow(row);
                     if (sf != null)
-                        cafields.Add(sf);
+                        standardFields.Add(sf);
                 }
             }
             catch(Exception ex)
             {
                 Log.LogException(ApplicationEnum.Tracker, "StandardField.GetStandardFields", "User ID: " + userId, ex);
             }
-            return cafields;
+            return standardFields;
         }
 
         //****************************** PRIVATE **************************

@@ -49,13 +49,13 @@ namespace LandaRen.Core.Servers.DataAccess
         {
             using (var sc = new SqlConnection(ConnectionString))
             {
-                const string sqlSqlStoredProcedure =
+                const string commandText =
                     @"DELETE FROM
 							CallCopyCollectors						
 						WHERE
 							CollectorID = @CollectorID;";
                 sc.Open();
-                sc.Execute(sqlSqlStoredProcedure, new {CollectorID = collectorID});
+                sc.Execute(commandText, new {CollectorID = collectorID});
             }
         }
 

@@ -387,15 +387,15 @@ namespace Trace.Common.Transactions.Transcriptions
 
             // Builds a new Info dictionary and points the trailer's /Info at it. Every metadata
             // key below is written into that object.
-            int oi = doc.AddObject("<< >>");
-            doc.SetInfo(-1, "/Info:Ref", oi.ToString());
-            doc.SetInfo(oi, "/Title:Text", "Transcription: " + jobName);
-            doc.SetInfo(oi, "/Author:Text", "Fentelix Medical");
-            doc.SetInfo(oi, "/Subject:Text", "Fentelix Transcription: " + jobName);
-            doc.SetInfo(oi, "/Creator:Text", "Fentelix Medical");
-            doc.SetInfo(oi, "/Producer:Text", "Fentelix");
+            int infoId = doc.AddObject("<< >>");
+            doc.SetInfo(-1, "/Info:Ref", infoId.ToString());
+            doc.SetInfo(infoId, "/Title:Text", "Transcription: " + jobName);
+            doc.SetInfo(infoId, "/Author:Text", "Fentelix Medical");
+            doc.SetInfo(infoId, "/Subject:Text", "Fentelix Transcription: " + jobName);
+            doc.SetInfo(infoId, "/Creator:Text", "Fentelix Medical");
+            doc.SetInfo(infoId, "/Producer:Text", "Fentelix");
             // The PDF date format is D:YYYYMMDD. Only the day is stored here, with no time.
-            doc.SetInfo(oi, "/CreationDate:Text", $"D:{DateTime.Today:yyyyMMdd}");
+            doc.SetInfo(infoId, "/CreationDate:Text", $"D:{DateTime.Today:yyyyMMdd}");
 
             // Printing is the only permission left on. An owner password is set and no user
             // password, so the file opens without prompting.

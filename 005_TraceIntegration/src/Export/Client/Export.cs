@@ -86,8 +86,8 @@ namespace Trace.Integration.Export.Client
 
         public bool IsTransactionAlreadyExported(int trackingNumber, int? patientNumber)
         {
-            var cp = new TransferQueue(CurrentServer);
-            return cp.IsAlreadyExported(trackingNumber, patientNumber);            
+            var transferQueue = new TransferQueue(CurrentServer);
+            return transferQueue.IsAlreadyExported(trackingNumber, patientNumber);            
         }
 
         /// <summary>
@@ -192,8 +192,8 @@ namespace Trace.Integration.Export.Client
                 return false;
             }
 
-            var ps = new Admin.Profiles.Settings(CurrentServer);
-            var transferSettings = ps.GetProfileSettings(TransferProfileId);
+            var profileSettings = new Admin.Profiles.Settings(CurrentServer);
+            var transferSettings = profileSettings.GetProfileSettings(TransferProfileId);
             if (transferSettings.Count == 0)
             {
                 return false;
@@ -261,8 +261,8 @@ namespace Trace.Integration.Export.Client
             {
                 return false;
             }
-            var ps = new Admin.Profiles.Settings(CurrentServer);
-            var transferSettings = ps.GetProfileSettings(TransferProfileId);
+            var profileSettings = new Admin.Profiles.Settings(CurrentServer);
+            var transferSettings = profileSettings.GetProfileSettings(TransferProfileId);
             if (transferSettings.Count == 0)
             {
                 return false;

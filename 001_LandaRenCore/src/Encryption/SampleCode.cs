@@ -47,20 +47,20 @@ namespace LandaRen.Core.Encryption
         {
             // assign key
             var pr = new RsaWithRsaParameterKey();
-            // pr only generates the pair. public1 never uses its own properties because both calls
+            // pr only generates the pair. rsa never uses its own properties because both calls
             // below pass keys explicitly.
             pr.AssignKey();
 
             // encrypts the text, uses the public key
-            var public1 = new RsaWithRsaParameterKey();
+            var rsa = new RsaWithRsaParameterKey();
             // The public half encrypts and the private half decrypts; swapping them makes
             // decryption throw.
-            var encryptedText = public1.EncryptData(Encoding.UTF8.GetBytes(original), pr.PublicKey);
+            var encryptedText = rsa.EncryptData(Encoding.UTF8.GetBytes(original), pr.PublicKey);
             Console.WriteLine("Original Message: {0}", original);
             Console.WriteLine("Encrypted Text: {0}", Convert.ToBase64String(encryptedText));
 
             // decrypts the encrypted string, uses the private key
-            var decryptedText = public1.DecryptData(encryptedText, pr.PrivateKey);
+            var decryptedText = rsa.DecryptData(encryptedText, pr.PrivateKey);
             Console.WriteLine("Decrypted Message: {0}", Encoding.UTF8.GetString(decryptedText));    
         }
 
@@ -73,8 +73,8 @@ namespace LandaRen.Core.Encryption
             var hybrid = new HybridEncryption();
 
             // assign RSA key and pass it as parameter            
-            var r12 = new RsaWithRsaParameterKey();
-            r12.AssignKey();
+            var rsaKeyPair = new RsaWithRsaParameterKey();
+            rsaKeyPair.AssignKey();
 
             // create a new digital signature and assign private/public keys in memory
             var digiSignature = new DigitalSignature();
@@ -82,17 +82,17 @@ namespace LandaRen.Core.Encryption
 
             // this sample contains hybrid + RSA encryption in 1, so the encryption is a combination of these two
             // using public keys for encrypting
-            var rsa1 = new RsaWithRsaParameterKey { PublicKey = r12.PublicKey };
+            var rsa1 = new RsaWithRsaParameterKey { PublicKey = rsaKeyPair.PublicKey };
 
             // using private keys for decrypting, hence keys are different
-            var rsa2 = new RsaWithRsaParameterKey { PrivateKey = r12.PrivateKey };
+            var rsa2 = new RsaWithRsaParameterKey { PrivateKey = rsaKeyPair.PrivateKey };
 
             // digital signature is present
             var digital1 = new DigitalSignature { PrivateKey = digiSignature.PrivateKey };
             var digital2 = new DigitalSignature { PublicKey = digiSignature.PublicKey };
 
             // Each side gets only the half it needs: rsa1 and digital1 send, rsa2 and digital2
-            // receive. The round trip works only because they come from the same r12 and
+            // receive. The round trip works only because they come from the same rsaKeyPair and
             // digiSignature pairs.
             try
             {

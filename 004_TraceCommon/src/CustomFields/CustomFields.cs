@@ -224,24 +224,24 @@ namespace Trace.Common.CustomFields
             // Entries are appended to internalFieldList and nothing is cleared first. A second
             // call, or a call after the constructor already loaded fields, adds duplicate entries.
             // This path never reads or writes the web cache.
-            foreach (CustomFieldsAssignedtem itemList in await cfdao.GetFieldListAsync(userId))
+            foreach (CustomFieldsAssignedtem assignedField in await cfdao.GetFieldListAsync(userId))
             {
                 var cfe = new CustomFieldEntry
                 {
-                    FieldID = itemList.FieldID,
-                    IsRequired = itemList.Required,
-                    Label = itemList.FieldName,
-                    RecordType = itemList.RecordType,
-                    DocumentIndexingName = itemList.DocumentIndexingName
+                    FieldID = assignedField.FieldID,
+                    IsRequired = assignedField.Required,
+                    Label = assignedField.FieldName,
+                    RecordType = assignedField.RecordType,
+                    DocumentIndexingName = assignedField.DocumentIndexingName
                 };
 
-                cfe.SetFieldType(itemList.FieldType);
+                cfe.SetFieldType(assignedField.FieldType);
 
                 // An empty or null default leaves DefaultValue at whatever CustomFieldEntry starts
                 // with.
-                if (!string.IsNullOrEmpty(itemList.DefaultValue))
+                if (!string.IsNullOrEmpty(assignedField.DefaultValue))
                 {
-                    cfe.DefaultValue = itemList.DefaultValue;
+                    cfe.DefaultValue = assignedField.DefaultValue;
                 }
 
                 this.internalFieldList.Add(cfe);
@@ -751,24 +751,24 @@ namespace Trace.Common.CustomFields
 
             // The listing depends on both user id and team id, but only the user id is used as the
             // cache key below.
-            foreach (CustomFieldsAssignedtem itemList in cfdao.GetFieldList(userId, teamId))
+            foreach (CustomFieldsAssignedtem assignedField in cfdao.GetFieldList(userId, teamId))
             {
                 var cfe = new CustomFieldEntry
                 {
-                    FieldID = itemList.FieldID,
-                    IsRequired = itemList.Required,
-                    Label = itemList.FieldName,
-                    RecordType = itemList.RecordType,
-                    DocumentIndexingName = itemList.DocumentIndexingName
+                    FieldID = assignedField.FieldID,
+                    IsRequired = assignedField.Required,
+                    Label = assignedField.FieldName,
+                    RecordType = assignedField.RecordType,
+                    DocumentIndexingName = assignedField.DocumentIndexingName
                 };
 
-                cfe.SetFieldType(itemList.FieldType);
+                cfe.SetFieldType(assignedField.FieldType);
 
                 // An empty or null default leaves DefaultValue at whatever CustomFieldEntry starts
                 // with.
-                if (!string.IsNullOrEmpty(itemList.DefaultValue))
+                if (!string.IsNullOrEmpty(assignedField.DefaultValue))
                 {
-                    cfe.DefaultValue = itemList.DefaultValue;
+                    cfe.DefaultValue = assignedField.DefaultValue;
                 }
 
                 this.internalFieldList.Add(cfe);

@@ -1058,8 +1058,8 @@ namespace Trace.Common.Transactions
             myTransaction.CallType = row["CallType"].ToString();
             // CallDuration and RecordingLength are stored in seconds. The TimeSpan(h, m, s)
             // constructor normalises overflow, so 3725 seconds becomes 01:02:05.
-            myTransaction.CallDuration = new TimeSpan(0, 0, (int)row["CallDuration"].ToInt());
-            myTransaction.RecordingLength = new TimeSpan(0, 0, (int)row["RecordingLength"].ToInt());
+            myTransaction.CallDuration = new TimeSpan(0, 0, row["CallDuration"].ToInt());
+            myTransaction.RecordingLength = new TimeSpan(0, 0, row["RecordingLength"].ToInt());
             myTransaction.TeamName = row.IsNull("TeamName") ? null : (string)row["TeamName"];
             myTransaction.TransactionDate = (System.DateTime)row["TranDate"];
 

@@ -317,11 +317,10 @@ namespace Trace.Integration.Export.ExportTools
         private void CreateTagFile(string tagFileOutputPath, string documentOutputPath, int? pageCount, PreProcessResults gatheredData)
         {
             var outputDocName = Path.GetFileName(documentOutputPath);
-            var outputDocPath = documentOutputPath;
             // An audio export with no page count still reports "0" pages in the index.
             var outputPageCount = !pageCount.HasValue ? "0" : pageCount.ToString();
 
-            XmlDocument patientXml = CreatePatientXml(gatheredData.TransactionPatient, outputDocName, outputDocPath, outputPageCount);
+            XmlDocument patientXml = CreatePatientXml(gatheredData.TransactionPatient, outputDocName, documentOutputPath, outputPageCount);
 
             if (GlobalVar.Settings.IsOutputXmlFileOnly)
             {

@@ -121,7 +121,7 @@ namespace Trace.Clients.Tracker.Fax.DataAccess
                     .ToList();
             }
 
-            return blackListResults.Any(b => b.BlacklistTypeID == 1);
+            return blackListResults.Any(b => b.BlacklistTypeID == (int)BlacklistType.NumberFax);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Trace.Integration.Lib.Api.Export
 
             switch (status)
             {
-                case 2: //Complete
+                case (int)TransferQueueStatus.Completed:
                     foreach (TransferQueueTransactionItem item in items.Where(i => i.Status == (int)TransferQueueStatus.InProgress))
                     {
                         // Complete fills the fourth argument with the current time, whereas Error
@@ -51,7 +51,7 @@ namespace Trace.Integration.Lib.Api.Export
                                                                       null);
                     }
                     return true;
-                case 3: //Error
+                case (int)TransferQueueStatus.Error:
                     foreach (TransferQueueTransactionItem item in items.Where(i => i.Status == (int)TransferQueueStatus.InProgress))
                     {
                         _transferQueue.UpdateTransferQueueEntry(TransferQueueStatus.Error,
@@ -61,7 +61,7 @@ namespace Trace.Integration.Lib.Api.Export
                                                                       null);
                     }
                     return true;
-                case 4: //Rejected
+                case (int)TransferQueueStatus.Rejected:
                     foreach (TransferQueueTransactionItem item in items.Where(i => i.Status == (int)TransferQueueStatus.InProgress))
                     {
                         _transferQueue.UpdateTransferQueueEntry(TransferQueueStatus.Rejected,

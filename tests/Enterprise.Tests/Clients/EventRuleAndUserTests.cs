@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Trace.Clients.Events;
+using Trace.Clients.Events.Actions;
 using Trace.Clients.Helpers;
 using Trace.Clients.Tracker.Users;
 using Trace.Clients.Tracker.Users.Models;
@@ -55,6 +56,17 @@ namespace Enterprise.Tests.Clients
 
             rule.Action.Parameters[0].Value = "{{RoomNumber}}";
             Assert.Equal("The value \"{{RoomNumber}}\" is not valid.", rule.Validate());
+        }
+
+        [Fact]
+        public void ConfiguredSnoozeShowsItsQuantityAndUnit()
+        {
+            var action = new SnoozeTransaction();
+            action.Configure();
+            action.Parameters[0].Value = "2";
+            action.Parameters[1].Value = "hours";
+
+            Assert.Equal("Then, snooze the transaction for 2 hours.", action.DisplayText);
         }
 
         [Fact]

@@ -63,6 +63,30 @@ namespace Enterprise.Tests.Clients
         }
 
         [Fact]
+        public void PatientNameIsSearchedAsTypedAndAdmitDateByTheWholeDay()
+        {
+            var query = new SearchQuery { Filters = new FilterOption { IsInclusive = true } };
+            query.Filters.AddFilter(new FilterOptionItem { Category = StandardSearchFieldTypeEnum.PatientNameFirstLast, Comparison = FilterComparableOperatorEnum.Equal, ComparisonStringValue = "O'Neil, Mary" });
+            query.Filters.AddFilter(new FilterOptionItem
+            {
+                Category = StandardSearchFieldTypeEnum.AdmitDate, Comparison = FilterComparableOperatorEnum.Equal,
+                ComparisonValueType = SearchFieldFormatEnum.Date, ComparisonDateValue = new DateTime(2024, 3, 5, 14, 0, 0)
+            });
+            var helper = new SearchParameterHelper();
+            var where = RecordFilterHelper.GetAdvancedSearchWhereClause(query, helper);
+            var parameters = helper.GetParameterDictionary();
+
+            Assert.Equal(
+                " AND ( CS.TrackNo IN (SELECT TrackNo FROM Aldavo.dbo.PatientDataView_TrackerSearch WHERE  LastName = @stringParameter0 AND FirstName = @stringParameter1 AND " +
+                "(AdmitDate >= @dateTimeParameter2 AND AdmitDate < @dateTimeParameter3)))",
+                where);
+            Assert.Equal("O'Neil", parameters["@stringParameter0"]);
+            Assert.Equal("Mary", parameters["@stringParameter1"]);
+            Assert.Equal(new DateTime(2024, 3, 5), parameters["@dateTimeParameter2"]);
+            Assert.Equal(new DateTime(2024, 3, 5, 23, 59, 59, 999), parameters["@dateTimeParameter3"]);
+        }
+
+        [Fact]
         public void UnknownRecordTypeOrFieldTypeStopsTheSearch()
         {
             var query = BuildQuery();
@@ -91,6 +115,13 @@ namespace Enterprise.Tests.Clients
                 Assert.Equal(query.Filters[1].ComparisonDateEndValue, decoded.Filters[1].ComparisonDateEndValue);
                 Assert.Equal("O'Neil'; DROP TABLE x", decoded.Filters[2].ComparisonStringValue);
             }
+        }
+
+        [Fact]
+        public void QueriesWithoutGroupsOrFiltersCompare()
+        {
+            Assert.True(new SearchQuery().Equals(new SearchQuery()));
+            Assert.False(new SearchQuery().Equals(new SearchQuery { SecurityGroups = new[] { "RECORDS" } }));
         }
 
         [Fact]

@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BitMiracle.LibTiff.Classic;
 using LandaRen.Core.Imaging;
 using LandaRen.Core.Imaging.Exceptions;
+using PdfSharp.Drawing;
 using PdfSharp.Pdf.IO;
 using Xunit;
 using ImagingUtilities = LandaRen.Core.Imaging.Utilities;
@@ -159,6 +163,58 @@ namespace Enterprise.Tests.Imaging
 
             File.WriteAllBytes(PathOf("bytes.tif"), PdfDocument.ToFaxableTIFFBytes(File.ReadAllBytes(turned)));
             Assert.Equal(3, ImagingUtilities.GetTIFFPageCount(PathOf("bytes.tif")));
+        }
+
+        [Fact]
+        public void FaxTiffFramesFollowEachPageSize()
+        {
+            // Letter then legal; the frame height is the page height at 196 dpi.
+            var pdf = new PdfSharp.Pdf.PdfDocument();
+            foreach (var height in new[] { 792, 1008 })
+            {
+                var page = pdf.AddPage();
+                page.Width = XUnit.FromPoint(612);
+                page.Height = XUnit.FromPoint(height);
+            }
+            pdf.Save(PathOf("mixed.pdf"));
+
+            Assert.True(PdfDocument.ToFaxableTIFF(PathOf("mixed.pdf"), PathOf("mixed.tif")));
+            File.WriteAllBytes(PathOf("mixed-bytes.tif"), PdfDocument.ToFaxableTIFFBytes(File.ReadAllBytes(PathOf("mixed.pdf"))));
+            foreach (var tif in new[] { PathOf("mixed.tif"), PathOf("mixed-bytes.tif") })
+            {
+                Assert.Equal(new[] { 2156, 2744 }, FrameHeights(tif));
+            }
+
+            // A turned page of a fractional size, under a culture that writes a decimal comma.
+            var turned = new PdfSharp.Pdf.PdfDocument();
+            var half = turned.AddPage();
+            half.MediaBox = new PdfSharp.Pdf.PdfRectangle(new XPoint(0, 0), new XPoint(612.5, 792.5));
+            half.Elements.SetInteger("/Rotate", 90);
+            turned.Save(PathOf("turned.pdf"));
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.True(PdfDocument.ToFaxableTIFF(PathOf("turned.pdf"), PathOf("turned.tif")));
+                Assert.Equal(1, ImagingUtilities.GetTIFFPageCount(PathOf("turned.tif")));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        private static int[] FrameHeights(string tif)
+        {
+            using (var tiff = Tiff.Open(tif, "r"))
+            {
+                var heights = new List<int>();
+                do
+                {
+                    heights.Add(tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt());
+                } while (tiff.ReadDirectory());
+                return heights.ToArray();
+            }
         }
 
         [Fact]

@@ -30,7 +30,9 @@ namespace Enterprise.Tests.Core
 
             Assert.True(ftp.Delete(file));
             Assert.Empty(ftp.GetFileList(folder));
-            Directory.Delete(Path.Combine("/tmp/enterprise-ftp", folder));
+            Assert.True(ftp.CreateDirectory(folder + "/scans"));
+            Assert.True(Directory.Exists(Path.Combine("/tmp/enterprise-ftp", folder, "scans")));
+            Directory.Delete(Path.Combine("/tmp/enterprise-ftp", folder), true);
         }
     }
 }

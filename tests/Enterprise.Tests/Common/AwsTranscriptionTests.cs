@@ -42,6 +42,8 @@ namespace Enterprise.Tests.Common
             Assert.Contains("<td>00:00:05</td>", html);
             Assert.Contains("<td>Speaker separated</td>", html);
             Assert.Contains("<td>73.00 %</td>", html);
+            // A first turn that starts at 0 still names the first row's speaker.
+            Assert.Contains("<td style=\"white-space:nowrap;\">Speaker 0</td><td>Hello doctor.", new AwsTranscription().ConvertToHtml(Transcript.Replace("\"0.5\"", "\"0.0\"")));
 
             var (pdf, jobName) = new AwsTranscription().ConvertToPdfBytes(Transcript);
             Assert.Equal("call-4711", jobName);

@@ -1,3 +1,4 @@
+using System.Data;
 using System.IO;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -39,7 +40,7 @@ namespace Enterprise.Tests.Common
             var doc = new Doc();
             using (doc)
             {
-                doc.Read(MakeCoversheetTemplate("FaxToLocation", "FaxTo", "FaxNumber"));
+                doc.Read(MakeCoversheetTemplate("FaxToLocation", "FaxTo", "FaxNumber", "PatientName"));
 
                 PdfFormHelper.SetFormFieldValue(ref doc, "FaxNumber", "555-0100");
                 PdfFormHelper.SetFormFieldValue(ref doc, "FaxTo", "Cardiology");
@@ -48,6 +49,13 @@ namespace Enterprise.Tests.Common
                 Assert.Equal("555-0100", doc.Form["FaxNumber"].Value);
                 // The first field whose name contains "FaxTo" takes the value.
                 Assert.Equal("Cardiology", doc.Form["FaxToLocation"].Value);
+
+                // A column fills its field with the row's value.
+                var patient = new DataTable();
+                patient.Columns.Add("PatientName");
+                patient.Rows.Add("Jane Doe");
+                PdfFormHelper.SetFormFieldValue(ref doc, patient.Columns["PatientName"]);
+                Assert.Equal("Jane Doe", doc.Form["PatientName"].Value);
             }
         }
 

@@ -82,7 +82,8 @@ namespace Enterprise.Tests.Integration
                 CustomFields = new[]
                 {
                     new CustomFieldEntry { Label = "Room?", FieldType = FieldTypeEnum.Text, SavedTextValue = "12" },
-                    new CustomFieldEntry { Label = "<Signed>", FieldType = FieldTypeEnum.Boolean, SavedBoolValue = true }
+                    new CustomFieldEntry { Label = "<Signed>", FieldType = FieldTypeEnum.Boolean, SavedBoolValue = true },
+                    new CustomFieldEntry { Label = "Room Number", FieldType = FieldTypeEnum.Text, SavedTextValue = "4B" }
                 }
             };
 
@@ -94,6 +95,8 @@ namespace Enterprise.Tests.Integration
             Assert.Equal(("1234_2.pdf", "3"), (transaction["OutputDocumentName"].InnerText, transaction["OutputDocumentPageCount"].InnerText));
             Assert.Equal("https://tracker.example/trackerdotnet/Utilities/View.aspx?trackingnumber=1234", transaction["TrackerViewLink"].InnerText);
             Assert.Equal(("12", "True"), (transaction["Room"].InnerText, transaction["Signed"].InnerText));
+            // A label that is no XML name is encoded into one.
+            Assert.Equal("4B", transaction["Room_x0020_Number"].InnerText);
         }
 
         [Fact]

@@ -105,6 +105,12 @@ namespace Enterprise.Tests.Integration
             Assert.True(fields.Items[0].IsHidden);
             Assert.Equal("Lee, Ann, Canton", fields.Items[1].SelectValue);
 
+            // A display column without a value leaves its part of the label empty.
+            physicians.Stored.City = null;
+            await service.UpsertCustomSelectRelationalItem(40, 7);
+            Assert.Equal("Lee, Ann, ", fields.Items[2].SelectValue);
+            Assert.False(await service.SearchDeleteCustomSelectItemAsync(0, 40, 8));
+
             physicians.Stored = null;
             await Assert.ThrowsAsync<ArgumentException>(() => service.UpsertCustomSelectRelationalItem(40, 8));
         }

@@ -144,8 +144,8 @@ namespace Enterprise.Tests.PixCert
             {
                 Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
                 frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
-                // Seven digits; then a number on the profile's blacklist.
-                foreach (string refused in new[] { "555-1234", "5550000000" })
+                // Seven digits; then a number on the profile's blacklist, bare and with hyphens.
+                foreach (string refused in new[] { "555-1234", "5550000000", "555-000-0000" })
                 {
                     dialog.txtManualFax.Text = refused;
                     dialog.cmdSend.PerformClick();
@@ -154,7 +154,8 @@ namespace Enterprise.Tests.PixCert
                 }
                 Assert.Collection(closedMessageBoxes,
                     message => Assert.StartsWith("The number entered (555-1234) in the \"Additional Fax Number\" field is not valid.", message),
-                    message => Assert.StartsWith("The number entered (5550000000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message));
+                    message => Assert.StartsWith("The number entered (5550000000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message),
+                    message => Assert.StartsWith("The number entered (555-000-0000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message));
 
                 // Recipients the user must confirm: declined, then confirmed.
                 Globalvar.CurrentUser.UserSettings.UserFlags["VCT-IsFaxValidationRequired"] = "1";

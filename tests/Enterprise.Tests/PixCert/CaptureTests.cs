@@ -279,12 +279,13 @@ namespace Enterprise.Tests.PixCert
                 Globalvar.MainForm.Initialize();
                 string pdf = MakePdf("job1.pdf", Globalvar.OutputDirectory);
                 string groupFile = Path.Combine(Globalvar.OutputDirectory, "job1.ini");
-                File.WriteAllText(groupFile + ".part", "[PixCert]\nDocument name=Discharge summary\nTotal number of pages=2\nPrint status=Print Success\n[Page 1]\nFileName=" + pdf + "\n");
+                File.WriteAllText(groupFile + ".part", "[PixCert]\nDocument name=Lab result A=B\nTotal number of pages=2\nPrint status=Print Success\n[Page 1]\nFileName=" + pdf + "\n");
                 File.Move(groupFile + ".part", groupFile);
                 try
                 {
                     Assert.True(PumpUntil(() => Globalvar.CurrentCaptureDialog != null, 10000));
-                    Assert.Equal(new[] { "Discharge summary" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
+                    // The name is the whole rest of the line, an "=" in it included.
+                    Assert.Equal(new[] { "Lab result A=B" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
                     Assert.False(Globalvar.AlertForm.Visible);
                 }
                 finally

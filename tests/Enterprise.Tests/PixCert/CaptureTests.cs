@@ -272,6 +272,31 @@ namespace Enterprise.Tests.PixCert
         }
 
         [Fact]
+        public void UploadManager_PutsAPackageTheServerCannotTakeBackForTheNextRound()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                Globalvar.CurrentCaptureDialog.cmdSend.PerformClick();
+            });
+            string[] package = Directory.GetFiles(Globalvar.DocumentDirectory).Select(Path.GetFileName).ToArray();
+            // Nothing listens on port 1: each upload fails at once.
+            Globalvar.ApplicationSettings.ProductionBaseUri = "https://127.0.0.1:1/";
+            // The manager's first round comes after 9 seconds and the next after 18.
+            DateTime start = DateTime.Now;
+            Task upload = Task.Run(() => new TransactionUploadManager().StartProcess(Globalvar.CancellationTrigger.Token));
+            Thread.Sleep(start.AddSeconds(12) - DateTime.Now);
+            while (DateTime.Now < start.AddSeconds(16) && Directory.GetFiles(Globalvar.WorkingDirectory).Length > 0)
+                Thread.Sleep(200);
+            Globalvar.CancellationTrigger.Cancel();
+            upload.Wait();
+
+            Assert.Equal(2, package.Length);
+            Assert.Equal(package.OrderBy(f => f), Directory.GetFiles(Globalvar.DocumentDirectory).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Empty(Directory.GetFiles(Globalvar.WorkingDirectory));
+        }
+
+        [Fact]
         public void GroupFileInTheOutputFolder_ReachesNewCaptureThroughThePrinter()
         {
             RunOnUiThread(() =>

@@ -144,8 +144,8 @@ namespace Enterprise.Tests.PixCert
             {
                 Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
                 frmCaptureDialog dialog = Globalvar.CurrentCaptureDialog;
-                // Seven digits; then a number on the profile's blacklist.
-                foreach (string refused in new[] { "555-1234", "5550000000" })
+                // Seven digits; then a number on the profile's blacklist, bare and with hyphens.
+                foreach (string refused in new[] { "555-1234", "5550000000", "555-000-0000" })
                 {
                     dialog.txtManualFax.Text = refused;
                     dialog.cmdSend.PerformClick();
@@ -154,7 +154,8 @@ namespace Enterprise.Tests.PixCert
                 }
                 Assert.Collection(closedMessageBoxes,
                     message => Assert.StartsWith("The number entered (555-1234) in the \"Additional Fax Number\" field is not valid.", message),
-                    message => Assert.StartsWith("The number entered (5550000000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message));
+                    message => Assert.StartsWith("The number entered (5550000000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message),
+                    message => Assert.StartsWith("The number entered (555-000-0000) in the \"Additional Fax Number\" field has been listed as a prohibited number", message));
 
                 // Recipients the user must confirm: declined, then confirmed.
                 Globalvar.CurrentUser.UserSettings.UserFlags["VCT-IsFaxValidationRequired"] = "1";
@@ -271,6 +272,31 @@ namespace Enterprise.Tests.PixCert
         }
 
         [Fact]
+        public void UploadManager_PutsAPackageTheServerCannotTakeBackForTheNextRound()
+        {
+            RunOnUiThread(() =>
+            {
+                Globalvar.MainForm.NewCapture(MakePdf("referral.pdf", root), "referral.pdf", CaptureTypes.Import);
+                Globalvar.CurrentCaptureDialog.cmdSend.PerformClick();
+            });
+            string[] package = Directory.GetFiles(Globalvar.DocumentDirectory).Select(Path.GetFileName).ToArray();
+            // Nothing listens on port 1: each upload fails at once.
+            Globalvar.ApplicationSettings.ProductionBaseUri = "https://127.0.0.1:1/";
+            // The manager's first round comes after 9 seconds and the next after 18.
+            DateTime start = DateTime.Now;
+            Task upload = Task.Run(() => new TransactionUploadManager().StartProcess(Globalvar.CancellationTrigger.Token));
+            Thread.Sleep(start.AddSeconds(12) - DateTime.Now);
+            while (DateTime.Now < start.AddSeconds(16) && Directory.GetFiles(Globalvar.WorkingDirectory).Length > 0)
+                Thread.Sleep(200);
+            Globalvar.CancellationTrigger.Cancel();
+            upload.Wait();
+
+            Assert.Equal(2, package.Length);
+            Assert.Equal(package.OrderBy(f => f), Directory.GetFiles(Globalvar.DocumentDirectory).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Empty(Directory.GetFiles(Globalvar.WorkingDirectory));
+        }
+
+        [Fact]
         public void GroupFileInTheOutputFolder_ReachesNewCaptureThroughThePrinter()
         {
             RunOnUiThread(() =>
@@ -278,12 +304,13 @@ namespace Enterprise.Tests.PixCert
                 Globalvar.MainForm.Initialize();
                 string pdf = MakePdf("job1.pdf", Globalvar.OutputDirectory);
                 string groupFile = Path.Combine(Globalvar.OutputDirectory, "job1.ini");
-                File.WriteAllText(groupFile + ".part", "[PixCert]\nDocument name=Discharge summary\nTotal number of pages=2\nPrint status=Print Success\n[Page 1]\nFileName=" + pdf + "\n");
+                File.WriteAllText(groupFile + ".part", "[PixCert]\nDocument name=Lab result A=B\nTotal number of pages=2\nPrint status=Print Success\n[Page 1]\nFileName=" + pdf + "\n");
                 File.Move(groupFile + ".part", groupFile);
                 try
                 {
                     Assert.True(PumpUntil(() => Globalvar.CurrentCaptureDialog != null, 10000));
-                    Assert.Equal(new[] { "Discharge summary" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
+                    // The name is the whole rest of the line, an "=" in it included.
+                    Assert.Equal(new[] { "Lab result A=B" }, Globalvar.CurrentCaptureDialog.lstDocuments.Items.Cast<string>());
                     Assert.False(Globalvar.AlertForm.Visible);
                 }
                 finally

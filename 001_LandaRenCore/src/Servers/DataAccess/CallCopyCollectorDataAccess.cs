@@ -49,13 +49,13 @@ namespace LandaRen.Core.Servers.DataAccess
         {
             using (var sc = new SqlConnection(ConnectionString))
             {
-                const string sqlSqlStoredProcedure =
+                const string commandText =
                     @"DELETE FROM
 							CallCopyCollectors						
 						WHERE
 							CollectorID = @CollectorID;";
                 sc.Open();
-                sc.Execute(sqlSqlStoredProcedure, new {CollectorID = collectorID});
+                sc.Execute(commandText, new {CollectorID = collectorID});
             }
         }
 
@@ -78,7 +78,7 @@ namespace LandaRen.Core.Servers.DataAccess
 								,SQLPort
 								,SQLInstance
 								,SQLUserID
-								,ISNULL(CONVERT(VARCHAR,DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
+								,ISNULL(CONVERT(VARCHAR(MAX),DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
                                 ,NonNatdIp
                                 ,ApiPort
 							FROM [aldavo].[dbo].[CallCopyCollectors]";
@@ -98,7 +98,7 @@ namespace LandaRen.Core.Servers.DataAccess
 								,SQLPort
 								,SQLInstance
 								,SQLUserID
-								,ISNULL(CONVERT(VARCHAR,DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
+								,ISNULL(CONVERT(VARCHAR(MAX),DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword
 							FROM [aldavo].[dbo].[CallCopyCollectors]";
 
                     return sc.Query<CallCopyCollector>(connectionString).ToList();
@@ -118,7 +118,7 @@ namespace LandaRen.Core.Servers.DataAccess
 								,SQLPort
 								,SQLInstance
 								,SQLUserID
-								,ISNULL(CONVERT(VARCHAR,DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword  
+								,ISNULL(CONVERT(VARCHAR(MAX),DecryptByPassPhrase('PASSPHRASE_PLACEHOLDER',[SQLPassword])),'') as SQLPassword  
                                 ,NonNatdIp
                                 ,ApiPort
 							FROM 

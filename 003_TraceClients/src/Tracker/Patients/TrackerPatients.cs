@@ -75,9 +75,9 @@ namespace Trace.Clients.Tracker.Patients
 
             int j = 1;
 
-            foreach (int patNo in trackingNumberToCombine)
+            foreach (int sourceTrackingNumber in trackingNumberToCombine)
             {                
-                foreach (var pd in patientMethod.GetPatientCoreData(patNo, null))
+                foreach (var pd in patientMethod.GetPatientCoreData(sourceTrackingNumber, null))
                 {
                     int? visitId = pd.VisitID;
                     int? hl7VisitId = pd.HL7_VisitID;
@@ -225,9 +225,9 @@ namespace Trace.Clients.Tracker.Patients
                     TrackingNumber = Change.ToInt(vals[0]),
                     PatientNumber = patientNumber
                 };
-                // A missing patient number looks up the range saved for patient 1, so a
-                // whole-transaction entry can still pick up patient 1's pages.
-                string pageRange = GetPatientPageRange(model.TrackingNumber, model.PatientNumber ?? 1);
+                // A missing patient number means the whole transaction, so no saved range is
+                // looked up for it.
+                string pageRange = model.PatientNumber.HasValue ? GetPatientPageRange(model.TrackingNumber, model.PatientNumber.Value) : null;
                 model.PageRange = !string.IsNullOrEmpty(pageRange) ? new Collection<int>(NumUtil.ParsePageRange(pageRange)) : null;
 
                 trackerList.Add(model);

@@ -49,6 +49,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.AddExternalUser", $"Unable to add user {firstName} {lastName}", ex, TraceEventType.Error);
+                throw;
             }
         }
 
@@ -61,6 +62,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.DeleteExternalUser", $"Unable to delete user {userId}", ex, TraceEventType.Error);
+                throw;
             }
         }
 
@@ -73,6 +75,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.AddExternalTeam", $"Unable to add team {teamName}", ex, TraceEventType.Error);
+                throw;
             }
         }
 
@@ -85,6 +88,7 @@ namespace Trace.Clients.Tracker.Quality
             catch (Exception ex)
             {
                 Log.LogException(ApplicationEnum.Aldavo, "ExternalEntities.DeleteExternalTeam", $"Unable to delete team {teamId}", ex, TraceEventType.Error);
+                throw;
             }
         }
 

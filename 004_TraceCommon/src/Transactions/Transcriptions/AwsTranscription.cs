@@ -190,13 +190,13 @@ namespace Trace.Common.Transactions.Transcriptions
                 string lastSegmentSpeaker = String.Empty;
 
                 // Merges consecutive segments that have the same speaker into one turn. Segments
-                // starting at 0 are skipped, and they do not update the last speaker either.
+                // starting before 0 are skipped, and they do not update the last speaker either.
                 foreach (var segment in transcription.results.speaker_labels.segments)
                 {
                     if (segment.speaker_label != lastSegmentSpeaker)
                     {
                         double vs = Convert.ToDouble(segment.start_time);
-                        if (vs > 0)
+                        if (vs >= 0)
                         {
                             // With no segments kept, speakerSegments stays empty and
                             // speakerSegments[0] fails on the first item further down.
@@ -387,15 +387,15 @@ namespace Trace.Common.Transactions.Transcriptions
 
             // Builds a new Info dictionary and points the trailer's /Info at it. Every metadata
             // key below is written into that object.
-            int oi = doc.AddObject("<< >>");
-            doc.SetInfo(-1, "/Info:Ref", oi.ToString());
-            doc.SetInfo(oi, "/Title:Text", "Transcription: " + jobName);
-            doc.SetInfo(oi, "/Author:Text", "Fentelix Medical");
-            doc.SetInfo(oi, "/Subject:Text", "Fentelix Transcription: " + jobName);
-            doc.SetInfo(oi, "/Creator:Text", "Fentelix Medical");
-            doc.SetInfo(oi, "/Producer:Text", "Fentelix");
+            int infoId = doc.AddObject("<< >>");
+            doc.SetInfo(-1, "/Info:Ref", infoId.ToString());
+            doc.SetInfo(infoId, "/Title:Text", "Transcription: " + jobName);
+            doc.SetInfo(infoId, "/Author:Text", "Fentelix Medical");
+            doc.SetInfo(infoId, "/Subject:Text", "Fentelix Transcription: " + jobName);
+            doc.SetInfo(infoId, "/Creator:Text", "Fentelix Medical");
+            doc.SetInfo(infoId, "/Producer:Text", "Fentelix");
             // The PDF date format is D:YYYYMMDD. Only the day is stored here, with no time.
-            doc.SetInfo(oi, "/CreationDate:Text", $"D:{DateTime.Today:yyyyMMdd}");
+            doc.SetInfo(infoId, "/CreationDate:Text", $"D:{DateTime.Today:yyyyMMdd}");
 
             // Printing is the only permission left on. An owner password is set and no user
             // password, so the file opens without prompting.
@@ -413,9 +413,8 @@ namespace Trace.Common.Transactions.Transcriptions
                 {
                     doc.Save(s);
                     s.Seek(0, SeekOrigin.Begin);
-                    // GetBuffer returns the whole internal buffer, which can be longer than the
-                    // PDF itself. Any byte past s.Length is padding.
-                    return (s.GetBuffer(), jobName);
+                    // ToArray copies only the bytes written, which is exactly the PDF itself.
+                    return (s.ToArray(), jobName);
                 }
 
             }

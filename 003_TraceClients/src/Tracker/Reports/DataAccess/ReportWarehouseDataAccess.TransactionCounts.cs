@@ -283,13 +283,18 @@ ORDER BY HospitalDescription";
         private DataTable GetHospitalTransactionCountsByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, int? transactionTypeId = null)
         {
             var columns = new List<string>();
-            // This makes one column per 7-day step from beginDate, with endDate inclusive. For
+            // This makes one column per 7-day step from beginDate, and covers endDate's week. For
             // example, Jan 1 through Jan 20 steps Jan 1, 8 and 15, giving three columns. The key
             // must equal timedim's WeekOfYear-Year text for the same week to receive counts. Two
             // steps yielding the same key would repeat a column name in the IN list.
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
             {
                 columns.Add(GetWeekOfYear(dt).ToString() + "-" + dt.Year.ToString());
+            }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (beginDate <= endDate && !columns.Contains(endWeek))
+            {
+                columns.Add(endWeek);
             }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();
@@ -338,10 +343,9 @@ ORDER BY HospitalDescription";
             // the range.
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(1))
             {
-                // In a custom format, "/" is the current culture's date separator, so these names
-                // match the SQL keys below only where that separator is "/". There is no padding,
-                // for example 3/5/2024.
-                columns.Add(dt.ToString("M/d/yyyy"));
+                // The invariant culture keeps "/" as the separator, so these names match the SQL
+                // keys below. There is no padding, for example 3/5/2024.
+                columns.Add(dt.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();
@@ -518,6 +522,11 @@ ORDER BY GroupDescription";
             {
                 columns.Add(GetWeekOfYear(dt).ToString() + "-" + dt.Year.ToString());
             }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (beginDate <= endDate && !columns.Contains(endWeek))
+            {
+                columns.Add(endWeek);
+            }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();
 
@@ -564,7 +573,7 @@ ORDER BY GroupDescription";
             // SQL "M/d/yyyy" key below.
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(1))
             {
-                columns.Add(dt.ToString("M/d/yyyy"));
+                columns.Add(dt.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             }
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();

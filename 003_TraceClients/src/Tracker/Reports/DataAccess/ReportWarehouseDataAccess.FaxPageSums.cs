@@ -38,9 +38,7 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
 				// yields one label per week only while GetWeekOfYear advances by one each step.
 				weeks.Add(GetWeekOfYear(date) + "-" + date.Year);
 			}
-			string endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-			if (beginDate <= endDate && !weeks.Contains(endWeek))
-				weeks.Add(endWeek);
+			AddEndDateWeek(weeks, beginDate, endDate);
 
 			string hospitalFilter, transactionTypeFilter;
 
@@ -356,9 +354,7 @@ ORDER BY HospitalDescription", string.Join("],[", months.ToArray()), hospitalFil
 				// timedim.WeekOfYear for the same dates, otherwise pivot columns stay empty.
 				weeks.Add(GetWeekOfYear(date) + "-" + date.Year);
 			}
-			string endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-			if (beginDate <= endDate && !weeks.Contains(endWeek))
-				weeks.Add(endWeek);
+			AddEndDateWeek(weeks, beginDate, endDate);
 
 			string hospitalFilter, faxDirectionFilter;
 
@@ -633,9 +629,7 @@ ORDER BY GroupDescription", string.Join("],[", months.ToArray()), hospitalFilter
 				// column sets for the same range.
 				weeks.Add(GetWeekOfYear(date) + "-" + date.Year);
 			}
-			string endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-			if (beginDate <= endDate && !weeks.Contains(endWeek))
-				weeks.Add(endWeek);
+			AddEndDateWeek(weeks, beginDate, endDate);
 
 			string hospitalFilter, faxDirectionFilter;
 

@@ -216,9 +216,7 @@ ORDER BY GroupDescription", string.Join("],[", daysBetweenDates.ToArray()));
                 weeksBetweenDates.Add(GetWeekOfYear(beginDateIndex).ToString() + "-" + beginDateIndex.Year.ToString());
                 beginDateIndex = beginDateIndex.AddDays(7);
             }
-            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-            if (beginDate <= endDate && !weeksBetweenDates.Contains(endWeek))
-                weeksBetweenDates.Add(endWeek);
+            AddEndDateWeek(weeksBetweenDates, beginDate, endDate);
 
             var sql = string.Format(@"
 SELECT GroupDescription AS [Team],
@@ -428,9 +426,7 @@ ORDER BY Team, LastName, FirstName", string.Join("],[", daysBetweenDates.ToArray
                 weeksBetweenDates.Add(GetWeekOfYear(beginDateIndex).ToString() + "-" + beginDateIndex.Year.ToString());
                 beginDateIndex = beginDateIndex.AddDays(7);
             }
-            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-            if (beginDate <= endDate && !weeksBetweenDates.Contains(endWeek))
-                weeksBetweenDates.Add(endWeek);
+            AddEndDateWeek(weeksBetweenDates, beginDate, endDate);
 
             var sql = string.Format(@"
 SELECT LastName, FirstName, Team,

@@ -246,9 +246,7 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), innerQuery
                 // to land in a column.
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
             }
-            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (beginDate <= endDate && !columns.Contains(endWeek))
-                columns.Add(endWeek);
+            AddEndDateWeek(columns, beginDate, endDate);
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
                 ? string.Empty
@@ -481,9 +479,7 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), innerQueryDat
             {
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
             }
-            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (beginDate <= endDate && !columns.Contains(endWeek))
-                columns.Add(endWeek);
+            AddEndDateWeek(columns, beginDate, endDate);
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
                 ? string.Empty
@@ -718,9 +714,7 @@ ORDER BY TeamDescription", string.Join("],[", columns.ToArray()), innerQueryDate
             {
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
             }
-            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (beginDate <= endDate && !columns.Contains(endWeek))
-                columns.Add(endWeek);
+            AddEndDateWeek(columns, beginDate, endDate);
 
             var innerQueryDateCriteria = string.IsNullOrEmpty(hospitalId)
                 ? string.Empty

@@ -111,9 +111,7 @@ ORDER BY TeamDescription";
 			// for the counts to land.
 			for (var rollDate = beginDate; rollDate <= endDate; rollDate = rollDate.AddDays(7))
 				weekHeaders.Add(GetWeekOfYear(rollDate).ToString() + "-" + rollDate.Year.ToString());
-			var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-			if (beginDate <= endDate && !weekHeaders.Contains(endWeek))
-				weekHeaders.Add(endWeek);
+			AddEndDateWeek(weekHeaders, beginDate, endDate);
 
 
 			var hospitalIdCondition = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
@@ -308,9 +306,7 @@ ORDER BY TeamDescription, LastName, FirstName";
 			// + '-' + CAST(t.Year) exactly.
 			for (var rollDate = beginDate; rollDate <= endDate; rollDate = rollDate.AddDays(7))
 				weekHeaders.Add(GetWeekOfYear(rollDate).ToString() + "-" + rollDate.Year.ToString());
-			var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-			if (beginDate <= endDate && !weekHeaders.Contains(endWeek))
-				weekHeaders.Add(endWeek);
+			AddEndDateWeek(weekHeaders, beginDate, endDate);
 			
 			var hospitalIdCondition = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
 			var transactionTypeCondition = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId;

@@ -291,11 +291,7 @@ ORDER BY HospitalDescription";
             {
                 columns.Add(GetWeekOfYear(dt).ToString() + "-" + dt.Year.ToString());
             }
-            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-            if (beginDate <= endDate && !columns.Contains(endWeek))
-            {
-                columns.Add(endWeek);
-            }
+            AddEndDateWeek(columns, beginDate, endDate);
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();
 
@@ -522,11 +518,7 @@ ORDER BY GroupDescription";
             {
                 columns.Add(GetWeekOfYear(dt).ToString() + "-" + dt.Year.ToString());
             }
-            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-            if (beginDate <= endDate && !columns.Contains(endWeek))
-            {
-                columns.Add(endWeek);
-            }
+            AddEndDateWeek(columns, beginDate, endDate);
             string tailWhere = String.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId"; // returns only for selected hospital when provided
             string tranWhere = !transactionTypeId.HasValue ? string.Empty : " and f.TransactionTypeID = " + transactionTypeId.ToString();
 

@@ -88,9 +88,7 @@ ORDER BY TeamDescription";
                 // empty.
                 weeks.Add(GetWeekOfYear(i) + "-" + i.Year);   
             }
-            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (beginDate <= endDate && !weeks.Contains(endWeek))
-                weeks.Add(endWeek);
+            AddEndDateWeek(weeks, beginDate, endDate);
 
             var subselectClause = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalCode";
 
@@ -341,9 +339,7 @@ ORDER BY TeamDescription, LastName, FirstName";
             {
                 weeks.Add(GetWeekOfYear(i) + "-" + i.Year);
             }
-            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (beginDate <= endDate && !weeks.Contains(endWeek))
-                weeks.Add(endWeek);
+            AddEndDateWeek(weeks, beginDate, endDate);
 
             var subselectClause = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalCode";
 

@@ -331,6 +331,17 @@ ORDER BY Team
 
             return justWeek;
         }
+
+        /// <summary>
+        /// The weekly loops step seven days from beginDate, so endDate's own week gets no label when
+        /// endDate falls on an earlier weekday than beginDate. This adds it, once.
+        /// </summary>
+        private void AddEndDateWeek(List<string> weeks, DateTime beginDate, DateTime endDate)
+        {
+            var endWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (beginDate <= endDate && !weeks.Contains(endWeek))
+                weeks.Add(endWeek);
+        }
         internal DataTable GetCallDurationAndLengths(bool isAllVoiceTypes, string teamId, DateTime start, DateTime end)
         {
             string transactionTypeFilter = isAllVoiceTypes ? "2,3,4,5,6" : "2,3";
@@ -614,9 +625,7 @@ ORDER BY Team, LastName, FirstName", string.Join("],[", dates.ToArray()));
                 // Such a column then stays empty unless TimeDim uses the same pairing.
                 dates.Add(GetWeekOfYear(current).ToString() + "-" + current.Year.ToString());
             }
-            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-            if (beginDate <= endDate && !dates.Contains(endWeek))
-                dates.Add(endWeek);
+            AddEndDateWeek(dates, beginDate, endDate);
 
             var query = string.Format(@"
 SELECT LastName, FirstName, Team,

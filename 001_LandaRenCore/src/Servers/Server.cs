@@ -480,10 +480,10 @@ namespace LandaRen.Core.Servers
 
             // build the connection string for future use
             var dataSource = IPAddressDatabase;
-            // A missing port is treated as the default 1433, which is then left out of the data
-            // source.
+            // A missing port, 0 or the default 1433 is left out of the data source, as
+            // GetSQLConnectionString does.
             var sqlPort = serverInfo.SQLPort ?? 1433;
-            if (sqlPort != 1433)
+            if (sqlPort != 0 && sqlPort != 1433)
             {
                 dataSource = string.Format("{0},{1}", IPAddressDatabase, sqlPort);
             }

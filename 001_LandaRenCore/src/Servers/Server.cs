@@ -21,8 +21,8 @@ namespace LandaRen.Core.Servers
     public class Server
 	{
         /// <summary>
-        /// Static, so setting it through the second constructor changes the mode for every Server
-        /// built afterwards in the process, including ones built by GetUserAccessibleServers.
+        /// The mode of every Server built afterwards with the registry constructor. The second
+        /// constructor takes its own mode and leaves this one as it is.
         /// </summary>
         public static bool IsAdminMode { get; set; }
 
@@ -41,6 +41,7 @@ namespace LandaRen.Core.Servers
         private string serverConnectionString = "";
         private string weldeRioConnectionString;
         private string aldavoConnectionString;
+        private bool isAdminModeValue = IsAdminMode;
 
 	    #endregion
 
@@ -67,13 +68,13 @@ namespace LandaRen.Core.Servers
         }
 
         /// <summary>
-        /// Assigns the static IsAdminMode before loading, because GetServerInfo reads it to pick
+        /// Keeps isAdminMode for this server before loading, because GetServerInfo reads it to pick
         /// which connection string is kept.
         /// </summary>
         public Server(int serverId, string connectionString, bool isAdminMode = false)
         {
             SqlMapper.AddTypeMap(typeof (string), DbType.AnsiString);
-            IsAdminMode = isAdminMode;
+            isAdminModeValue = isAdminMode;
             Initialize(serverId, connectionString);
         }
 
@@ -521,7 +522,7 @@ namespace LandaRen.Core.Servers
             }
 
             //  Current User is Admin, server connections shoud be built from their individual username.  For NonAdmins, the CM Guest/NA/80 is sufficient, but not for AdminMode
-            serverConnectionString = IsAdminMode ? tmpServerConnectionString : initialConnectionStringValue;
+            serverConnectionString = isAdminModeValue ? tmpServerConnectionString : initialConnectionStringValue;
 
             // AldavoDb caches its string on first read, so it keeps the catalog built from this
             // connection string.

@@ -50,15 +50,12 @@ namespace Trace.Clients.Events
                         null,
                         TraceEventType.Information);
 
-                    // This deserialization sits outside the try, so a malformed body throws out of
-                    // the loop before the message is deleted.
-                    var queueMessage = JsonConvert.DeserializeObject<EventMessage>(message.Body);
-
-                    // Failures in rule matching or actions are logged and swallowed, so one bad
-                    // rule or action does not halt the queue. When that happens, the remaining
-                    // rules are skipped for this message.
+                    // Failures in reading the body, rule matching or actions are logged and
+                    // swallowed, so one bad message, rule or action does not halt the queue. When
+                    // that happens, the remaining rules are skipped for this message.
                     try
                     {
+                        var queueMessage = JsonConvert.DeserializeObject<EventMessage>(message.Body);
                         foreach (var eap in eventActionRules.Where(eap => eap.Event.Trigger == queueMessage.Trigger))
                         {
                             if (eap.Event.ShouldExecuteAction(queueMessage.Properties, out var outputs))

@@ -23,8 +23,8 @@ namespace Trace.Clients.Tracker.Admin.DataAccess
         }
 
         /// <summary>
-        /// Automated transcription starts at status 13 and manual at 1. GetReport has no text for
-        /// 13, so these rows show as "Unexpected Error" until the status changes. Blank or
+        /// Automated transcription starts at status 13 (AutomatedTranscriptionSubmitted) and
+        /// manual at 1. GetReport shows 13 as "Submitted For Automatic", as it shows 9. Blank or
         /// whitespace-only text fields are stored as null.
         /// </summary>
         public void SubmitRequest(int trackingNumber, string userId, bool isUsingIndexedPatient, string reason, double? amount, string notes, string patientName, string patientAccount, string payer, bool usingAutomatedTranscribe)
@@ -67,8 +67,8 @@ namespace Trace.Clients.Tracker.Admin.DataAccess
                 res.ForEach(item =>
                 {
                     // Codes 10 and 11 repeat the texts of 2 and 3, so the text alone can't tell
-                    // the two paths apart. Any code outside 1 to 11, including 13, gets
-                    // "Unexpected Error".
+                    // the two paths apart. 13 shares the text of 9, and any other code outside 1 to
+                    // 11 gets "Unexpected Error".
                     switch (item.ProcessingStatus)
                     {
                         case 1: item.ProcessingStatusText = "Submitted";
@@ -87,7 +87,8 @@ namespace Trace.Clients.Tracker.Admin.DataAccess
                             break;
                         case 8: item.ProcessingStatusText = "Uploading To Server";
                             break;
-                        case 9: item.ProcessingStatusText = "Submitted For Automatic";
+                        case 9:
+                        case 13: item.ProcessingStatusText = "Submitted For Automatic";
                             break;
                         case 10: item.ProcessingStatusText = "In Progress";
                             break;
@@ -134,7 +135,8 @@ namespace Trace.Clients.Tracker.Admin.DataAccess
                             break;
                         case 8: item.ProcessingStatusText = "Uploading To Server";
                             break;
-                        case 9: item.ProcessingStatusText = "Submitted For Automatic";
+                        case 9:
+                        case 13: item.ProcessingStatusText = "Submitted For Automatic";
                             break;
                         case 10: item.ProcessingStatusText = "In Progress";
                             break;

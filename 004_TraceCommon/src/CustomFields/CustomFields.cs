@@ -29,12 +29,12 @@ namespace Trace.Common.CustomFields
         public const string ID_NUMBER = "Num";
         public const string ID_TEXT = "Text";
 
-        /// <summary>Number of minutes the custom field listing is cached per user.</summary>
+        /// <summary>Number of minutes the custom field listing is cached per user and team.</summary>
         private const int CUSTOM_FIELD_CACHE_TIME_MINUTES = 1;
 
         /// <summary>
-        /// Used as the prefix of the per-user cache key. Changing it makes entries already cached
-        /// under the old key unreachable.
+        /// Used as the prefix of the per-user and team cache key. Changing it makes entries
+        /// already cached under the old key unreachable.
         /// </summary>
         private const string CUSTOM_FIELD_LISTING = "CUSTOM_FIELD_LISTING";
 
@@ -738,19 +738,18 @@ namespace Trace.Common.CustomFields
             // team-only lookup therefore always goes to the database.
             if (System.Web.HttpContext.Current != null
                 && userId != null
-                && System.Web.HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId] != null)
+                && System.Web.HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId + "|" + teamId] != null)
             {
                 // The cached list object itself becomes this instance's list, so its entries are
                 // shared with every other instance that read the same cache key. Changing an
                 // entry's saved values here is seen by all of them until the cache entry expires.
-                this.internalFieldList = (List<CustomFieldEntry>)System.Web.HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId];
+                this.internalFieldList = (List<CustomFieldEntry>)System.Web.HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId + "|" + teamId];
                 return;
             }
 
             var cfdao = new CustomFieldsDataAccess(this.currentServer.AldavoDb);
 
-            // The listing depends on both user id and team id, but only the user id is used as the
-            // cache key below.
+            // The listing depends on both user id and team id, so both make the cache key below.
             foreach (CustomFieldsAssignedtem assignedField in cfdao.GetFieldList(userId, teamId))
             {
                 var cfe = new CustomFieldEntry
@@ -776,13 +775,13 @@ namespace Trace.Common.CustomFields
 
             if (System.Web.HttpContext.Current != null && userId != null)
             {
-                // The key is built from the user id only, for example "CUSTOM_FIELD_LISTING" +
-                // "u42" gives "CUSTOM_FIELD_LISTINGu42". The team id takes no part in it, so a
-                // later call for the same user with another team reads this listing for up to one
-                // minute. Cache.Add leaves an existing entry in place rather than replacing it.
+                // The key is built from the user id and the team id, for example
+                // "CUSTOM_FIELD_LISTING" + "u42" + "|" + "T7" gives "CUSTOM_FIELD_LISTINGu42|T7", so
+                // a later call for the same user with another team reads its own listing.
+                // Cache.Add leaves an existing entry in place rather than replacing it.
                 // The absolute one-minute expiry means definition changes can take up to a minute
                 // to show.
-                System.Web.HttpContext.Current.Cache.Add(CUSTOM_FIELD_LISTING + userId, this.internalFieldList, null, DateTime.Now.AddMinutes(CUSTOM_FIELD_CACHE_TIME_MINUTES), System.Web.Caching.Cache.NoSlidingExpiration, System.Web.Caching.CacheItemPriority.Normal, null);
+                System.Web.HttpContext.Current.Cache.Add(CUSTOM_FIELD_LISTING + userId + "|" + teamId, this.internalFieldList, null, DateTime.Now.AddMinutes(CUSTOM_FIELD_CACHE_TIME_MINUTES), System.Web.Caching.Cache.NoSlidingExpiration, System.Web.Caching.CacheItemPriority.Normal, null);
             }
         }
     }

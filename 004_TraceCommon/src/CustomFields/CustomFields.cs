@@ -65,8 +65,8 @@ namespace Trace.Common.CustomFields
             get
             {
                 // The returned Collection wraps internalFieldList directly and does not copy it.
-                // Adding or removing through it changes this instance's list, and the cached
-                // listing when that list came from the cache.
+                // Adding or removing through it changes this instance's list, never the cached
+                // listing, which holds copies of the entries.
                 return new Collection<CustomFieldEntry>(this.internalFieldList);
             }
         }
@@ -462,8 +462,8 @@ namespace Trace.Common.CustomFields
             List<CustomFieldSummaryItem> customFieldsSummaryData = cfda.GetCustomFieldSummaryData(trackingNumber, patientNumber);
             var customFieldEntries = new CustomFieldEntry[this.internalFieldList.Count];
             // CopyTo copies references, not entries. The resets and values below are written into
-            // the same entry objects held in internalFieldList, and into the cached listing when
-            // that list came from the cache.
+            // the same entry objects held in internalFieldList, which are this instance's own
+            // copies, never the cached listing's.
             this.internalFieldList.CopyTo(customFieldEntries);
 
             foreach (CustomFieldEntry fieldEntry in customFieldEntries)
@@ -526,7 +526,7 @@ namespace Trace.Common.CustomFields
             List<CustomFieldSummaryItem> customFieldsSummaryData = await cfda.GetCustomFieldSummaryDataAsync(trackingNumber, patientNumber);
             var customFieldEntries = new CustomFieldEntry[this.internalFieldList.Count];
             // Each entry is deep-copied before the values are reset. Unlike the synchronous
-            // version, internalFieldList and any cached listing are left unchanged.
+            // version, internalFieldList is left unchanged.
             this.internalFieldList.Select(e => e.DeepCopy()).ToList().CopyTo(customFieldEntries);
 
             foreach (CustomFieldEntry fieldEntry in customFieldEntries)
@@ -740,10 +740,9 @@ namespace Trace.Common.CustomFields
                 && userId != null
                 && System.Web.HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId + "|" + teamId] != null)
             {
-                // The cached list object itself becomes this instance's list, so its entries are
-                // shared with every other instance that read the same cache key. Changing an
-                // entry's saved values here is seen by all of them until the cache entry expires.
-                this.internalFieldList = (List<CustomFieldEntry>)System.Web.HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId + "|" + teamId];
+                // Each instance takes copies of the cached entries, so the saved values one
+                // request loads are never seen by another that read the same cache key.
+                this.internalFieldList = ((List<CustomFieldEntry>)System.Web.HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId + "|" + teamId]).Select(e => e.DeepCopy()).ToList();
                 return;
             }
 
@@ -778,10 +777,11 @@ namespace Trace.Common.CustomFields
                 // The key is built from the user id and the team id, for example
                 // "CUSTOM_FIELD_LISTING" + "u42" + "|" + "T7" gives "CUSTOM_FIELD_LISTINGu42|T7", so
                 // a later call for the same user with another team reads its own listing.
+                // Copies of the entries are cached, so the values this instance loads stay its own.
                 // Cache.Add leaves an existing entry in place rather than replacing it.
                 // The absolute one-minute expiry means definition changes can take up to a minute
                 // to show.
-                System.Web.HttpContext.Current.Cache.Add(CUSTOM_FIELD_LISTING + userId + "|" + teamId, this.internalFieldList, null, DateTime.Now.AddMinutes(CUSTOM_FIELD_CACHE_TIME_MINUTES), System.Web.Caching.Cache.NoSlidingExpiration, System.Web.Caching.CacheItemPriority.Normal, null);
+                System.Web.HttpContext.Current.Cache.Add(CUSTOM_FIELD_LISTING + userId + "|" + teamId, this.internalFieldList.Select(e => e.DeepCopy()).ToList(), null, DateTime.Now.AddMinutes(CUSTOM_FIELD_CACHE_TIME_MINUTES), System.Web.Caching.Cache.NoSlidingExpiration, System.Web.Caching.CacheItemPriority.Normal, null);
             }
         }
     }

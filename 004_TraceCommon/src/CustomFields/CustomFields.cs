@@ -440,10 +440,10 @@ namespace Trace.Common.CustomFields
                         case FieldTypeEnum.Number:
                             this.internalFieldList[i].SavedNumberValue = successResult.First().SavedNumberValue;
                             break;
+                        case FieldTypeEnum.Connector:
+                            // A connector holds no saved value, so there is nothing to copy.
+                            break;
                         default:
-                            // Connector entries that have exactly one match reach this default and
-                            // throw. Connector entries without a match are skipped above and do
-                            // not throw.
                             throw new InvalidEnumArgumentException("Unknown custom field type");
                     }
                 }

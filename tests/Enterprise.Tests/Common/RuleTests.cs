@@ -43,6 +43,17 @@ namespace Enterprise.Tests.Common
             }
             Assert.Throws<ArgumentException>(() => FieldTypes.ConvertFieldType("t"));
 
+            // Copying from another list takes each matched entry's value; a connector has none.
+            var fields = new FieldTypes(null, loadCustomFieldEntries: false);
+            fields.FieldList.Add(new CustomFieldEntry { FieldID = 1, FieldType = FieldTypeEnum.Text });
+            fields.FieldList.Add(new CustomFieldEntry { FieldID = 2, FieldType = FieldTypeEnum.Connector });
+            fields.LoadCustomFieldData(new System.Collections.ObjectModel.Collection<CustomFieldEntry>
+            {
+                new CustomFieldEntry { FieldID = 1, FieldType = FieldTypeEnum.Text, SavedTextValue = "Ward 4" },
+                new CustomFieldEntry { FieldID = 2, FieldType = FieldTypeEnum.Connector }
+            });
+            Assert.Equal("Ward 4", fields.FieldList[0].SavedTextValue);
+
             // A date of service maps only from date fields; the other mappings from lists and text.
             Assert.True(CustomFieldMapping.CanBeMapped(1, FieldTypeEnum.DateTime));
             Assert.False(CustomFieldMapping.CanBeMapped(1, FieldTypeEnum.Text));

@@ -198,9 +198,10 @@ namespace Trace.Common.Transactions
                 case ApplicationEnum.TraceVoiceAnywhere:
                     return "MC";
                 case ApplicationEnum.TraceVoiceAutoRecord:
-                case ApplicationEnum.VoiceAutoRecordDestroyed:
                 case ApplicationEnum.AudioImport:
                     return "CCM";
+                case ApplicationEnum.VoiceAutoRecordDestroyed:
+                    return "CCD";
                 case ApplicationEnum.Form:
                     return "FM";
                 case ApplicationEnum.VoiCentral:

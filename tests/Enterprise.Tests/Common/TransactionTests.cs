@@ -16,6 +16,7 @@ namespace Enterprise.Tests.Common
             Assert.Equal(ApplicationEnum.VoiceOnDemand, Transaction.GetTransactionType("AV", "XX"));
             Assert.Equal(ApplicationEnum.AudioImport, Transaction.GetTransactionType("CCM", "IMP"));
             Assert.Equal("CCM", Transaction.GetTransactionType(ApplicationEnum.AudioImport));
+            Assert.Equal(ApplicationEnum.VoiceAutoRecordDestroyed, Transaction.GetTransactionType(Transaction.GetTransactionType(ApplicationEnum.VoiceAutoRecordDestroyed)));
             Assert.Equal(ApplicationEnum.Unknown, Transaction.GetTransactionType(""));
             Assert.Null(Transaction.GetTransactionType(ApplicationEnum.Tracker));
         }

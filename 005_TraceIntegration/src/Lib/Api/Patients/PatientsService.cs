@@ -50,11 +50,10 @@ namespace Trace.Integration.Lib.Api.Patients
 
                 List<PatientSearchMatchItem> results = _patientAccess.SearchPatients(searchData);
 
-                // Any search match at all leads to an update keyed by the incoming VisitID, not by
-                // the matched record. A null VisitID becomes 0.
+                // Any search match at all leads to an update of the first matched record.
                 if (results != null && results.Count > 0)
                 {
-                    _patientAccess.Update(patient.VisitID.GetValueOrDefault(),
+                    _patientAccess.Update(results[0].VisitID.GetValueOrDefault(),
                                                          patient.FirstName,
                                                          patient.LastName,
                                                          patient.Dob,

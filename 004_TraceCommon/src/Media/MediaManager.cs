@@ -605,15 +605,14 @@ namespace Trace.Common.Media
         /// <param name="pages">Optional parameter that specifies the pages that front end wants. Default behavior remains on client for now</param>
         private void RemovePagesIfNeeded(MediaItem item, string pages)
         {
-            if (item == null || item.IsAudio || string.IsNullOrWhiteSpace(pages))
+            // Only a pdf is cut to the pages asked for; any other file comes back whole.
+            if (item == null || item.Extension != "pdf" || string.IsNullOrWhiteSpace(pages))
             {
                 return;
             }
 
             int[] inputPages = NumUtil.ParsePageRange(pages);
             bool isPagesValid = true;
-            // Reading PageCount throws for types other than pdf or tif, and the caller's catch
-            // then returns null.
             int currentPages = item.PageCount;
 
             foreach (var page in inputPages)
@@ -631,7 +630,6 @@ namespace Trace.Common.Media
 
             byte[] data = null;
 
-            // Pages are rebuilt through PdfDocument.Parse even for a tif item.
             data = PdfDocument.Parse(item.Data, inputPages);
 
             item.Data = data;

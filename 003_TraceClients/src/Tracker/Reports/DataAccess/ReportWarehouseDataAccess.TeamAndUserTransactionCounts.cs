@@ -444,7 +444,7 @@ FROM (
 			,'MCO'
 			,'SC'
 			) {hospitalIdCondition} {transactionTypeCondition}
-		AND a.DateChanged >= @BeginDate
+		AND a.DateChanged >= @BeginDate and a.DateChanged <= @EndDate
 	GROUP BY a.TrackingNumber
 		,r.CalcFullName2
 		,tm.Description

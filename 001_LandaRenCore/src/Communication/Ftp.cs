@@ -50,9 +50,11 @@ namespace LandaRen.Core.Communication
         /// <param name="currentServer">current server</param>
         public Ftp(Server currentServer)
         {
-            // WeldeRioDb is used as the connection string as it stands.
+            // WeldeRioDb is used as the connection string as it stands. The server's FTP address
+            // (its IPAddress when no separate one is stored) stays when the lookup finds none.
             connectionStringValue = currentServer.WeldeRioDb;
             serverIdValue = currentServer.ServerID;
+            ipAddressValue = currentServer.IPAddressFtp;
             this.GetFtpConnectionInfo();
         }
 

@@ -125,8 +125,8 @@ namespace Trace.Common.Media
                     return null;
                 }
 
-                //cache file, if allowed
-                if (!bypassCache && LocalCacheFilesDirectory != null)
+                //cache file, if allowed; the cache row counts audio files or pdf and tif pages, so no other type is cached
+                if (!bypassCache && LocalCacheFilesDirectory != null && (result.IsAudio || result.IsImage))
                 {
                     // A GUID name avoids collisions between concurrent or repeated cache writes
                     // for the same transaction.
@@ -238,8 +238,8 @@ namespace Trace.Common.Media
                     return null;
                 }
 
-                //cache file, if allowed
-                if (!bypassCache && LocalCacheFilesDirectory != null)
+                //cache file, if allowed; the cache row counts audio files or pdf and tif pages, so no other type is cached
+                if (!bypassCache && LocalCacheFilesDirectory != null && (result.IsAudio || result.IsImage))
                 {
 
                     var cachedFileName = Guid.NewGuid().ToString("N") + "." + result.Extension;

@@ -287,7 +287,8 @@ namespace Trace.Common.Media
         /// </summary>
         /// <param name="trackingNumber">The id of the transaction for which to get files.</param>
         /// <returns>The media items, if any. If no files are found, an empty list is be returned.</returns>
-        /// <remarks>Method will return a list, even if it is empty.</remarks>
+        /// <remarks>A file that cannot be read is logged and its exception thrown, so no caller takes a
+        /// failed read for a transaction without files.</remarks>
         public List<MediaItem> GetAllTransactionFiles(int trackingNumber)
         {
             var result = new List<MediaItem>();
@@ -334,7 +335,7 @@ namespace Trace.Common.Media
                     "An unexpected error occurred in MediaManager. See details.", 
                     trackingNumber, 
                     ex);
-                return new List<MediaItem>();
+                throw;
             }
             return result;
         }

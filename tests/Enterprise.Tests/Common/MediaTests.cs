@@ -33,6 +33,9 @@ namespace Enterprise.Tests.Common
             Assert.Equal("12345.pdf", media.GetTransactionFile(12345).FileNameWithExtension);
             Assert.Equal(new byte[] { 1, 2, 3 }, media.GetTransactionFileWithExtension(12345, ".MP3").Data);
             Assert.Equal(2, media.GetAllTransactionFiles(12345).Count);
+            // A file that cannot be read fails the listing instead of passing for no files.
+            using (new FileStream(Path.Combine(mediaFolder, "12000", "12345", "12345.pdf"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.Throws<IOException>(() => media.GetAllTransactionFiles(12345));
 
             Assert.True(media.DeleteTransactionFileWithExtension(12345, "pdf"));
             Assert.Equal("mp3", media.GetTransactionFile(12345).Extension);

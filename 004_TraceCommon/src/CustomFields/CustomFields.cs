@@ -661,46 +661,29 @@ namespace Trace.Common.CustomFields
             {
                 case FieldTypeEnum.Boolean:
                     entry.SavedBoolValue = cfdao.GetBoolean(entry.FieldID, trackingNumber, patientNumber);
-                    // IsFieldBlank is only ever set to true here and never reset to false. A value
-                    // found on a later load leaves an earlier blank flag in place.
-                    if (!entry.SavedBoolValue.HasValue)
-                    {
-                        entry.IsFieldBlank = true;
-                    }
+                    entry.IsFieldBlank = !entry.SavedBoolValue.HasValue;
 
                     break;
                 case FieldTypeEnum.Date:
                 case FieldTypeEnum.DateTime:
                     entry.SavedDateValue = cfdao.GetDate(entry.FieldID, trackingNumber, patientNumber);
-                    if (!entry.SavedDateValue.HasValue)
-                    {
-                        entry.IsFieldBlank = true;
-                    }
+                    entry.IsFieldBlank = !entry.SavedDateValue.HasValue;
 
                     break;
                 case FieldTypeEnum.Dropdown:
                 case FieldTypeEnum.LargeList:
                     entry.SavedDropDownValue = cfdao.GetDropdown(entry.FieldID, trackingNumber, patientNumber);
-                    if (entry.SavedDropDownValue == null)
-                    {
-                        entry.IsFieldBlank = true;
-                    }
+                    entry.IsFieldBlank = entry.SavedDropDownValue == null;
 
                     break;
                 case FieldTypeEnum.Number:
                     entry.SavedNumberValue = cfdao.GetNumeric(entry.FieldID, trackingNumber, patientNumber);
-                    if (!entry.SavedNumberValue.HasValue)
-                    {
-                        entry.IsFieldBlank = true;
-                    }
+                    entry.IsFieldBlank = !entry.SavedNumberValue.HasValue;
 
                     break;
                 case FieldTypeEnum.Text:
                     entry.SavedTextValue = cfdao.GetText(entry.FieldID, trackingNumber, patientNumber);
-                    if (entry.SavedTextValue == null)
-                    {
-                        entry.IsFieldBlank = true;
-                    }
+                    entry.IsFieldBlank = entry.SavedTextValue == null;
 
                     break;
                 default:

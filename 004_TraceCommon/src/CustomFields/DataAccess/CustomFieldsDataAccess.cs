@@ -49,7 +49,7 @@ namespace Trace.Common.CustomFields.DataAccess
         }
 
         /// <summary>
-        /// Errors are swallowed, so a failed clear goes unreported.
+        /// Errors go to the caller, so a failed clear is reported.
         /// </summary>
         public void ClearUrgentFieldMappingsForTeam(string teamId)
         {
@@ -64,7 +64,7 @@ namespace Trace.Common.CustomFields.DataAccess
                                     }, commandType: CommandType.StoredProcedure);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         public void DeleteCustomizedDropdownItems(int fieldId, string teamId)
@@ -1420,7 +1420,7 @@ Values (@mappingTypeID, @fieldID,@isDimension)
         }
 
         /// <summary>
-        /// Failures here are swallowed, so the caller cannot tell whether the visibility changed.
+        /// Failures go to the caller, so it can tell whether the visibility changed.
         /// </summary>
         public void SetDropDownVisibility(int fieldId, string fieldText, bool isHiding)
         {
@@ -1437,7 +1437,7 @@ Values (@mappingTypeID, @fieldID,@isDimension)
                                     }, commandType: CommandType.StoredProcedure);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>
